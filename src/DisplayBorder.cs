@@ -1,0 +1,7 @@
+/// <summary>
+/// leftBorder is 0 and so is the default of an unset field.
+/// </summary>
+public enum DisplayBorder {
+	    leftBorder,
+      rightBorder
+  }

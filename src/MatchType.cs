@@ -1,0 +1,9 @@
+/// <summary>
+/// onlineFriendly is 0, so an unset match type reads as onlineFriendly.
+/// </summary>
+public enum MatchType{
+		onlineFriendly,
+		online,
+		offlineSinglePlayer,
+		offlineMultiPlayer
+	}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Has no members or behaviour.
+/// </summary>
+public class PhotonHandshake : MonoBehaviour {
+}

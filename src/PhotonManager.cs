@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// An empty component with no members or behaviour.
+/// </summary>
+public class PhotonManager : MonoBehaviour {
+}

@@ -1,0 +1,23 @@
+using UnityEngine;
+
+/// <summary>
+/// Reloads scores and then shows the first page.
+/// </summary>
+public class SimpleLeaderboardRefreshButton : Button
+{
+	public SimpleLeaderboard leaderboard;
+
+	public override void Click()
+	{
+		leaderboard.Refresh(delegate(bool result) {
+			leaderboard.ShowFirstLeaderboardEntries();
+		});
+	}
+
+	public override void Update()
+	{
+		base.Update();
+		// Enabled only while past the first page and not updating.
+		Clickable = leaderboard.PreviousEntriesAvailable() && !leaderboard.IsLeaderboardUpdating();
+	}
+}
