@@ -21,7 +21,7 @@ public class EventLobby
 
 
 	public static event Action<string> OnReceiveEvent;
-	public static event Action OnConnected;
+	public static event System.Action OnConnected;
 	public static event Action<int> OnNumPlayersUpdate;
 
 	/// <summary>

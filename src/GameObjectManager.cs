@@ -178,7 +178,7 @@ public class GameObjectManager : MonoBehaviour
 
 		for (int i = 0; i < obstacles.Count; i++)
 		{
-			string[] syncs = obstacles[i].GetSyncData();
+			List<string> syncs = obstacles[i].GetSyncData();
 			foreach (string str in syncs)
 			{
 				sb.Append(str);

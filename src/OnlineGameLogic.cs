@@ -793,7 +793,7 @@ public class OnlineGameLogic : GameLogic {
 			// PlayersTurn == -2 marks the match as processed, so a second EndMatch call does
 			// nothing. Without it, the result could be saved and the points awarded twice.
 			lastResult = result;
-			TitleScreenWindow.showOnMenu = collectPoints && result != GameResult.aborted && result != GameResult.running ? TitleScreenWindow.showOnMenu.progressOnMenu : TitleScreenWindow.showOnMenu.game;
+			TitleScreenWindow.showOnMenu = collectPoints && result != GameResult.aborted && result != GameResult.running ? showOnMenu.highscore : showOnMenu.playerlist;
 			bool localePlayerSawEnd = playerID == game.Player0ID ? game.Player0SawEnd : game.Player1SawEnd;
 			if(result == GameResult.win || result == GameResult.loss || result == GameResult.tie) {
 				if(!game.IsWinnerValid()) {

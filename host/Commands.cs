@@ -1,0 +1,102 @@
+// The host's input commands, the stand-in for the touch screen and the keyboard.
+using System;
+using System.Globalization;
+using UnityEngine;
+
+namespace Host
+{
+    public static class Commands
+    {
+        /// <summary>Runs one command line; false at quit.</summary>
+        public static bool Run(string line)
+        {
+            string[] words = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0 || words[0].StartsWith("#")) return true;
+            string rest = words.Length > 1 ? words[1] : "";
+            Debug.Log("> " + line.Trim());
+            switch (words[0])
+            {
+                case "quit":
+                    return false;
+                case "wait":
+                    Engine.Run(float.Parse(rest, CultureInfo.InvariantCulture), Program.FrameTime);
+                    break;
+                case "click":
+                    if (!Click(rest)) Debug.LogWarning("host: nothing named " + rest + " to click");
+                    break;
+                case "drag":
+                    string[] d = rest.Split(' ');
+                    if (!Drag(d[0], float.Parse(d[1], CultureInfo.InvariantCulture), float.Parse(d[2], CultureInfo.InvariantCulture)))
+                        Debug.LogWarning("host: nothing named " + d[0] + " to drag");
+                    break;
+                case "type":
+                    if (!TouchScreenKeyboard.Type(rest)) Debug.LogWarning("host: no keyboard is open");
+                    Engine.Step(Program.FrameTime);
+                    break;
+                case "focus":
+                    Engine.SetFocus(rest == "on");
+                    Engine.Step(Program.FrameTime);
+                    break;
+                default:
+                    Debug.LogWarning("host: unknown command " + words[0]);
+                    break;
+            }
+            return true;
+        }
+
+        /// <summary>The first active object of that name.</summary>
+        public static GameObject Find(string name)
+        {
+            foreach (UnityEngine.Object o in UnityEngine.Object.FindObjectsOfType(typeof(GameObject)))
+            {
+                if (o.name == name) return (GameObject)o;
+            }
+            return null;
+        }
+
+        /// <summary>The screen point of an object, through the camera that shows it (a button's own camera).</summary>
+        public static Vector3 ScreenPoint(GameObject go)
+        {
+            Button button = go.GetComponent<Button>();
+            Camera cam = button != null && button.cam != null ? button.cam : Camera.main;
+            Collider c = go.GetComponent<Collider>();
+            return cam.WorldToScreenPoint(c != null ? c.bounds.center : go.transform.position);
+        }
+
+        /// <summary>Presses and releases the mouse at the named object's screen point.</summary>
+        public static bool Click(string name)
+        {
+            GameObject go = Find(name);
+            if (go == null) return false;
+            Input.mousePosition = ScreenPoint(go);
+            Input.PressMouse(0);
+            Engine.Step(Program.FrameTime);
+            Input.ReleaseMouse(0);
+            Engine.Step(Program.FrameTime);
+            return true;
+        }
+
+        /// <summary>Presses on the named object, holds, moves by dx,dy screen pixels over some frames and releases:
+        /// the way a player aims and shoots.</summary>
+        public static bool Drag(string name, float dx, float dy)
+        {
+            GameObject go = Find(name);
+            if (go == null) return false;
+            Vector3 start = ScreenPoint(go);
+            Input.mousePosition = start;
+            Input.PressMouse(0);
+            Engine.Step(Program.FrameTime);
+            float hold = MatchCamera.Instance != null ? MatchCamera.Instance.soldierActivationTime + 0.1f : 0.5f;
+            Engine.Run(hold, Program.FrameTime);
+            const int steps = 20;
+            for (int i = 1; i <= steps; i++)
+            {
+                Input.mousePosition = start + new Vector3(dx, dy, 0f) * i / steps;
+                Engine.Step(Program.FrameTime);
+            }
+            Input.ReleaseMouse(0);
+            Engine.Step(Program.FrameTime);
+            return true;
+        }
+    }
+}

@@ -1,0 +1,54 @@
+// The start: a console program that does the engine's part. It registers the scene builders, loads the
+// init scene and runs frames, printing every Debug line. Standard input stands in for the touch screen and
+// the keyboard: click NAME, drag NAME DX DY, type TEXT, wait SECONDS, focus on|off, quit.
+using System;
+using System.Collections.Concurrent;
+using System.Globalization;
+using System.Threading;
+using UnityEngine;
+
+namespace Host
+{
+    public static class Program
+    {
+        public const float FrameTime = 1f / 60f;
+
+        public static int Main(string[] args)
+        {
+            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
+            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+            Start();
+            BlockingCollection<string> lines = new BlockingCollection<string>();
+            Thread reader = new Thread(() =>
+            {
+                string line;
+                while ((line = Console.ReadLine()) != null) lines.Add(line);
+                lines.CompleteAdding();
+            }) { IsBackground = true };
+            reader.Start();
+
+            while (!lines.IsCompleted)
+            {
+                string line;
+                if (lines.TryTake(out line, TimeSpan.FromMilliseconds(FrameTime * 1000f)))
+                {
+                    if (!Commands.Run(line)) break;
+                }
+                else
+                {
+                    Engine.Step(FrameTime);
+                }
+                if (Application.QuitRequested) break;
+            }
+            return 0;
+        }
+
+        /// <summary>A fresh engine with the game's scenes, and the init scene loaded, as the engine starts.</summary>
+        public static void Start()
+        {
+            Engine.Reset();
+            Scenes.RegisterAll();
+            Engine.LoadFirstLevel((int)SceneID.InitScene);
+        }
+    }
+}

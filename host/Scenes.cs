@@ -1,0 +1,70 @@
+// What the game's scenes hold, created in code (scene files are the engine's and are not written here).
+// Each level that the scripts load has a builder registered with the engine stand-in.
+using UnityEngine;
+
+namespace Host
+{
+    public static partial class Scenes
+    {
+        public static void RegisterAll()
+        {
+            Engine.RegisterScene((int)SceneID.InitScene, BuildInit);
+            Engine.RegisterScene((int)SceneID.TitleScene, BuildTitle);
+            RegisterMore();
+        }
+
+        static partial void RegisterMore();
+
+        /// <summary>The init scene: the loader, the managers that live across scenes, and the name entry of a new player.</summary>
+        public static void BuildInit()
+        {
+            Camera cam = Kit.GuiCamera(true);
+
+            SceneLoader loader = Kit.Manager<SceneLoader>();
+            loader.fader = loader.gameObject.AddComponent<Fader>();
+            loader.gameObject.AddComponent<GUITexture>();
+            Window loading = Kit.Window<Window>("LoadingWindow", 0f, 8f);
+            loading.transform.SetParent(loader.transform, true);
+            typeof(SceneLoader).GetField("loadingWindows", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .SetValue(loader, new Window[] { loading });
+
+            Kit.Manager<GameStarter>();
+            Kit.Manager<LocalPlayer>();
+            Kit.Obj("PlayerIOManager").AddComponent<PlayerIOManager>();
+            Kit.Obj("UnibillManager").AddComponent<UnibillManager>();
+            Kit.Manager<LumosManager>();
+            Kit.Obj("AchievementsManager").AddComponent<AchievementsManager>();
+            Kit.Manager<Friendlist>();
+            Kit.Obj("SoldierHead").AddComponent<SoldierHead>();
+            Kit.Manager<BackgroundMusic>().GetComponent<AudioSource>().clip = Kit.Clip("music");
+            Kit.Obj("QuitOnLoseFocus").AddComponent<QuitOnLoseFocus>();
+            Kit.Obj("CustomUrlSchemeAndroid").AddComponent<CustomUrlSchemeAndroid>();
+
+            Window nameWindow = Kit.Window<Window>("NameWindow");
+            TextField field = Kit.Add<TextField>("TextField", nameWindow.transform, 0f, 2f);
+            field.allowedChars = "abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789 ";
+            field.cursors = new string[] { "_", " " };
+            field.textMesh = field.gameObject.AddComponent<TextMesh>();
+            Kit.Button<TextFieldToggle>("TextFieldToggle", nameWindow, 0f, 2f).textField = field;
+            Kit.Button<SaveNameButton>("SaveNameButton", nameWindow, 0f, -2f).textField = field;
+            BuildInitMore();
+        }
+
+        static partial void BuildInitMore();
+
+        /// <summary>The title scene: the title screen and the menus that it opens.</summary>
+        public static void BuildTitle()
+        {
+            Kit.GuiCamera(true);
+            TitleScreenWindow title = Kit.Window<TitleScreenWindow>("TitleScreenWindow");
+            Window mainMenu = Kit.Window<Window>("MainMenuWindow", 0f, 0f);
+            title.titleWindows = new Window[] { title, mainMenu };
+            title.rescuedKnightWindows = new Window[] { title, mainMenu };
+            title.highscoreWindows = new Window[] { title, mainMenu };
+            title.playerlistWindows = new Window[] { title, mainMenu };
+            BuildTitleMore(title, mainMenu);
+        }
+
+        static partial void BuildTitleMore(TitleScreenWindow title, Window mainMenu);
+    }
+}

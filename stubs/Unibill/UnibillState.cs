@@ -1,0 +1,8 @@
+// Stand-in for the Unibill billing plugin: the state reported by Unibiller.onBillerReady.
+
+public enum UnibillState
+{
+    SUCCESS,
+    SUCCESS_WITH_ERRORS,
+    CRITICAL_ERROR
+}

@@ -1,0 +1,246 @@
+// Stand-in for the game engine (UnityEngine): look and sound. Renderers, materials, text meshes, line
+// renderers, textures, GUI textures, the immediate GUI, animators, audio and particles keep the state that
+// the scripts set so that they can read it back; nothing is drawn or played.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Renderer : Component
+    {
+        public bool enabled = true;
+        public int sortingOrder;
+        private Material sharedMat;
+        private bool instanced;
+
+        public Material sharedMaterial { get { return sharedMat; } set { sharedMat = value; instanced = false; } }
+        /// <summary>The renderer's own copy of its material, made on first use, as the engine does.</summary>
+        public Material material
+        {
+            get
+            {
+                if (sharedMat == null) { sharedMat = new Material((Shader)null); instanced = true; }
+                if (!instanced) { sharedMat = new Material(sharedMat); instanced = true; }
+                return sharedMat;
+            }
+            set { sharedMat = value; instanced = true; }
+        }
+        /// <summary>Enabled, active and inside the view of an enabled camera.</summary>
+        public bool isVisible
+        {
+            get
+            {
+                if (!enabled || !gameObject.activeInHierarchy) return false;
+                Vector3 p = transform.position;
+                foreach (Camera c in Camera.allCameras)
+                {
+                    Vector3 s = c.WorldToScreenPoint(p);
+                    if (s.x >= 0 && s.y >= 0 && s.x <= Screen.width && s.y <= Screen.height) return true;
+                }
+                return false;
+            }
+        }
+        public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
+    }
+
+    public class MeshRenderer : Renderer { }
+    public class SpriteRenderer : Renderer { public Color color = Color.white; }
+
+    public class LineRenderer : Renderer
+    {
+        public bool useWorldSpace = true;
+        public Vector3[] positions = new Vector3[2];
+        public float startWidth, endWidth;
+        public Color startColor = Color.white, endColor = Color.white;
+
+        public void SetVertexCount(int count) { Array.Resize(ref positions, count); }
+        public void SetPosition(int index, Vector3 position) { positions[index] = position; }
+        public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
+        public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
+    }
+
+    public class Shader : Object { }
+
+    public class Material : Object
+    {
+        private readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
+        public Texture mainTexture;
+        public Vector2 mainTextureOffset = Vector2.zero;
+        public Vector2 mainTextureScale = Vector2.one;
+
+        public Material(Shader shader) { colors["_Color"] = Color.white; }
+        public Material(Material source)
+        {
+            name = source.name;
+            foreach (KeyValuePair<string, Color> c in source.colors) colors[c.Key] = c.Value;
+            mainTexture = source.mainTexture;
+            mainTextureOffset = source.mainTextureOffset;
+            mainTextureScale = source.mainTextureScale;
+        }
+        public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
+        public Color GetColor(string propertyName) { Color c; return colors.TryGetValue(propertyName, out c) ? c : Color.white; }
+        public void SetColor(string propertyName, Color value) { colors[propertyName] = value; }
+        public bool HasProperty(string propertyName) { return colors.ContainsKey(propertyName); }
+    }
+
+    public class Texture : Object
+    {
+        public virtual int width { get; protected set; }
+        public virtual int height { get; protected set; }
+    }
+
+    public enum TextureFormat { Alpha8, RGB24, RGBA32, ARGB32 }
+
+    public class Texture2D : Texture
+    {
+        private Color[] pixels;
+        public Texture2D(int width, int height) : this(width, height, TextureFormat.ARGB32, false) { }
+        public Texture2D(int width, int height, TextureFormat format, bool mipmap)
+        {
+            this.width = width;
+            this.height = height;
+            pixels = new Color[width * height];
+        }
+        public Color GetPixel(int x, int y)
+        {
+            if (width == 0 || height == 0) return Color.clear;
+            x = Math.Clamp(x, 0, width - 1); y = Math.Clamp(y, 0, height - 1);
+            return pixels[y * width + x];
+        }
+        public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = c; }
+        public Color[] GetPixels() { return (Color[])pixels.Clone(); }
+        public void SetPixels(Color[] colors) { Array.Copy(colors, pixels, Math.Min(colors.Length, pixels.Length)); }
+        public void Apply() { }
+    }
+
+    public class Font : Object { }
+    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+
+    public class TextMesh : Component
+    {
+        public string text = "";
+        public Font font;
+        public int fontSize;
+        public FontStyle fontStyle;
+        public Color color = Color.white;
+        public TextAnchor anchor;
+        public float characterSize = 1f;
+    }
+
+    public class GUIElement : Behaviour { }
+    public class GUITexture : GUIElement
+    {
+        public Color color = Color.white;
+        public Rect pixelInset;
+        public Texture texture;
+    }
+
+    /// <summary>The immediate-mode GUI: a button is pressed when the mouse is released inside its rectangle
+    /// (GUI rectangles count from the top of the screen).</summary>
+    public static class GUI
+    {
+        public static Color color = Color.white;
+        public static bool Button(Rect position, string text)
+        {
+            Vector3 m = Input.mousePosition;
+            return Input.GetMouseButtonUp(0) && position.Contains(new Vector2(m.x, Screen.height - m.y));
+        }
+        public static string TextField(Rect position, string text) { return text; }
+        public static void Label(Rect position, string text) { }
+    }
+
+    public static class Gizmos
+    {
+        public static Color color;
+        public static void DrawWireSphere(Vector3 center, float radius) { }
+        public static void DrawIcon(Vector3 center, string name, bool allowScaling) { }
+        public static void DrawLine(Vector3 from, Vector3 to) { }
+    }
+
+    public class Animator : Behaviour
+    {
+        public float speed = 1f;
+        public string currentState;
+        private readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
+
+        public void Play(string stateName) { Play(stateName, -1, 0f); }
+        public void Play(string stateName, int layer, float normalizedTime) { currentState = stateName; }
+        public void SetBool(string name, bool value) { parameters[name] = value; }
+        public bool GetBool(string name) { object v; return parameters.TryGetValue(name, out v) && (bool)v; }
+        public void SetTrigger(string name) { parameters[name] = true; }
+        public void ResetTrigger(string name) { parameters.Remove(name); }
+        public void SetFloat(string name, float value) { parameters[name] = value; }
+        public void SetInteger(string name, int value) { parameters[name] = value; }
+        public bool IsTriggered(string name) { object v; return parameters.TryGetValue(name, out v) && v is bool b && b; }
+    }
+
+    public class AudioClip : Object
+    {
+        public float length = 1f;
+    }
+
+    public class AudioSource : Behaviour
+    {
+        public AudioClip clip;
+        public bool mute;
+        public bool loop;
+        public float volume = 1f;
+        public float pitch = 1f;
+        public bool playOnAwake = true;
+        public float time;
+        private bool playing;
+        /// <summary>What was played, newest last (played clips and one-shots).</summary>
+        public readonly List<AudioClip> played = new List<AudioClip>();
+
+        public bool isPlaying { get { return playing; } }
+        public void Play() { playing = true; if (clip != null) played.Add(clip); }
+        public void Pause() { playing = false; }
+        public void Stop() { playing = false; time = 0f; }
+        public void PlayOneShot(AudioClip c) { PlayOneShot(c, 1f); }
+        public void PlayOneShot(AudioClip c, float volumeScale) { played.Add(c); }
+
+        /// <summary>Every clip played at a point, newest last (since the last engine reset).</summary>
+        public static readonly List<AudioClip> PlayedAtPoint = new List<AudioClip>();
+        public static void PlayClipAtPoint(AudioClip c, Vector3 position) { PlayClipAtPoint(c, position, 1f); }
+        public static void PlayClipAtPoint(AudioClip c, Vector3 position, float volume) { PlayedAtPoint.Add(c); }
+    }
+
+    public class AudioListener : Behaviour
+    {
+        public static float volume = 1f;
+        public static bool pause;
+    }
+
+    public class ParticleSystem : Component
+    {
+        public struct Particle
+        {
+            public Vector3 position;
+            public Vector3 velocity;
+            public Color32 color;
+            public float size;
+            public float lifetime;
+            public float startLifetime;
+            public float rotation;
+        }
+
+        private Particle[] particles = new Particle[0];
+        public bool isPlaying;
+        public void SetParticles(Particle[] source, int size)
+        {
+            particles = new Particle[size];
+            Array.Copy(source, particles, size);
+        }
+        public int GetParticles(Particle[] target)
+        {
+            int n = Math.Min(target.Length, particles.Length);
+            Array.Copy(particles, target, n);
+            return n;
+        }
+        public int particleCount { get { return particles.Length; } }
+        public void Play() { isPlaying = true; }
+        public void Stop() { isPlaying = false; }
+        public void Emit(int count) { }
+    }
+}

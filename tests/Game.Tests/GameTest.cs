@@ -1,0 +1,111 @@
+// The base of the tests: each test starts from a fresh engine, fresh static state of the scripts, and its own
+// prefs file and server folder in a temporary directory.
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Reflection.Emit;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+    public abstract class GameTest : IDisposable
+    {
+        protected readonly string Dir;
+
+        protected GameTest()
+        {
+            Dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Dir);
+            UsePrefs("prefs.json");
+            Environment.SetEnvironmentVariable("GAME_SERVER_DIR", Path.Combine(Dir, "server"));
+            Debug.Echo = Environment.GetEnvironmentVariable("GAME_TEST_ECHO") == "1";
+            Restart();
+        }
+
+        public void Dispose()
+        {
+            try { Directory.Delete(Dir, true); } catch (IOException) { }
+        }
+
+        /// <summary>Points PlayerPrefs at another file in this test's folder (another player on this machine).</summary>
+        protected void UsePrefs(string file)
+        {
+            Environment.SetEnvironmentVariable("GAME_PREFS_FILE", Path.Combine(Dir, file));
+        }
+
+        protected string PrefsFile { get { return PlayerPrefs.FilePath; } }
+
+        /// <summary>A new run of the program: the scripts' static state as at start, a fresh engine, the init scene.</summary>
+        protected void Restart()
+        {
+            ResetStatics(typeof(LocalPlayer).Assembly);
+            foreach (Type t in typeof(Engine).Assembly.GetTypes().Where(t => t.Namespace == null))
+            {
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                {
+                    if (typeof(Delegate).IsAssignableFrom(f.FieldType)) f.SetValue(null, null);
+                }
+            }
+            Host.Program.Start();
+        }
+
+        private static void ResetStatics(Assembly assembly)
+        {
+            foreach (Type t in assembly.GetTypes())
+            {
+                if (t.ContainsGenericParameters) continue;
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (f.IsLiteral || f.IsInitOnly) continue;
+                    f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+                }
+                if (t.TypeInitializer != null) RunTypeInitializer(t);
+            }
+        }
+
+        /// <summary>Runs a type's static initializer again (reflection's Invoke does not), through a call in IL.</summary>
+        private static void RunTypeInitializer(Type t)
+        {
+            DynamicMethod method = new DynamicMethod("init_" + t.Name, null, System.Type.EmptyTypes, t.Module, true);
+            ILGenerator il = method.GetILGenerator();
+            il.Emit(OpCodes.Call, t.TypeInitializer);
+            il.Emit(OpCodes.Ret);
+            ((System.Action)method.CreateDelegate(typeof(System.Action)))();
+        }
+
+        protected static void Run(float seconds) { Engine.Run(seconds, Host.Program.FrameTime); }
+
+        protected static void Click(string name)
+        {
+            Assert.True(Host.Commands.Click(name), "nothing named " + name);
+        }
+
+        protected static void Type(string text)
+        {
+            Assert.True(TouchScreenKeyboard.Type(text), "no keyboard open");
+            Engine.Step(Host.Program.FrameTime);
+        }
+
+        protected static bool Logged(string part) { return Debug.Lines.Any(l => l.Contains(part)); }
+
+        protected static void AssertNoExceptions()
+        {
+            Assert.Empty(Debug.Lines.Where(l => l.StartsWith("Exception: ")));
+        }
+
+        /// <summary>A new player through the name window, as a person does it, until the title scene is there.</summary>
+        protected void CreatePlayer(string name)
+        {
+            Run(1f);
+            Click("TextFieldToggle");
+            Type(name);
+            Run(0.5f);
+            Click("SaveNameButton");
+            Run(6f);
+        }
+    }
+}
