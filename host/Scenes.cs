@@ -10,10 +10,19 @@ namespace Host
         {
             Engine.RegisterScene((int)SceneID.InitScene, BuildInit);
             Engine.RegisterScene((int)SceneID.TitleScene, BuildTitle);
-            RegisterMore();
+            RegisterMatchScenes();
         }
 
-        static partial void RegisterMore();
+        // Each area of the game adds its part of the scenes in a file of its own.
+        static partial void RegisterMatchScenes();
+        static partial void InitFriends();
+        static partial void TitleLevels(TitleScreenWindow title, Window mainMenu);
+        static partial void TitleShop(TitleScreenWindow title, Window mainMenu);
+        static partial void TitleOnline(TitleScreenWindow title, Window mainMenu);
+        static partial void TitleLobby(TitleScreenWindow title, Window mainMenu);
+        static partial void TitleFriends(TitleScreenWindow title, Window mainMenu);
+        static partial void TitleSocial(TitleScreenWindow title, Window mainMenu);
+        static partial void TitleMenus(TitleScreenWindow title, Window mainMenu);
 
         /// <summary>The init scene: the loader, the managers that live across scenes, and the name entry of a new player.</summary>
         public static void BuildInit()
@@ -47,10 +56,8 @@ namespace Host
             field.textMesh = field.gameObject.AddComponent<TextMesh>();
             Kit.Button<TextFieldToggle>("TextFieldToggle", nameWindow, 0f, 2f).textField = field;
             Kit.Button<SaveNameButton>("SaveNameButton", nameWindow, 0f, -2f).textField = field;
-            BuildInitMore();
+            InitFriends();
         }
-
-        static partial void BuildInitMore();
 
         /// <summary>The title scene: the title screen and the menus that it opens.</summary>
         public static void BuildTitle()
@@ -62,9 +69,13 @@ namespace Host
             title.rescuedKnightWindows = new Window[] { title, mainMenu };
             title.highscoreWindows = new Window[] { title, mainMenu };
             title.playerlistWindows = new Window[] { title, mainMenu };
-            BuildTitleMore(title, mainMenu);
+            TitleLevels(title, mainMenu);
+            TitleShop(title, mainMenu);
+            TitleOnline(title, mainMenu);
+            TitleLobby(title, mainMenu);
+            TitleFriends(title, mainMenu);
+            TitleSocial(title, mainMenu);
+            TitleMenus(title, mainMenu);
         }
-
-        static partial void BuildTitleMore(TitleScreenWindow title, Window mainMenu);
     }
 }
