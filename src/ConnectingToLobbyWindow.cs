@@ -16,7 +16,6 @@ public class ConnectingToLobbyWindow : Window
 
     protected override void Awake()
     {
-        base.Awake();
         // Registered in Awake and removed in OnDestroy; each handler is added once per
         // registration.
         Lobby.OnChallengedSuccessfull += ShowChallengedSuccessfullWindows;
@@ -28,6 +27,7 @@ public class ConnectingToLobbyWindow : Window
         Lobby.OnConnectionFailed += ShowConnectionFailedWindows;
         Lobby.OnReceiveChallenge += ShowReceivedChallengeWindows;
         Lobby.OnWaitForServer += OnWaitForServer;
+        base.Awake();
     }
 
     private void OnDestroy()

@@ -60,6 +60,6 @@ public class MatchmakingButton : SwitchScreenButton
     {
         Update();
         // Needs at least one other player in the lobby besides the local one.
-        Clickable = Lobby.GetPlayerlist().Count > 1;
+        Clickable = Lobby.GetPlayerlist().Count > 0;
     }
 }

@@ -3,13 +3,15 @@
 // connection at the next frame through the engine's main loop.
 // Room types: "Tournament" (two players; INDEX to the joiner, NUM_PLAYER_UPDATE to all on join and leave),
 // "EventLobby" (EVENT goes to everyone including its sender; NUM_PLAYERS to all on join and leave), any other
-// type (PLAYER_JOINED / PLAYER_LEFT with the ConnectUserId). Other messages go to the other connections.
+// type (PLAYER_JOINED / PLAYER_LEFT with the ConnectUserId; a user is in such a room once: joining it again drops
+// the older connection, whose OnDisconnect then fires). Other messages go to the other connections.
 using System;
 using System.Collections.Generic;
 
 namespace PlayerIOClient
 {
     public delegate void MessageReceivedEventHandler(object sender, Message e);
+    public delegate void DisconnectEventHandler(object sender, string reason);
 
     public class Multiplayer
     {
@@ -52,6 +54,9 @@ namespace PlayerIOClient
 
         public event MessageReceivedEventHandler OnMessage;
 
+        /// <summary>Raised (at the next frame) when the server drops this connection; not on Disconnect().</summary>
+        public event DisconnectEventHandler OnDisconnect;
+
         public bool Connected => room != null;
 
         public void Disconnect()
@@ -91,6 +96,14 @@ namespace PlayerIOClient
                     handlers(this, message);
                 }
             });
+        }
+
+        internal void Drop(string reason)
+        {
+            ServerRoom left = room;
+            room = null;
+            left.Leave(this);
+            ServerStore.Post(() => OnDisconnect?.Invoke(this, reason));
         }
 
         public override string ToString() => "Connection(" + userId + (room != null ? " in " + room.id : ", closed") + ")";
@@ -254,6 +267,11 @@ namespace PlayerIOClient
             }
             else if (CountType == null)
             {
+                Connection older = members.Find(m => m.userId == connection.userId);
+                if (older != null)
+                {
+                    older.Drop("Joined again from another connection");
+                }
                 // The joiner hears of everyone already here, and they hear of the joiner.
                 foreach (Connection member in members)
                 {
