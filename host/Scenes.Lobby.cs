@@ -105,6 +105,7 @@ namespace Host
             // The main menu's online entries: each warns once, then does what its button does.
             ShowLobbyButton showLobby = Kit.Button<ShowLobbyButton>("ShowLobbyButton", Notice("LobbyFriendlyWarning", "Friendly matches: challenge the players in the lobby", null), 0f, -3f);
             showLobby.matchmaker = matchMaker;
+            showLobby.overrideLastWindows = false;
             showLobby.lobbyWindows = lobbyWindows;
             showLobby.serverNotReadyWindow = new Window[] { notReady };
             ShowFriendlyWarningButton friendly = Kit.Button<ShowFriendlyWarningButton>("OnlineFriendlyButton", mainMenu, 12f, 2f);

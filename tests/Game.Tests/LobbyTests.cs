@@ -31,20 +31,30 @@ namespace Game.Tests
             return client;
         }
 
-        private static Connection Enter(Client client, string roomId = "Lobby", string roomType = "Lobby")
+        private static Connection Enter(Client client, string roomId = "Lobby", string roomType = "Lobby", List<string> heard = null)
         {
             Connection con = null;
-            client.Multiplayer.CreateJoinRoom(roomId, roomType, true, null, null, c => con = c, e => Assert.Fail(e.Message));
+            client.Multiplayer.CreateJoinRoom(roomId, roomType, true, null, null, c =>
+            {
+                con = c;
+                if (heard != null) c.OnMessage += (s, m) => heard.Add(m.ToString());
+            }, e => Assert.Fail(e.Message));
             Run(0.1f);
             return con;
+        }
+
+        /// <summary>That player in that room, listening.</summary>
+        private static Other Listen(Client client, string roomId = "Lobby", string roomType = "Lobby")
+        {
+            Other other = new Other { Client = client };
+            other.Con = Enter(client, roomId, roomType, other.Heard);
+            return other;
         }
 
         /// <summary>A player who joins the lobby and tells the others who he is, as Lobby does.</summary>
         private static Other Join(string name, bool visible = true, bool busy = false)
         {
-            Other other = new Other { Client = NewClient(name) };
-            other.Con = Enter(other.Client);
-            other.Con.OnMessage += (s, m) => other.Heard.Add(m.ToString());
+            Other other = Listen(NewClient(name));
             other.Con.Send("PLAYER_INFO", other.Id, name, visible, busy);
             Run(0.5f);
             return other;
@@ -63,6 +73,26 @@ namespace Game.Tests
         private static string Text(string window) { return Get<TextWindow>(window).textMesh.text; }
 
         private static LobbyButton PlayerButton(int i) { return Get<LobbyButton>("LobbyPlayerButton" + i); }
+
+        /// <summary>
+        /// A saved game of Alice's against that player, who has put in his knights; his turn. A game's key takes the
+        /// smaller character of the two ids at each place, so the others' ids begin with different 0s and 1s.
+        /// </summary>
+        private static SaveableGame Game(string name, string id)
+        {
+            SaveableGame game = SaveableGame.CreateInvite(PlayerIOManager.client, "Alice", Me, name, id, "k", SceneID.OnlineMultiplayerScene);
+            game.SetInvitedData(name, "k", null);
+            Run(0.1f);
+            return game;
+        }
+
+        /// <summary>The symbols that a player button shows, and its name.</summary>
+        private static string Shows(int i)
+        {
+            LobbyButton button = PlayerButton(i);
+            IEnumerable<string> symbols = button.transform.Cast<Transform>().Where(t => t.gameObject.activeSelf && t.name != "Name").Select(t => t.name);
+            return button.nameTextMesh.text + ":" + string.Join(",", symbols);
+        }
 
         /// <summary>Alice's lobby through the main menu's friendly entry (its warning the first time).</summary>
         private void OpenLobby()
@@ -124,6 +154,231 @@ namespace Game.Tests
             Step("LobbyServerNotReadyBackButton");
             Step("OnlineTournamentButton");
             Assert.True(Shown("LobbyServerNotReadyWindow"));
+            AssertNoExceptions();
+        }
+
+        [Fact]
+        public void TheListShowsGamesFriendsAndOthersInItsOrderAPageAtATimeWithTheirStates()
+        {
+            CreatePlayer("Alice");
+            Friendlist.AddFriend("simpleEve", "Eve");
+            Friendlist.AddFriend("simple0100", "Hal");
+            Friendlist.AddFriend("simpleBob", "Bob");
+            Game("Fred", "simple0000").Update(Me, 0, 0, 0, 0, "i", "s", "f", Action.none, "", null);
+            Game("Hal", "simple0100");
+            Game("Gina", "simple1000").SaveFinishedGame(Me, true, false, null);
+            Run(0.1f);
+            OpenLobby();
+            MatchmakingButton matchmaking = Get<MatchmakingButton>("LobbyMatchmakingButton");
+            Assert.False(matchmaking.Clickable);
+            Other bob = Join("Bob");
+            Join("Carl");
+            Join("Dave", visible: false);
+            Assert.True(matchmaking.Clickable);
+
+            // Our turn, friends in games, online friends, offline friends, others in games, others online.
+            Assert.StartsWith("Fred:Timer", Shows(0));
+            Assert.StartsWith("2:23:59:", PlayerButton(0).timer.text);
+            Assert.Equal("Hal:Friend,Offline,OtherTurn", Shows(1));
+            Assert.Equal("Bob:Friend,Online", Shows(2));
+            Assert.Equal("Eve:Friend,Offline", Shows(3));
+            Assert.False(Get<ChangeLobbyNamesButton>("LobbyPreviousButton").Clickable);
+            Step("LobbyNextButton");
+            Assert.Equal(new[] { "Gina:Offline,Won", "Carl:Online", "Dave:Offline", ":" }, Enumerable.Range(0, 4).Select(Shows));
+            Assert.False(Get<ChangeLobbyNamesButton>("LobbyNextButton").Clickable);
+            Step("LobbyPreviousButton");
+            Assert.StartsWith("Fred:", Shows(0));
+
+            Click("LobbyInvisibleButton");
+            Click("LobbyVisibleButton");
+            Run(0.2f);
+            Assert.Equal(new[] { "False", "True" }, bob.Heard.Where(h => h.StartsWith("Message PLAYER_INFO(\"" + Me)).Select(h => h.Split(", ")[2]).TakeLast(2));
+
+            // Matchmaking starts with the first playable player: our turn against Fred, offline.
+            Click("LobbyMatchmakingButton");
+            Assert.True(MatchMaker.Instance.IsMatchMaking());
+            Assert.False(Lobby.GetVisibility());
+            AssertNoExceptions();
+        }
+
+        [Fact]
+        public void ClickingAPlayerChallengesHimAndHisStartTakesBothIntoOneMatchRoom()
+        {
+            CreatePlayer("Alice");
+            OpenLobby();
+            Other bob = Join("Bob");
+            Step("LobbyPlayerButton0");
+            Assert.Contains("Message CHALLENGE(\"" + Me + "\", \"" + bob.Id + "\", \"Alice\")", bob.Heard);
+            Assert.False(Shown("LobbyInviteInfoWindow"));
+            Send(bob, "CHALLENGE_RECEIVED", bob.Id, Me);
+            Run(2f);
+            Assert.True(Shown("LobbyInviteInfoWindow"));
+            Assert.Equal("You sent a challenge to " + System.Environment.NewLine + "Bob", Text("LobbyInviteInfoWindow"));
+            Assert.Equal(new[] { bob.Id }, Lobby.GetListOfChallengedPlayers());
+
+            // He starts it: we make the match room as player 0, he joins it as player 1.
+            Send(bob, "START", bob.Id, Me);
+            Run(1f);
+            Assert.True(Shown("LobbyMatchWindow"));
+            Assert.False(Lobby.GetVisibility());
+            Assert.True(MatchMaker.Instance.IsMatchMaking());
+            Other match = Listen(bob.Client, Me + bob.Id, "Tournament");
+            Run(0.2f);
+            Assert.Contains("Message INDEX(1, \"" + Me + "\")", match.Heard);
+            AssertNoExceptions();
+        }
+
+        [Fact]
+        public void AChallengeIsAnsweredDeniedCancelledOrRefusedAsBusy()
+        {
+            CreatePlayer("Alice");
+            OpenLobby();
+            Other bob = Join("Bob");
+            Other carl = Join("Carl");
+            Join("Dave", busy: true);
+            Assert.Equal(new[] { "Bob:Online", "Carl:Online", "Dave:Busy" }, Enumerable.Range(0, 3).Select(Shows));
+            Assert.False(PlayerButton(2).Clickable);
+
+            // Bob challenges us: only he can be played, and anyone else hears that we are busy.
+            Send(bob, "CHALLENGE", bob.Id, Me, "Bob");
+            Run(2f);
+            Assert.Contains("Message CHALLENGE_RECEIVED(\"" + Me + "\", \"" + bob.Id + "\")", bob.Heard);
+            Assert.True(Shown("LobbyChallengeWindow") && Shown("LobbyWindow"));
+            Assert.Equal("Bob challenges you", Text("LobbyChallengeWindow"));
+            Assert.Equal(new[] { true, false }, new[] { PlayerButton(0).Clickable, PlayerButton(1).Clickable });
+            Assert.Contains("Message PLAYER_INFO(\"" + Me + "\", \"Alice\", True, True)", carl.Heard);
+            Send(carl, "CHALLENGE", carl.Id, Me, "Carl");
+            Assert.Contains("Message BUSY(\"" + Me + "\", \"" + carl.Id + "\")", carl.Heard);
+
+            // We deny it: he hears so and we are back in the lobby.
+            Step("LobbyDenyButton");
+            Assert.Contains("Message CANCEL(\"" + Me + "\", \"" + bob.Id + "\")", bob.Heard);
+            Assert.True(Shown("LobbyChatWindow") && Shown("LobbyWindow"));
+
+            // He challenges again and withdraws it.
+            Send(bob, "CHALLENGE", bob.Id, Me, "Bob");
+            Run(2f);
+            Send(bob, "CANCEL", bob.Id, Me);
+            Run(2f);
+            Assert.True(Shown("LobbyChatWindow") && !Shown("LobbyChallengeWindow"));
+
+            // We challenge Carl and withdraw it; then Carl is busy elsewhere and refuses.
+            Step("LobbyPlayerButton1");
+            Send(carl, "CHALLENGE_RECEIVED", carl.Id, Me);
+            Run(2f);
+            Step("LobbyCancelChallengeButton");
+            Assert.Contains("Message CANCEL(\"" + Me + "\", \"" + carl.Id + "\")", carl.Heard);
+            Assert.True(Shown("LobbyChatWindow"));
+            Step("LobbyPlayerButton1");
+            Send(carl, "BUSY", carl.Id, Me);
+            Run(2f);
+            Assert.Equal("try again later", Text("LobbyInviteInfoWindow"));
+            Step("LobbyCancelChallengeButton");
+
+            // Bob's third challenge we take by clicking him: he hears START and we join his match room as player 1.
+            Send(bob, "CHALLENGE", bob.Id, Me, "Bob");
+            Run(2f);
+            Step("LobbyPlayerButton0");
+            Assert.Contains("Message START(\"" + Me + "\", \"" + bob.Id + "\")", bob.Heard);
+            Other match = Listen(bob.Client, bob.Id + Me, "Tournament");
+            Run(1f);
+            Assert.Contains(match.Heard, h => h.StartsWith("Message READY("));
+            AssertNoExceptions();
+        }
+
+        [Fact]
+        public void AnOfflinePlayerGetsAnInviteThenOurTurnsOneAtATimeAndSavesTellTheOtherToRefresh()
+        {
+            CreatePlayer("Alice");
+            Friendlist.AddFriend("simple0000", "Eve");
+            OpenLobby();
+            Other bob = Join("Bob");
+            Assert.Equal("Eve:Friend,Offline", Shows(0));
+            Step("LobbyPlayerButton0");
+            Assert.True(Shown("LobbyInviteInfoWindow"));
+            Assert.Equal("You sent a challenge to " + System.Environment.NewLine + "Eve", Text("LobbyInviteInfoWindow"));
+            // The saved invite tells Eve to refresh her list; it is her turn now.
+            Assert.Contains("Message UPDATE_MATCHLIST(\"simple0000\")", bob.Heard);
+            Step("LobbyCancelChallengeButton");
+            Step("OnlineFriendlyButton");
+            Assert.Equal("Eve:Friend,Offline,OtherTurn", Shows(0));
+            Assert.False(PlayerButton(0).Clickable);
+
+            // Eve takes her turn elsewhere and her save tells us (through Bob's connection here) to refresh.
+            Client eve = NewClient("0000");
+            SaveableGame game = null;
+            SaveableGame.LoadAllGamesWithPlayer(eve, eve.ConnectUserId, 10, list => game = list[0]);
+            Run(0.1f);
+            game.SetInvitedData("Eve", "k", null);
+            game.Update(Me, 0, 0, 0, 0, "i", "s", "f", Action.none, "", null);
+            Run(0.1f);
+            Send(bob, "UPDATE_MATCHLIST", Me);
+            Assert.StartsWith("Eve:Timer,Friend,Offline", Shows(0));
+            Click("LobbyPlayerButton0");
+            Assert.True(MatchMaker.Instance.IsMatchMaking());
+            AssertNoExceptions();
+        }
+
+        [Fact]
+        public void IsMatchPlayableFollowsTheChallengeTheOnlineStateAndTheTurn()
+        {
+            CreatePlayer("Alice");
+            OpenLobby();
+            Other bob = Join("Bob");
+            Join("Carl", busy: true);
+            LobbyPlayer online = Lobby.GetPlayerlist()[0], busy = Lobby.GetPlayerlist()[1];
+            LobbyPlayer offline = new LobbyPlayer("simple0000", "Eve", false);
+            SaveableGame game = Game("Eve", "simple0000");
+            Assert.False(Lobby.IsMatchPlayable(null, null));
+            Assert.True(Lobby.IsMatchPlayable(online, null));
+            Assert.False(Lobby.IsMatchPlayable(busy, null));
+            Assert.True(Lobby.IsMatchPlayable(offline, null));
+            Assert.False(Lobby.IsMatchPlayable(offline, game));
+            game.Update(Me, 0, 0, 0, 0, "i", "s", "f", Action.none, "", null);
+            Assert.True(Lobby.IsMatchPlayable(offline, game));
+            game.SaveFinishedGame(Me, true, false, null);
+            Assert.False(Lobby.IsMatchPlayable(offline, game));
+
+            // A game on his turn is played live while he is online, and waits for him while he is invisible.
+            SaveableGame his = Game("Bob", bob.Id);
+            Assert.True(Lobby.IsMatchPlayable(online, his));
+            Send(bob, "PLAYER_INFO", bob.Id, "Bob", false, false);
+            Assert.False(Lobby.IsMatchPlayable(online, his));
+            Send(bob, "PLAYER_INFO", bob.Id, "Bob", true, false);
+
+            // While we wait for an answer nobody is playable.
+            Lobby.StartMatchWithPlayer(online);
+            Assert.False(Lobby.IsMatchPlayable(offline, null));
+            AssertNoExceptions();
+        }
+
+        [Fact]
+        public void TheOnlineEntriesWarnOnceThenGoOnAndTheirCancelAndLeaveButtonsGoBack()
+        {
+            CreatePlayer("Alice");
+            Step("OnlineFriendlyButton");
+            Assert.True(Shown("LobbyFriendlyWarningWindow"));
+            Step("ShowLobbyButton");
+            Assert.True(Shown("LobbyWindow"));
+            Join("Dave", busy: true);
+            Step("LobbyLeaveButton");
+            Assert.True(Shown("MainMenuWindow"));
+            Step("OnlineFriendlyButton");
+            Assert.True(Shown("LobbyWindow"));
+            Step("LobbyLeaveButton");
+
+            // Nobody is free, so matchmaking only waits.
+            Step("OnlineTournamentButton");
+            Assert.True(Shown("LobbyTournamentWarningWindow"));
+            Step("TournamentMatchmakingButton");
+            Assert.True(Shown("LobbyMatchWindow"));
+            Assert.Equal("Seeking Opponent... please wait", Text("LobbyMatchWindow"));
+            Step("LobbyCancelMatchButton");
+            Assert.True(Shown("LobbyChatWindow"));
+            Assert.False(MatchMaker.Instance.IsMatchMaking());
+            Step("LobbyLeaveButton");
+            Step("OnlineTournamentButton");
+            Assert.True(Shown("LobbyMatchWindow"));
             AssertNoExceptions();
         }
 
