@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.Json;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 using Range = UnityEngine.SocialPlatforms.Range;
@@ -91,9 +92,27 @@ public class LumosSocial : ISocialPlatform
 		return new LumosLeaderboard();
 	}
 
+	/// <summary>The service's own leaderboard screen, written to the log: every board, best first, with names.</summary>
 	public void ShowLeaderboardUI()
 	{
-		Debug.Log("LumosSocial.ShowLeaderboardUI(): the service's own leaderboard screen is not shown here");
+		Lumos.Store(false, data =>
+		{
+			foreach (KeyValuePair<string, Dictionary<string, long>> board in data.boards)
+			{
+				Debug.Log("Lumos leaderboard '" + board.Key + "':");
+				foreach (LumosScore s in Ranked(board.Value))
+					Debug.Log(s.rank + ". " + (data.users.TryGetValue(s.userID, out var u) && u.name != null ? u.name : s.userID) + " " + s.value);
+			}
+			return true;
+		});
+	}
+
+	/// <summary>A board's scores, best first, ranked from 1 (equal scores by user id).</summary>
+	private static LumosScore[] Ranked(Dictionary<string, long> board)
+	{
+		return (board ?? new Dictionary<string, long>())
+			.OrderByDescending(s => s.Value).ThenBy(s => s.Key, StringComparer.Ordinal)
+			.Select((s, i) => new LumosScore { userID = s.Key, value = s.Value, rank = i + 1 }).ToArray();
 	}
 
 	private class LumosAchievement : IAchievement
@@ -126,10 +145,11 @@ public class LumosSocial : ISocialPlatform
 			{
 				loading = false;
 				if (string.IsNullOrEmpty(id)) return false;
-				Dictionary<string, long> board = Lumos.Store(false, data => data.boards.TryGetValue(id, out var b) ? b : null);
-				LumosScore[] all = (board ?? new Dictionary<string, long>())
-					.OrderByDescending(s => s.Value).ThenBy(s => s.Key, StringComparer.Ordinal)
-					.Select((s, i) => new LumosScore { userID = s.Key, value = s.Value, rank = i + 1 }).ToArray();
+				Dictionary<string, long> board;
+				// A store that cannot be read is a service that does not answer: the load fails.
+				try { board = Lumos.Store(false, data => data.boards.TryGetValue(id, out var b) ? b : null); }
+				catch (JsonException) { return false; }
+				LumosScore[] all = Ranked(board);
 				IScore[] shown = all.Skip(Math.Max(range.from, 1) - 1).Take(Math.Max(range.count, 0)).ToArray();
 				scores = shown.Length == 0 ? null : shown;
 				localUserScore = all.FirstOrDefault(s => s.userID == user);
