@@ -88,6 +88,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void PlayerWithoutTheRegisteredFlagIsRegisteredAtTheNextStart()
+        {
+            CreatePlayer("Alice");
+            LocalPlayer.LumosRegistered = false;
+            File.Delete(LumosFile);
+
+            Restart();
+            Run(6f);
+            Assert.True(Logged("Tried to authenticate unregistered user"));
+            Assert.True(LocalPlayer.LumosRegistered);
+            Assert.True(LumosManager.IsReady());
+            Assert.Equal(6, Achievements().Length);
+        }
+
+        [Fact]
         public void WithAWrongPasswordSignInFailsAndTheSocialButtonsShowTheNotice()
         {
             CreatePlayer("Alice");
