@@ -24,6 +24,10 @@ namespace Host
                 case "click":
                     if (!Click(rest)) Debug.LogWarning("host: nothing named " + rest + " to click");
                     break;
+                case "tap":
+                    string[] t = rest.Split(' ');
+                    Tap(new Vector3(float.Parse(t[0], CultureInfo.InvariantCulture), float.Parse(t[1], CultureInfo.InvariantCulture), 0f));
+                    break;
                 case "drag":
                     string[] d = rest.Split(' ');
                     if (!Drag(d[0], float.Parse(d[1], CultureInfo.InvariantCulture), float.Parse(d[2], CultureInfo.InvariantCulture)))
@@ -68,12 +72,18 @@ namespace Host
         {
             GameObject go = Find(name);
             if (go == null) return false;
-            Input.mousePosition = ScreenPoint(go);
+            Tap(ScreenPoint(go));
+            return true;
+        }
+
+        /// <summary>Presses and releases the mouse at a screen point (pixels from the bottom left).</summary>
+        public static void Tap(Vector3 point)
+        {
+            Input.mousePosition = point;
             Input.PressMouse(0);
             Engine.Step(Program.FrameTime);
             Input.ReleaseMouse(0);
             Engine.Step(Program.FrameTime);
-            return true;
         }
 
         /// <summary>Presses on the named object, holds, moves by dx,dy screen pixels over some frames and releases:

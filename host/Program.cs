@@ -1,6 +1,6 @@
 // The start: a console program that does the engine's part. It registers the scene builders, loads the
 // init scene and runs frames, printing every Debug line. Standard input stands in for the touch screen and
-// the keyboard: click NAME, drag NAME DX DY, type TEXT, wait SECONDS, focus on|off, quit.
+// the keyboard: click NAME, tap X Y, drag NAME DX DY, type TEXT, wait SECONDS, focus on|off, quit.
 using System;
 using System.Collections.Concurrent;
 using System.Globalization;

@@ -48,7 +48,7 @@ public class InsertFriendCodeButton : Button
                 text = text.ToUpper();
                 // Fire and forget: the confirmation window shows before the server result arrives,
                 // and failure is only logged.
-                MatchMaker.CreateInviteForPlayer(text, "<pending>", SceneID.OnlineMultiplayerScene, true, delegate(bool result)
+                MatchMaker.CreateInviteForPlayer("simple" + text, "<pending>", SceneID.OnlineMultiplayerScene, true, delegate(bool result)
                 {
                     if (!result)
                     {

@@ -95,6 +95,7 @@ namespace UnityEngine
             RunInvokes();
             RunCoroutines();
             Broadcast("LateUpdate");
+            GUI.Shown.Clear();
             Broadcast("OnGUI");
             EndOfFrame();
             Input.EndFrame();

@@ -137,17 +137,19 @@ namespace UnityEngine
     }
 
     /// <summary>The immediate-mode GUI: a button is pressed when the mouse is released inside its rectangle
-    /// (GUI rectangles count from the top of the screen).</summary>
+    /// (GUI rectangles count from the top of the screen). Shown keeps the texts of the last frame's GUI.</summary>
     public static class GUI
     {
         public static Color color = Color.white;
+        public static readonly List<string> Shown = new List<string>();
         public static bool Button(Rect position, string text)
         {
+            Shown.Add(text);
             Vector3 m = Input.mousePosition;
             return Input.GetMouseButtonUp(0) && position.Contains(new Vector2(m.x, Screen.height - m.y));
         }
-        public static string TextField(Rect position, string text) { return text; }
-        public static void Label(Rect position, string text) { }
+        public static string TextField(Rect position, string text) { Shown.Add(text); return text; }
+        public static void Label(Rect position, string text) { Shown.Add(text); }
     }
 
     public static class Gizmos
