@@ -54,15 +54,15 @@ namespace Host
                 button.wonSymbol = Kit.Obj("Won", button.transform);
                 Kit.Button<ToggleFriendStateButton>("LobbyFriendButton" + i, lobby, 4f, 6f - 3f * i).lobbyButton = button;
             }
-            Kit.Button<ChangeLobbyNamesButton>("LobbyPreviousButton", lobby, -2f, -6f).direction = BrowseDirection.backward;
-            Kit.Button<ChangeLobbyNamesButton>("LobbyNextButton", lobby, 2f, -6f).direction = BrowseDirection.forward;
+            Kit.Button<ChangeLobbyNamesButton>("LobbyPreviousButton", lobby, -2f, -5f).direction = BrowseDirection.backward;
+            Kit.Button<ChangeLobbyNamesButton>("LobbyNextButton", lobby, 2f, -5f).direction = BrowseDirection.forward;
             foreach (ChangeLobbyNamesButton paging in lobby.GetComponentsInChildren<ChangeLobbyNamesButton>())
             {
                 paging.lobbyWindow = lobby;
             }
-            Matchmaking("LobbyMatchmakingButton", lobby, 0f, -8f, matchMaker, matchWindow, notReady);
-            Kit.Button<SetVisibilityInLobbyButton>("LobbyVisibleButton", lobby, 6f, -6f).visible = true;
-            Kit.Button<SetVisibilityInLobbyButton>("LobbyInvisibleButton", lobby, 6f, -8f).visible = false;
+            Matchmaking("LobbyMatchmakingButton", lobby, 0f, -6.5f, matchMaker, matchWindow, notReady);
+            Kit.Button<SetVisibilityInLobbyButton>("LobbyVisibleButton", lobby, 6f, -5f).visible = true;
+            Kit.Button<SetVisibilityInLobbyButton>("LobbyInvisibleButton", lobby, 6f, -6.5f).visible = false;
             LeaveRoomButton leave = Kit.Button<LeaveRoomButton>("LobbyLeaveButton", lobby, 6f, 8f);
             leave.lobby = lobby;
             leave.windows = menu;
@@ -82,7 +82,7 @@ namespace Host
             field.cursors = new string[] { "_", " " };
             field.minChar = 0;
             field.maxChar = 40;
-            ChatLobbyChatButton chatButton = Kit.Button<ChatLobbyChatButton>("LobbyChatButton", chat, 0f, -6f);
+            ChatLobbyChatButton chatButton = Kit.Button<ChatLobbyChatButton>("LobbyChatButton", chat, 0f, -5f);
             chatButton.textField = field;
             chatButton.chatTextWindow = chatText;
 
@@ -108,14 +108,14 @@ namespace Host
             showLobby.overrideLastWindows = false;
             showLobby.lobbyWindows = lobbyWindows;
             showLobby.serverNotReadyWindow = new Window[] { notReady };
-            ShowFriendlyWarningButton friendly = Kit.Button<ShowFriendlyWarningButton>("OnlineFriendlyButton", mainMenu, 12f, 2f);
+            ShowFriendlyWarningButton friendly = Kit.Button<ShowFriendlyWarningButton>("OnlineFriendlyButton", mainMenu, 0f, -3f);
             friendly.matchmaker = matchMaker;
             friendly.button = showLobby;
             friendly.warningWindows = new Window[] { showLobby.transform.parent.GetComponent<Window>() };
             friendly.serverNotReadyWindow = showLobby.serverNotReadyWindow;
 
             TextWindow tournamentWarning = Notice("LobbyTournamentWarning", "Tournament: you play the first player who is free", menu);
-            ShowTournamentWarningButton tournament = Kit.Button<ShowTournamentWarningButton>("OnlineTournamentButton", mainMenu, 12f, 0f);
+            ShowTournamentWarningButton tournament = Kit.Button<ShowTournamentWarningButton>("OnlineTournamentButton", mainMenu, 0f, -4.5f);
             tournament.matchmaker = matchMaker;
             tournament.button = Matchmaking("TournamentMatchmakingButton", tournamentWarning, 0f, -5f, matchMaker, matchWindow, notReady);
             tournament.warningWindows = new Window[] { tournamentWarning };
