@@ -16,13 +16,12 @@ public class ItemStore : MonoBehaviour
 
     private void Start()
     {
-        // Each Start adds a handler and OnDestroy removes none, so the event keeps references to
-        // destroyed stores.
         UnibillManager.OnReceivedCoins += PlayGotCoinsEffect;
     }
 
     private void OnDestroy()
     {
+        UnibillManager.OnReceivedCoins -= PlayGotCoinsEffect;
     }
 
     /// <summary>
