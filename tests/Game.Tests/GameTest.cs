@@ -90,6 +90,20 @@ namespace Game.Tests
             Engine.Step(Host.Program.FrameTime);
         }
 
+        /// <summary>Whether the named window is shown or on its way in.</summary>
+        protected static bool Shown(string name)
+        {
+            GameObject go = Host.Commands.Find(name);
+            return go != null && (go.GetComponent<Window>().IsVisible() || go.GetComponent<Window>().IsBecomingVisible());
+        }
+
+        /// <summary>Clicks a button and waits until the windows that it opens are in.</summary>
+        protected static void Open(string button)
+        {
+            Click(button);
+            Run(3f);
+        }
+
         protected static bool Logged(string part) { return Debug.Lines.Any(l => l.Contains(part)); }
 
         protected static void AssertNoExceptions()

@@ -7,18 +7,6 @@ namespace Game.Tests
 {
     public class ShopTests : GameTest
     {
-        private static bool Shown(string name)
-        {
-            GameObject go = Host.Commands.Find(name);
-            return go != null && (go.GetComponent<Window>().IsVisible() || go.GetComponent<Window>().IsBecomingVisible());
-        }
-
-        private static void Open(string button)
-        {
-            Click(button);
-            Run(3f);
-        }
-
         private static int Effects(string name) { return Object.FindObjectsOfType<GameObject>().Count(g => g.name == name + "(Clone)"); }
 
         [Fact]

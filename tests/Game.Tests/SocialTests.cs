@@ -33,18 +33,6 @@ namespace Game.Tests
 
         private static bool Clickable(string name) { return Host.Commands.Find(name).GetComponent<Button>().Clickable; }
 
-        private static bool Shown(string name)
-        {
-            GameObject go = Host.Commands.Find(name);
-            return go != null && (go.GetComponent<Window>().IsVisible() || go.GetComponent<Window>().IsBecomingVisible());
-        }
-
-        private static void Open(string button)
-        {
-            Click(button);
-            Run(3f);
-        }
-
         /// <summary>Players who each play on this machine once and submit a score, then Alice (score 350) again.</summary>
         private void Scores(int others)
         {
