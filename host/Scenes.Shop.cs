@@ -1,11 +1,21 @@
-// The title scene's shop: the gem store (opened only when the billing service is ready), the knights with their
-// items bought with gems, and the button that opens the title scene on the shop menu from anywhere.
+// The title scene's shop: the six knights (the shop menu that OpenShopButton opens), the items they are equipped
+// with for gems (a row of arrows per category), the purchase question, and the gem store (opened only when the
+// billing service is ready). The knights, items and purchase windows start inactive, as their scripts fill them
+// when first shown.
 using UnityEngine;
 
 namespace Host
 {
     public static partial class Scenes
     {
+        static readonly ItemLabels[][] ShopItems =
+        {
+            new[] { ItemLabels.shield0, ItemLabels.shield1, ItemLabels.shield2, ItemLabels.shield3 },
+            new[] { ItemLabels.weapon0, ItemLabels.weapon1, ItemLabels.weapon2, ItemLabels.weapon3, ItemLabels.weapon4, ItemLabels.weapon5,
+                ItemLabels.weapon6, ItemLabels.heal, ItemLabels.bigheal, ItemLabels.stunBomb, ItemLabels.bomb },
+            new[] { ItemLabels.boots0, ItemLabels.boots1, ItemLabels.boots2 }
+        };
+
         static partial void TitleShop(TitleScreenWindow title, Window mainMenu)
         {
             Window[] menu = { title, mainMenu };
@@ -15,13 +25,107 @@ namespace Host
             Kit.Text("GemShopText", gemShop, 0f, 2f, "Gem packs are bought in the store");
             Kit.Button<RedeemCoinsAndGoBackButton>("RedeemGemsButton", gemShop, 0f, -8f);
             Window[] gemShopWindows = { gemShop };
-            Window[] notReady = { SocialNotice("StoreNotReadyWindow", "The store is not available", menu) };
-
-            PaymentAvailableCheckButton gemStore = Kit.Button<PaymentAvailableCheckButton>("GemStoreButton", mainMenu, -13f, 3f);
+            PaymentAvailableCheckButton gemStore = Kit.Button<PaymentAvailableCheckButton>("GemStoreButton", mainMenu, -13f, -3f);
             gemStore.windows = gemShopWindows;
-            gemStore.warningWindows = notReady;
-            OpenShopButton shop = Kit.Button<OpenShopButton>("ShopButton", mainMenu, -13f, 1.5f);
-            shop.sceneID = SceneID.TitleScene;
+            gemStore.warningWindows = new Window[] { SocialNotice("StoreNotReadyWindow", "The store is not available", menu) };
+            Kit.Button<OpenShopButton>("ShopButton", mainMenu, -13f, -4.5f).sceneID = SceneID.TitleScene;
+
+            SoldierDisplay knights = Inactive<SoldierDisplay>("KnightsWindow");
+            ItemDisplay items = Inactive<ItemDisplay>("ItemsWindow");
+            PurchaseDisplay purchase = Inactive<PurchaseDisplay>("PurchaseWindow");
+            Window[] knightWindows = { knights }, itemWindows = { items };
+            title.rescuedKnightWindows = knightWindows;
+
+            knights.soldierSlots = Kit.Add<SoldierSlots>("KnightSlots", knights.transform);
+            knights.soldierSlots.highestSlotIndex = 5;
+            knights.soldierSlots.slotSize = 8f;
+            knights.soldierSlots.soldiersInSlots = new Soldier[6];
+            for (int i = 0; i < 6; i++)
+            {
+                Soldier knight = ((GameObject)Object.Instantiate(Prefabs.Soldier())).GetComponent<Soldier>();
+                knight.name = "Knight" + i;
+                knight.transform.SetParent(knights.soldierSlots.transform, false);
+                knight.transform.localPosition = new Vector3(8f * i, 2f, 0f);
+                knights.soldierSlots.soldiersInSlots[i] = knight;
+                // The shop's knight is its own button: it opens the knight's items.
+                Object.DestroyImmediate(knight.GetComponent<Button>());
+                knight.gameObject.AddComponent<BoxCollider>().size = new Vector3(1f, 1.5f, 1f);
+                SwitchScreenButton equip = knight.gameObject.AddComponent<SwitchScreenButton>();
+                equip.cam = Kit.Gui;
+                equip.windows = itemWindows;
+                Kit.Button<ResetSoldierButton>("ResetKnight" + i, knights.soldierSlots, 8f * i, -2f).soldier = knight;
+                UnlockSoldierButton unlock = Kit.Button<UnlockSoldierButton>("UnlockKnight" + i, knights.soldierSlots, 8f * i, -2f);
+                unlock.soldier = knight;
+                unlock.windows = menu;
+            }
+            ChangeSoldierButton back = Kit.Button<ChangeSoldierButton>("PrevKnightButton", knights, -12f, -5f);
+            ChangeSoldierButton next = Kit.Button<ChangeSoldierButton>("NextKnightButton", knights, 12f, -5f);
+            back.direction = BrowseDirection.backward;
+            back.soldierDisplay = next.soldierDisplay = knights;
+            back.otherButton = next;
+            next.otherButton = back;
+            SocialBack("KnightsBackButton", knights, menu);
+
+            items.effekt = Kit.Text("ItemEffectText", items, -6f, 6f);
+            items.mass = Kit.Text("ItemWeightText", items, 0f, 6f);
+            items.costs = Kit.Text("ItemCostText", items, 6f, 6f);
+            ItemSlots[] slots = new ItemSlots[3];
+            GameObject[] icons = new GameObject[3];
+            for (int c = 0; c < 3; c++)
+            {
+                ItemCategory category = (ItemCategory)c;
+                slots[c] = Kit.Add<ItemSlots>(category + "Slots", items.transform);
+                slots[c].highestSlotIndex = ShopItems[c].Length - 1;
+                slots[c].slotSize = 6f;
+                slots[c].itemsInSlots = new Item[ShopItems[c].Length];
+                for (int i = 0; i < ShopItems[c].Length; i++)
+                {
+                    Item item = Item.LoadPrefab(category, ShopItems[c][i]).GetComponent<Item>();
+                    item.transform.SetParent(slots[c].transform, false);
+                    item.transform.localPosition = new Vector3(6f * i, 3f, 0f);
+                    slots[c].itemsInSlots[i] = item;
+                }
+                icons[c] = Kit.Obj(category + "Icon", items.transform, -12f, 6f);
+                ChangeItemButton prev = Kit.Button<ChangeItemButton>("Prev" + category + "Button", items, -12f, -1f - 2f * c);
+                ChangeItemButton forward = Kit.Button<ChangeItemButton>("Next" + category + "Button", items, 12f, -1f - 2f * c);
+                prev.direction = BrowseDirection.backward;
+                prev.itemCategory = forward.itemCategory = category;
+                prev.itemDisplay = forward.itemDisplay = items;
+                prev.otherButton = forward;
+                forward.otherButton = prev;
+            }
+            items.shieldSlots = slots[0];
+            items.weaponSlots = slots[1];
+            items.bootsSlots = slots[2];
+            items.shieldIcon = icons[0];
+            items.weaponIcon = icons[1];
+            items.bootsIcon = icons[2];
+            InitializeBuyButton buy = Kit.Button<InitializeBuyButton>("BuyItemButton", items, -6f, -8f);
+            buy.purchaseWindows = new Window[] { purchase };
+            buy.soldierWindows = knightWindows;
+            buy.gemShopWindows = gemShopWindows;
+            buy.itemDisplay = items;
+            buy.purchaseDisplay = purchase;
+            SwitchScreenButton itemsBack = Kit.Button<SwitchScreenButton>("ItemsBackButton", items, 6f, -8f);
+            itemsBack.windows = knightWindows;
+            items.windowButtons = new Button[] { buy, itemsBack };
+
+            purchase.questionText = Kit.Text("PurchaseQuestionText", purchase, 0f, 2f);
+            purchase.icon = Kit.Obj("PurchaseIcon", purchase.transform, 0f, 5f).transform;
+            BuyButton confirm = Kit.Button<BuyButton>("ConfirmBuyButton", purchase, -6f, -8f);
+            confirm.AfterPurchaseWindow = knightWindows;
+            confirm.BuyCoinsWindow = gemShopWindows;
+            confirm.buyEffect = Kit.Effect("BuyEffect").gameObject;
+            Kit.Button<SwitchScreenButton>("CancelBuyButton", purchase, 6f, -8f).windows = itemWindows;
+        }
+
+        /// <summary>A window that wakes (and shows) when first switched to, not when the scene is built.</summary>
+        private static T Inactive<T>(string name) where T : Window
+        {
+            GameObject go = Kit.Obj(name, null, Kit.Gui.transform.position.x, 0f);
+            go.AddComponent<MeshRenderer>();
+            go.SetActive(false);
+            return go.AddComponent<T>();
         }
     }
 }

@@ -12,6 +12,7 @@ public class ChangeItemButton : Button {
 	/// The label is read before and after moving so ItemStore always holds the item now shown.
 	/// </summary>
 	override public void Click() {
+		ItemStore.chosenItemCategory = itemCategory;
 		ItemStore.chosenItemLabel = itemDisplay.ChosenSlot.GetItemInCurrentSlot().Label;
 		
 		switch (direction) { 

@@ -98,11 +98,160 @@ namespace Game.Tests
             Assert.False(connection.Connected);
             Assert.Equal((int)SceneID.TitleScene, Application.loadedLevel);
             Assert.Equal(showOnMenu.title, TitleScreenWindow.showOnMenu);
+            Assert.True(Shown("KnightsWindow"));
 
+            Open("KnightsBackButton");
             Open("GemStoreButton");
             Click("RedeemGemsButton");
             Assert.Equal(100, LocalPlayer.Coins);
             Assert.Equal(1, Effects("GotGemsEffect"));
+            AssertNoExceptions();
+        }
+
+        private static string Text(string name) { return Host.Commands.Find(name).GetComponent<TextMesh>().text; }
+
+        private static bool Clickable(string name) { return Host.Commands.Find(name).GetComponent<Button>().Clickable; }
+
+        private static Soldier Knight(int slot) { return Host.Commands.Find("Knight" + slot).GetComponent<Soldier>(); }
+
+        /// <summary>A player with that many gems in the shop, the items of the first knight open.</summary>
+        private void OpenItems(int gems)
+        {
+            CreatePlayer("Alice");
+            LocalPlayer.Coins = gems;
+            Click("ShopButton");
+            Run(6f);
+            Open("Knight0");
+        }
+
+        [Fact]
+        public void BrowseKnightsAndItemsWithinTheSlots()
+        {
+            CreatePlayer("Alice");
+            Click("ShopButton");
+            Run(6f);
+            Assert.True(Shown("KnightsWindow"));
+            Assert.Same(Knight(0), ItemStore.chosenSoldier);
+            Assert.Equal("Alice", Knight(0).Description);
+            Assert.True(Knight(0).IsAlive());
+            Assert.False(Knight(1).IsAlive());
+            Open("Knight0");
+            Assert.True(Shown("ItemsWindow"));
+            Assert.Equal(new[] { "1", "20", "10%" }, new[] { Text("ItemWeightText"), Text("ItemCostText"), Text("ItemEffectText") });
+            Click("NextweaponButton");
+            Assert.Equal(new[] { "1.5", "40", "20" }, new[] { Text("ItemWeightText"), Text("ItemCostText"), Text("ItemEffectText") });
+            Assert.Equal(ItemLabels.weapon1, ItemStore.chosenItemLabel);
+            Assert.True(Clickable("PrevweaponButton"));
+            Click("PrevweaponButton");
+            Click("PrevweaponButton");
+            Assert.Equal(ItemLabels.weapon0, ItemStore.chosenItemLabel);
+            Assert.False(Clickable("PrevweaponButton"));
+            for (int i = 0; i < 4; i++) Click("NextbootsButton");
+            Assert.Equal(ItemLabels.boots2, ItemStore.chosenItemLabel);
+            Assert.Equal("90", Text("ItemCostText"));
+            Assert.False(Clickable("NextbootsButton"));
+            Open("ItemsBackButton");
+            Assert.False(Clickable("PrevKnightButton"));
+            for (int i = 0; i < 6; i++) Click("NextKnightButton");
+            Assert.Same(Knight(5), ItemStore.chosenSoldier);
+            Assert.Equal(5, ItemStore.chosenSoldierSlot);
+            Assert.False(Clickable("NextKnightButton"));
+            Click("PrevKnightButton");
+            Assert.Same(Knight(4), ItemStore.chosenSoldier);
+            Assert.True(Clickable("NextKnightButton"));
+            AssertNoExceptions();
+        }
+
+        [Fact]
+        public void BuyingAnItemEquipsTheKnightSavesItAndTakesTheGems()
+        {
+            int bought = 0;
+            BuyButton.OnBoughtItem += (category, label) => bought++;
+            OpenItems(100);
+            Click("NextweaponButton");
+            Open("BuyItemButton");
+            Assert.True(Shown("PurchaseWindow"));
+            Assert.Equal("40?", Text("PurchaseQuestionText"));
+            Open("ConfirmBuyButton");
+
+            Assert.Equal(60, LocalPlayer.Coins);
+            Assert.True(Knight(0).HasItem(ItemCategory.weapon, ItemLabels.weapon1));
+            Assert.Equal(ItemLabels.weapon1, Soldier.GetItem(0, ItemCategory.weapon));
+            Assert.Equal(1, bought);
+            Assert.True(Shown("KnightsWindow"));
+
+            // The knight has it now: buying it again goes back to the knights and costs nothing.
+            Open("Knight0");
+            Open("BuyItemButton");
+            Assert.True(Shown("KnightsWindow"));
+            Assert.Equal(60, LocalPlayer.Coins);
+            AssertNoExceptions();
+        }
+
+        [Fact]
+        public void ExactPriceBuysAndOneGemShortOpensTheGemShop()
+        {
+            OpenItems(39);
+            Click("NextweaponButton");
+            Open("BuyItemButton");
+            Assert.True(Shown("GemShopWindow"));
+            Assert.False(Shown("PurchaseWindow"));
+            Open("RedeemGemsButton");
+            Assert.True(Shown("ItemsWindow"));
+
+            LocalPlayer.Coins = 40;
+            Open("BuyItemButton");
+            Assert.True(Shown("PurchaseWindow"));
+            Open("ConfirmBuyButton");
+            Assert.Equal(0, LocalPlayer.Coins);
+            Assert.Equal(ItemLabels.weapon1, Soldier.GetItem(0, ItemCategory.weapon));
+        }
+
+        [Fact]
+        public void ConfirmingWithTooFewGemsOpensTheGemShopAndChangesNothing()
+        {
+            OpenItems(40);
+            ItemLabels weapon = Soldier.GetItem(0, ItemCategory.weapon);
+            Click("NextweaponButton");
+            Open("BuyItemButton");
+            LocalPlayer.Coins = 39;
+            Open("ConfirmBuyButton");
+
+            Assert.True(Shown("GemShopWindow"));
+            Assert.Equal(39, LocalPlayer.Coins);
+            Assert.Equal(weapon, Soldier.GetItem(0, ItemCategory.weapon));
+            Assert.True(ItemStore.chosenSoldier.HasItem(ItemCategory.weapon, weapon));
+        }
+
+        [Fact]
+        public void DeadKnightsOfUnlockedSlotsResetAndLockedOnesCannotBeChosen()
+        {
+            CreatePlayer("Alice");
+            LocalPlayer.SetLevelUnlocked(SceneID.LocalSingleplayerScene2, true);
+            Click("ShopButton");
+            Run(6f);
+            Assert.Null(Host.Commands.Find("ResetKnight0"));
+            Assert.Null(Host.Commands.Find("UnlockKnight0"));
+            Assert.Null(Host.Commands.Find("UnlockKnight1"));
+            Assert.Null(Host.Commands.Find("ResetKnight2"));
+            Assert.NotNull(Host.Commands.Find("UnlockKnight2"));
+            Assert.True(Knight(1).GetComponent<Button>().enabled);
+            Assert.False(Knight(2).GetComponent<Button>().enabled);
+
+            Click("NextKnightButton");
+            Run(3f);
+            Click("ResetKnight1");
+            Run(1f);
+            Assert.Null(Host.Commands.Find("ResetKnight1"));
+            Assert.True(Knight(1).IsAlive());
+            Assert.False(Soldier.GetDead(1));
+            Assert.NotEqual("", Soldier.GetName(1));
+            Assert.Equal(Knight(1).Description, Soldier.GetName(1));
+
+            Click("NextKnightButton");
+            Run(3f);
+            Open("UnlockKnight2");
+            Assert.True(Shown("MainMenuWindow"));
             AssertNoExceptions();
         }
     }
