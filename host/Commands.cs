@@ -44,12 +44,16 @@ namespace Host
             return true;
         }
 
-        /// <summary>The first active object of that name.</summary>
+        /// <summary>The first active object of that name, else the knight of that name.</summary>
         public static GameObject Find(string name)
         {
             foreach (UnityEngine.Object o in UnityEngine.Object.FindObjectsOfType(typeof(GameObject)))
             {
                 if (o.name == name) return (GameObject)o;
+            }
+            foreach (Soldier s in UnityEngine.Object.FindObjectsOfType<Soldier>())
+            {
+                if (s.Description == name) return s.gameObject;
             }
             return null;
         }

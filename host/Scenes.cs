@@ -44,7 +44,10 @@ namespace Host
             Kit.Manager<LumosManager>();
             Kit.Obj("AchievementsManager").AddComponent<AchievementsManager>();
             Kit.Manager<Friendlist>();
-            Kit.Obj("SoldierHead").AddComponent<SoldierHead>();
+            SoldierHead heads = Kit.Obj("SoldierHead").AddComponent<SoldierHead>();
+            heads.friendlySoldierHeadMaterials = new Material[6];
+            for (int i = 0; i < 6; i++) heads.friendlySoldierHeadMaterials[i] = new Material((Shader)null) { name = "FriendlyHead" + i };
+            heads.enemySoldierHeadMaterials = new Material[] { new Material((Shader)null) { name = "EnemyHead" } };
             Kit.Manager<BackgroundMusic>().GetComponent<AudioSource>().clip = Kit.Clip("music");
             Kit.Obj("QuitOnLoseFocus").AddComponent<QuitOnLoseFocus>();
             Kit.Obj("CustomUrlSchemeAndroid").AddComponent<CustomUrlSchemeAndroid>();

@@ -61,7 +61,10 @@ namespace UnityEngine
                     if (type.IsInstanceOfType(c) && !c.destroyed) found.Add(c);
                 }
             }
-            return found.ToArray();
+            // An array of the type asked for, as the engine returns it (callers cast it: "as Obstacle[]").
+            Object[] result = (Object[])Array.CreateInstance(type, found.Count);
+            found.CopyTo(result);
+            return result;
         }
     }
 

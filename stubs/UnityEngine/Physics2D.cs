@@ -290,14 +290,17 @@ namespace UnityEngine
                 float jt = Mathf.Clamp(-Vector2.Dot(rv, tangent) / (ia + ib), -friction * j, friction * j);
                 impulse += jt * tangent;
             }
-            if (ia > 0f) { ra.velocity -= impulse * ia; ra.angularVelocity *= 0.95f; }
-            if (ib > 0f) { rb.velocity += impulse * ib; rb.angularVelocity *= 0.95f; }
+            if (ia > 0f) ra.velocity -= impulse * ia;
+            if (ib > 0f) rb.velocity += impulse * ib;
         }
 
+        /// <summary>Pushes overlapping bodies apart; friction at the contact slows their spin.</summary>
         private static void ResolvePosition(Pair c)
         {
             Rigidbody2D ra = c.a.attachedRigidbody, rb = c.b.attachedRigidbody;
             float ia = InverseMass(ra), ib = InverseMass(rb);
+            if (ia > 0f) ra.angularVelocity *= 0.9f;
+            if (ib > 0f) rb.angularVelocity *= 0.9f;
             if (ia + ib == 0f || c.depth <= Slop) return;
             Vector2 move = c.normal * ((c.depth - Slop) * 0.8f / (ia + ib));
             if (ia > 0f) ra.transform.position -= (Vector3)(move * ia);
