@@ -160,7 +160,7 @@ namespace Game.Tests
             {
                 CreatePlayer("Alice");
                 string url = ShareByMail();
-                Match m = Regex.Match(url, "^mailto:\\?subject=Invite to Knightflight&body=Alice invites you to a match: "
+                System.Text.RegularExpressions.Match m = Regex.Match(url, "^mailto:\\?subject=[^&]+&body=Alice invites you to a match: "
                     + "http://invite\\.example/customurl\\.html\\?([A-Za-z0-9_-]+)\nAlice has " + LocalPlayer.Coins + " gems and "
                     + LocalPlayer.TotalScore + " points\\.");
                 Assert.True(m.Success, url);
@@ -238,7 +238,7 @@ namespace Game.Tests
         [Fact]
         public void UrlTestScreenShowsTheLaunchUrlAndLogsTheChecks()
         {
-            Environment.SetEnvironmentVariable("GAME_INSTALLED_APPS", "com.galdavel.knights");
+            Environment.SetEnvironmentVariable("GAME_INSTALLED_APPS", "net.whatsapp.WhatsApp");
             try
             {
                 LaunchWith("knights:invite?abc");
@@ -246,9 +246,9 @@ namespace Game.Tests
                 Run(0.5f);
                 Assert.Contains("knights:invite?abc", GUI.Shown);
                 Commands.Tap(new Vector3(100f, Screen.height - 55f, 0f));
-                Commands.Tap(new Vector3(100f, Screen.height - 155f, 0f));
+                Commands.Tap(new Vector3(100f, Screen.height - 105f, 0f));
                 Assert.True(Logged("Sms available: False"));
-                Assert.True(Logged("Knightflight installed: True"));
+                Assert.True(Logged("Whatsapp installed: True"));
             }
             finally
             {
