@@ -8,14 +8,7 @@ namespace Host
     {
         static partial void TitleLobby(TitleScreenWindow title, Window mainMenu)
         {
-            MatchMaker matchMaker = Object.FindObjectOfType<MatchMaker>();
-            if (matchMaker == null)
-            {
-                matchMaker = Kit.Add<MatchMaker>("MatchMaker");
-                matchMaker.onlineLevel = SceneID.OnlineMultiplayerScene;
-                matchMaker.friendlyLevel = SceneID.OnlineMultiplayerScene;
-                matchMaker.connectionTimeout = 10f;
-            }
+            MatchMaker matchMaker = TitleMatchMaker();
             Window[] menu = { title, mainMenu };
             Window notReady = Notice("LobbyServerNotReady", "The server is not ready, try again later", menu);
 
