@@ -1,5 +1,5 @@
 // The match scenes: the single-player levels against the computer (SceneID.LocalSingleplayerScene1..6) and the
-// title's buttons that start them.
+// title's buttons that start them (the intro, the tutorial and the local matches are in Scenes.Local.cs).
 //
 // The match builder, for every scene that plays a match:
 //   Match m = Scenes.BuildMatch<TLogic>(enemyBaseHitpoints);   // TLogic : GameLogic
@@ -92,6 +92,7 @@ namespace Host
             matchCamera.minZoom = 5f; matchCamera.maxZoom = 16f; matchCamera.zoomSpeed = 2f; matchCamera.pinchzoomspeed = 0.05f;
             matchCamera.moveSpeed = 5f;
             matchCamera.maxDrawDistance = 0.25f;
+            matchCamera.debug = true;   // logs each shot's force
             matchCamera.invalidOptionNotification = Kit.Effect("InvalidOptionNotification");
             matchCamera.startedAimingNotification = Kit.Effect("StartedAimingNotification");
             matchCamera.aimingLineRenderer = Kit.Add<AimingRenderer>("AimingLine");
@@ -354,7 +355,9 @@ namespace Host
                 button.soldierSelectorWindows = new Window[] { team };
                 button.unlockMoreSoldiersWindows = new Window[] { locked };
             }
-            Kit.Button<SwitchScreenButton>("LevelsButton", mainMenu, -13f, 3f).windows = new Window[] { levels };
+            // The way to the levels leads a new player through the intro and the tutorial first.
+            Kit.Button<TutorialButton>("LevelsButton", mainMenu, -13f, 3f).windows = new Window[] { levels };
+            TitleTwoPlayers(mainMenu, menu, matchMaker);
         }
 
         /// <summary>A button that switches to the given windows (a way back).</summary>

@@ -6,7 +6,8 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class MatchTests : GameTest
+    /// <summary>The base of the match tests: stepping until something happens, the knights, starting a level, shooting.</summary>
+    public abstract class MatchTest : GameTest
     {
         /// <summary>Steps frames until done (at most the given seconds); whether it got done.</summary>
         protected static bool RunUntil(Func<bool> done, float seconds = 30f)
@@ -22,6 +23,8 @@ namespace Game.Tests
         protected void PlayerAtLevel(int level)
         {
             CreatePlayer("Alice");
+            LocalPlayer.HasSeenIntro = true;
+            LocalPlayer.HasPlayedTutorial = true;
             for (int i = 1; i <= level; i++) LocalPlayer.SetLevelUnlocked(SceneID.LocalSingleplayerScene1 + i - 1, true);
             for (int i = 1; i < level; i++) Soldier.Create(i);
             Restart();
@@ -51,6 +54,10 @@ namespace Game.Tests
             Assert.True(Host.Commands.Drag("Knight(Clone)", dx, dy));
         }
 
+    }
+
+    public class MatchTests : MatchTest
+    {
         [Fact]
         public void LevelButtonsStartTheFurthestLevelOrTheTeamSelectorOrTellItIsLocked()
         {

@@ -1,0 +1,158 @@
+// The intro and the tutorial, two players on one device, and the mayhem match.
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class LocalMatchTests : MatchTest
+    {
+        private static bool Ready(int side) { return GameObjectManager.Instance != null && Logic.PlayersTurn == side && Knight(side).IsReady(); }
+
+        [Fact]
+        public void ANewPlayerSeesTheIntroThenWinsTheTutorialWhichOpensTheFirstLevel()
+        {
+            CreatePlayer("Alice");
+            Click("LevelsButton");
+            Assert.True(RunUntil(() => Application.loadedLevel == (int)SceneID.Intro));
+            Assert.False(LocalPlayer.HasSeenIntro);
+            Assert.True(RunUntil(() => Application.loadedLevel == (int)SceneID.Tutorial));
+            Assert.True(LocalPlayer.HasSeenIntro);
+            Assert.True(RunUntil(() => Ready(0)));
+            Assert.Empty(GameObjectManager.Instance.GetPlayerSoldiers(1));
+            Assert.Equal("Black Knight", Host.Commands.Find("EnemyNameText").GetComponent<TextMesh>().text);
+            Assert.True(GameObjectManager.Instance.timer0.Counting);
+
+            int coins = LocalPlayer.Coins;
+            GameObjectManager.Instance.GetHomeBaseOfPlayer(1).Die(null);
+            Shoot();
+            Assert.True(RunUntil(() => Host.Commands.Find("GameOverWindow") != null, 20f));
+            Run(3f);
+            Assert.Equal("You win!", Host.Commands.Find("GameOverText").GetComponent<TextMesh>().text);
+            Assert.Equal(coins + GameLogic.PlayerGems + 5, LocalPlayer.Coins);
+            Assert.True(LocalPlayer.HasPlayedTutorial);
+            Assert.False(Logic.IsReplayPossible());
+            Click("PlayNextLevelButton");
+            Assert.True(RunUntil(() => Application.loadedLevel == (int)SceneID.LocalSingleplayerScene1 && Ready(0)));
+            AssertNoExceptions();
+        }
+
+        [Fact]
+        public void TheLevelsButtonLeadsToTheTutorialOrTheLevelsAndALostTutorialOffersAReplay()
+        {
+            CreatePlayer("Alice");
+            LocalPlayer.HasSeenIntro = true;
+            Click("LevelsButton");
+            Assert.True(RunUntil(() => Application.loadedLevel == (int)SceneID.Tutorial && Ready(0)));
+            Knight(0).Die(null);
+            SkipTurn();
+            Assert.True(RunUntil(() => Host.Commands.Find("GameOverWindow") != null, 10f));
+            Run(3f);
+            Assert.True(Logic.IsReplayPossible());
+            Assert.False(LocalPlayer.HasPlayedTutorial);
+            Assert.False(LocalPlayer.IsLevelUnlocked(SceneID.LocalSingleplayerScene1));
+
+            LocalPlayer.HasPlayedTutorial = true;
+            Click("LoadSceneButton");
+            Assert.True(RunUntil(() => Application.loadedLevel == (int)SceneID.TitleScene));
+            Run(6f);
+            Click("LevelsButton");
+            Run(2f);
+            Assert.NotNull(Host.Commands.Find("Level1Button"));
+            Assert.Equal((int)SceneID.TitleScene, Application.loadedLevel);
+        }
+
+        [Fact]
+        public void AnIntroWithoutItsTimeLogsAndStays()
+        {
+            Engine.RegisterScene((int)SceneID.Intro, () => Host.Kit.Add<IntroLogic>("IntroLogic"));
+            Application.LoadLevel((int)SceneID.Intro);
+            Run(10f);
+            Assert.True(Logged("Error: Time for intro not set"));
+            Assert.Equal((int)SceneID.Intro, Application.loadedLevel);
+        }
+
+        [Fact]
+        public void TheTurnTimerPassesTheTurnAndAStunnedKnightWaitsItOut()
+        {
+            CreatePlayer("Alice");
+            LocalPlayer.HasSeenIntro = true;
+            Click("LevelsButton");
+            Assert.True(RunUntil(() => Application.loadedLevel == (int)SceneID.Tutorial && Ready(0)));
+            Knight(0).SkipTurns = 2;
+            Run(16f);
+            Assert.Equal(1, Knight(0).SkipTurns);
+            Assert.False(Knight(0).IsReady());
+            Assert.True(RunUntil(() => Knight(0).IsReady(), 20f));
+            Assert.Equal(0, Knight(0).SkipTurns);
+        }
+
+        [Fact]
+        public void TwoPlayersTakeTurnsOnOneDevice()
+        {
+            CreatePlayer("Alice");
+            Click("TwoPlayersButton");
+            Run(2f);
+            Assert.True(Host.Commands.Find("TwoPlayers3Button").GetComponent<StartGameButton>().lockIcon.activeSelf);
+            Assert.True(Host.Commands.Find("TwoPlayers6Button").GetComponent<StartGameButton>().lockIcon.activeSelf);
+            Click("TwoPlayers1Button");
+            Assert.True(RunUntil(() => Application.loadedLevel == (int)SceneID.LocalMultiplayerScene1 && Logic.PlayersTurn >= 0 && Knight(Logic.PlayersTurn).IsReady()));
+            int first = Logic.PlayersTurn, second = 1 - first;
+            Assert.False(Knight(second).IsReady());
+            Assert.True(Host.Commands.Drag(first == 0 ? "Knight(Clone)" : "MirroredKnight(Clone)", first == 0 ? -300f : 300f, -100f));
+            Assert.True(Knight(first).rigidbody2D.velocity.magnitude > 5f);
+            Assert.True(RunUntil(() => Ready(second), 20f));
+
+            // The time runs out: the turn passes back and the time-over notice shows.
+            Assert.True(RunUntil(() => Ready(first), 35f));
+            Assert.NotNull(Host.Commands.Find("TimeOverWindow"));
+
+            Knight(1).Die(null);
+            SkipTurn();
+            Assert.True(RunUntil(() => Host.Commands.Find("GameOverWindow") != null, 10f));
+            Run(1f);
+            Assert.Equal("Player 1 wins!", Host.Commands.Find("GameOverText").GetComponent<TextMesh>().text);
+            AssertNoExceptions();
+        }
+
+        [Fact]
+        public void SurrenderInATwoPlayerMatchLetsPlayerTwoWin()
+        {
+            CreatePlayer("Alice");
+            Click("TwoPlayersButton");
+            Run(2f);
+            Click("TwoPlayers1Button");
+            Assert.True(RunUntil(() => Application.loadedLevel == (int)SceneID.LocalMultiplayerScene1 && Logic.GameStarted()));
+            Click("OpenSurrenderDialogButton");
+            Run(2f);
+            Click("SurrenderButton");
+            Assert.True(RunUntil(() => Host.Commands.Find("GameOverWindow") != null, 10f));
+            Run(1f);
+            Assert.Equal("Player 2 wins!", Host.Commands.Find("GameOverText").GetComponent<TextMesh>().text);
+        }
+
+        [Fact]
+        public void InMayhemADeadKnightRespawnsAndOnlyAFallenBaseEndsTheMatch()
+        {
+            CreatePlayer("Alice");
+            Application.LoadLevel(Host.Scenes.MayhemLevel);
+            Soldier[] knights = null;
+            Assert.True(RunUntil(() => (knights = Object.FindObjectsOfType<Soldier>()).Length == 2));
+            Soldier left = System.Array.Find(knights, k => k.soldierOwner == 0);
+            Vector3 spawn = new Vector3(-16f, 0.5f, 0f);
+            Assert.Equal(spawn, left.transform.position);
+
+            left.Die(null);
+            Run(1f);
+            Soldier[] now = System.Array.FindAll(Object.FindObjectsOfType<Soldier>(), k => k.soldierOwner == 0 && k.IsAlive());
+            Assert.Single(now);
+            Assert.NotSame(left, now[0]);
+            Assert.True((spawn - now[0].transform.position).magnitude < 0.01f);
+            Assert.Null(Host.Commands.Find("GameOverWindow"));
+
+            GameObjectManager.Instance.GetHomeBaseOfPlayer(1).Die(null);
+            Assert.True(RunUntil(() => Host.Commands.Find("GameOverWindow") != null, 5f));
+            Assert.True(GameObjectManager.Instance.Cover.activeSelf);
+            AssertNoExceptions();
+        }
+    }
+}
