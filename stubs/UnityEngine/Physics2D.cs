@@ -157,6 +157,7 @@ namespace UnityEngine
         private const float SleepSpeed = 0.15f;     // units/s and
         private const float SleepSpin = 10f;        // degrees/s count as at rest
         private const float TimeToSleep = 0.5f;
+        private const float WakeSpeed = 0.5f;       // a body hitting a sleeping one faster wakes it (more than a step of gravity)
         private const float BounceThreshold = 1f;   // slower impacts do not bounce
 
         private sealed class Pair
@@ -262,10 +263,10 @@ namespace UnityEngine
 
         private static void Wake(Rigidbody2D rb) { if (rb != null && !rb.destroyed && rb.sleeping) rb.WakeUp(); }
 
-        /// <summary>A sleeping body wakes when a moving one hits it faster than bodies at rest move.</summary>
+        /// <summary>A sleeping body wakes when a moving one hits it faster than a body at rest moves.</summary>
         private static void WakeOnImpact(Rigidbody2D sleeper, Rigidbody2D other)
         {
-            if (sleeper != null && sleeper.sleeping && !sleeper.isKinematic && Moving(other) && other.velocity.magnitude >= SleepSpeed) sleeper.WakeUp();
+            if (sleeper != null && sleeper.sleeping && !sleeper.isKinematic && Moving(other) && other.velocity.magnitude >= WakeSpeed) sleeper.WakeUp();
         }
 
         private static float InverseMass(Rigidbody2D rb) { return Moving(rb) && rb.mass > 0f ? 1f / rb.mass : 0f; }
