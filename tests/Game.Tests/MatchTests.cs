@@ -268,7 +268,9 @@ namespace Game.Tests
             vase.Damage(20, knight);
             Assert.False(vase.IsAlive());
             Assert.Equal(3, Array.FindAll(vase.gems, g => g.IsAlive()).Length);
-            dropOn(vase.gems[0].transform.position.x, vase.gems[0].transform.position.y + 1f);
+            Coin gem = vase.gems[0];
+            foreach (Coin g in vase.gems) if (g.transform.position.y > gem.transform.position.y) gem = g;
+            dropOn(gem.transform.position.x, gem.transform.position.y + 1f);
             Assert.True(GameLogic.PlayerGems >= 8);
             AssertNoExceptions();
         }
