@@ -1,0 +1,187 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using PlayerIOClient;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Two players on one machine (two prefs files, one server folder).</summary>
+    public abstract class OnlineTest : GameTest
+    {
+        protected const SceneID ONLINE = SceneID.OnlineMultiplayerScene;
+
+        /// <summary>A new player in a prefs file of his own; answers his ConnectUserId.</summary>
+        protected string NewPlayer(string name, string prefs)
+        {
+            UsePrefs(prefs);
+            Restart();
+            CreatePlayer(name);
+            return PlayerIOManager.client.ConnectUserId;
+        }
+
+        /// <summary>A later run of the program as the player of that prefs file, until the title scene.</summary>
+        protected void Become(string prefs)
+        {
+            UsePrefs(prefs);
+            Restart();
+            Run(6f);
+            Assert.True(PlayerIOManager.IsReady());
+        }
+
+        /// <summary>Starts a call of the server and runs frames until its callback answers.</summary>
+        protected static T Answer<T>(Action<Action<T>> call)
+        {
+            T got = default(T);
+            bool done = false;
+            call(value => { got = value; done = true; });
+            for (int i = 0; i < 120 && !done; i++) Engine.Step(Host.Program.FrameTime);
+            Assert.True(done, "no answer");
+            return got;
+        }
+
+        protected static SaveableGame Reload(SaveableGame game)
+        {
+            return Answer<List<SaveableGame>>(cb => SaveableGame.LoadGameWithKey(PlayerIOManager.client, game.GetKey(), cb)).Single();
+        }
+
+        /// <summary>The test's own client: a user registered straight with the server stand-in.</summary>
+        protected static Client OwnClient(string name)
+        {
+            return Answer<Client>(cb => PlayerIO.QuickConnect.SimpleRegister("game", name, "pw", null, cb, e => Assert.Fail(e.Message)));
+        }
+    }
+
+    public class SavedGameTests : OnlineTest
+    {
+        [Fact]
+        public void SavedGameRoundTripsThroughTheServerAndFillsTheMatchList()
+        {
+            string alice = NewPlayer("Alice", "alice.json");
+            string bob = NewPlayer("Bob", "bob.json");
+            string bobsKnights = Soldier.GetDataOfAllSoldiersAsString();
+            SaveableGame invite = null;
+            Assert.True(Answer<bool>(cb => invite = SaveableGame.CreateInvite(PlayerIOManager.client, "Bob", bob, "<pending>", alice.Substring(6), bobsKnights, ONLINE, true, cb)));
+
+            int lists = 0;
+            MatchMaker.Instance.OnGotUpdatedGamesList += () => lists++;
+            MatchMaker.Instance.RefreshMatchList();
+            Run(0.2f);
+            Assert.Equal(1, lists);
+            Assert.Empty(MatchMaker.Instance.GetOpenMatches(SceneID.Tutorial));
+            SaveableGame open = Assert.Single(MatchMaker.Instance.GetOpenMatches(ONLINE));
+            Assert.Same(open, MatchMaker.Instance.GetOpenMatchAgainstPlayer(alice, ONLINE));
+            Assert.Null(MatchMaker.Instance.GetOpenMatchAgainstPlayer(alice, SceneID.Tutorial));
+            Assert.Equal(invite.GetKey(), open.GetKey());
+            Assert.Equal(new[] { bob, "Bob", alice, "<pending>", alice }, new[] { open.Player0ID, open.Player0Name, open.Player1ID, open.Player1Name, open.PlayersTurn });
+            Assert.True(open.Initialize && open.Friends && !open.IsSecondPlayerDataValid() && !open.IsWinnerValid());
+            Assert.Equal(bobsKnights, open.KnightsOfPlayer0);
+            Assert.Equal(6, open.NumSoldiersPerTeam);
+            Assert.False(Friendlist.IsFriend(alice));
+
+            Become("alice.json");
+            SaveableGame game = Assert.Single(Answer<List<SaveableGame>>(cb => SaveableGame.LoadGamesForPlayer(PlayerIOManager.client, alice, 10, cb)));
+            Assert.True(Answer<bool>(cb => game.SetInvitedData("Alice", Soldier.GetDataOfAllSoldiersAsString(), cb)));
+            Assert.True(Answer<bool>(cb => game.Update(bob, 1, 2, 3, 4, "before", "3_1.5_-2", "after", Action.shot, "hi", cb)));
+            game = Reload(game);
+            Assert.Equal(new[] { "Alice", bob, "before", "3_1.5_-2", "after", "hi" }, new[] { game.Player1Name, game.PlayersTurn, game.InitialSituation, game.Shot, game.FinalSituation, game.LastChatMessage });
+            Assert.Equal(Action.shot, game.LastAction);
+            Assert.True(game.IsSecondPlayerDataValid() && !game.Initialize);
+            Assert.True(Answer<bool>(cb => game.SaveFinishedGame(alice, false, true, cb)));
+            game = Reload(game);
+            Assert.Equal(alice, game.Winner);
+            Assert.True(!game.Player0SawEnd && game.Player1SawEnd);
+
+            Become("bob.json");
+            MatchMaker.Instance.RefreshMatchList();
+            Run(0.2f);
+            Assert.True(Friendlist.IsFriend(alice));
+            game = MatchMaker.Instance.GetOpenMatchAgainstPlayer(alice, ONLINE);
+            Assert.True(Answer<bool>(cb => game.MarkSecondPlayerSawGameEnd(cb)));
+            Assert.True(Reload(game).Player0SawEnd && Reload(game).Player1SawEnd);
+            string key = game.GetKey();
+            game.ResetForReplay();
+            Assert.False(game.IsKeyValid());
+            Assert.Equal(alice, game.PlayersTurn);
+            Assert.True(Answer<bool>(cb => game.Update(alice, 0, 0, 0, 0, "b", "invalid", "b", Action.none, "", cb)));
+            Assert.Equal(key, game.GetKey());
+            game = Reload(game);
+            Assert.True(!game.IsWinnerValid() && !game.Player0SawEnd && !game.Player1SawEnd);
+
+            Assert.True(Answer<bool>(cb => game.Delete(cb)));
+            Assert.Empty(Answer<List<SaveableGame>>(cb => SaveableGame.LoadAllGamesWithPlayers(PlayerIOManager.client, bob, alice, cb)));
+            MatchMaker.Instance.RefreshMatchList();
+            Run(0.2f);
+            Assert.Empty(MatchMaker.Instance.GetOpenMatches(ONLINE));
+            AssertNoExceptions();
+        }
+
+        [Fact]
+        public void KeyIsTheSceneAndTheSmallerCharactersOfBothIdsWhoeverSaves()
+        {
+            NewPlayer("Alice", "alice.json");
+            Client client = PlayerIOManager.client;
+            SaveableGame one = SaveableGame.CreateInvite(client, "A", "simpleQZBC", "B", "simpleRAXY", "k", ONLINE);
+            SaveableGame two = SaveableGame.CreateInvite(client, "B", "RAXY", "A", "QZBC", "k", ONLINE);
+            SaveableGame tutorial = SaveableGame.CreateInvite(client, "A", "QZBC", "B", "RAXY", "k", SceneID.Tutorial);
+            Assert.Equal("11simpleQA", one.GetKey());
+            Assert.Equal(one.GetKey(), two.GetKey());
+            Assert.Equal("12simpleQA", tutorial.GetKey());
+            Run(0.2f);
+            Assert.Equal(2, Answer<List<SaveableGame>>(cb => SaveableGame.LoadAllGamesWithPlayer(client, "simpleQZBC", 10, cb)).Count);
+        }
+
+        [Fact]
+        public void TurnTimeRunsSeventyTwoHoursFromTheLastSave()
+        {
+            NewPlayer("Alice", "alice.json");
+            SaveableGame game = SaveableGame.CreateInvite(PlayerIOManager.client, "A", "QZBC", "B", "RAXY", "k", ONLINE);
+            game.LastSave = DateTime.UtcNow.AddHours(-71);
+            Assert.InRange(game.GetRemainingTimeForTurn().TotalMinutes, 59, 60);
+            Assert.True(Answer<bool>(cb => game.Update("simpleQZBC", 0, 0, 0, 0, "s", "invalid", "s", Action.none, "", cb)));
+            Assert.InRange(Reload(game).GetRemainingTimeForTurn().TotalMinutes, 58, 60);
+            game.LastSave = DateTime.UtcNow.AddHours(-73);
+            Assert.Equal(TimeSpan.Zero, game.GetRemainingTimeForTurn());
+        }
+    }
+}
+
+namespace Game.Tests
+{
+    public class EventFeedTests : OnlineTest
+    {
+        [Fact]
+        public void FeedShowsJoinsChatTheNewestTenEventsAndThePlayerCount()
+        {
+            CreatePlayer("Alice");
+            Run(1f);
+            EventLobbyWindow feed = UnityEngine.Object.FindObjectOfType<EventLobbyWindow>();
+            Assert.True(EventLobby.IsConnected());
+            Assert.Equal("Alice has joined", feed.lines[0].text);
+            Assert.Equal("1", feed.numConnectedPlayers.text);
+
+            Connection other = Answer<Connection>(cb => OwnClient("BOB1").Multiplayer.CreateJoinRoom("$service-room$", "EventLobby", true, null, null, cb, e => Assert.Fail(e.Message)));
+            Run(0.1f);
+            Assert.Equal("2", feed.numConnectedPlayers.text);
+            for (int i = 1; i <= 10; i++) other.Send("EVENT", "event " + i);
+            Run(0.1f);
+            Assert.Equal(Enumerable.Range(1, 10).Reverse().Select(i => "event " + i), feed.lines.Select(l => l.text));
+
+            Click("EventLobbyChatButton");
+            Type("hello there");
+            Run(0.1f);
+            Assert.Equal("Alice says \"hello there\"", feed.lines[0].text);
+            Click("EventLobbyChatButton");
+            Type("");
+            Run(0.1f);
+            Assert.Equal("Alice says \"hello there\"", feed.lines[0].text);
+            Assert.Equal("event 10", feed.lines[1].text);
+
+            other.Disconnect();
+            Run(0.1f);
+            Assert.Equal("1", feed.numConnectedPlayers.text);
+            AssertNoExceptions();
+        }
+    }
+}
