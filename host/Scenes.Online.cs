@@ -1,5 +1,5 @@
-// The online part of the scenes: the title's MatchMaker (which the lobby, friends and level buttons also use)
-// and the event feed window with its chat button.
+// The online part of the scenes: the title's event feed window with its chat button, and what the title's
+// MatchMaker needs for online matches.
 using System.Linq;
 using UnityEngine;
 
@@ -9,20 +9,8 @@ namespace Host
     {
         static partial void TitleOnline(TitleScreenWindow title, Window mainMenu)
         {
-            MatchMaker matchMaker = Kit.Obj("MatchMaker").AddComponent<MatchMaker>();
-            matchMaker.onlineLevel = SceneID.OnlineMultiplayerScene;
-            matchMaker.friendlyLevel = SceneID.OnlineMultiplayerScene;
-            matchMaker.localMultiPlayerLevel1 = SceneID.LocalMultiplayerScene1;
-            matchMaker.localMultiPlayerLevel3 = SceneID.LocalMultiplayerScene3;
-            matchMaker.localMultiPlayerLevel6 = SceneID.LocalMultiplayerScene6;
-            matchMaker.localSinglePlayerLevel1 = SceneID.LocalSingleplayerScene1;
-            matchMaker.localSinglePlayerLevel2 = SceneID.LocalSingleplayerScene2;
-            matchMaker.localSinglePlayerLevel3 = SceneID.LocalSingleplayerScene3;
-            matchMaker.localSinglePlayerLevel4 = SceneID.LocalSingleplayerScene4;
-            matchMaker.localSinglePlayerLevel5 = SceneID.LocalSingleplayerScene5;
-            matchMaker.localSinglePlayerLevel6 = SceneID.LocalSingleplayerScene6;
+            MatchMaker matchMaker = TitleMatchMaker();
             matchMaker.matchmakingFailedWindows = new Window[] { title, mainMenu };
-            matchMaker.connectionTimeout = 20f;
             matchMaker.showDebugLog = true;
 
             EventLobbyWindow feed = Kit.Window<EventLobbyWindow>("EventLobbyWindow", 6f, 0f);
@@ -40,6 +28,54 @@ namespace Host
             chat.textField = field;
             title.titleWindows = title.titleWindows.Append(feed).ToArray();
             title.playerlistWindows = title.playerlistWindows.Append(feed).ToArray();
+        }
+    }
+}
+
+namespace Host
+{
+    public static partial class Scenes
+    {
+        static partial void RegisterOnlineScene()
+        {
+            Engine.RegisterScene((int)SceneID.OnlineMultiplayerScene, BuildOnline);
+        }
+
+        /// <summary>The online match: the match scene with OnlineGameLogic, the window that waits for the other side's
+        /// replay request, and a chat button on each side (the local player's side is the one that shows).</summary>
+        public static void BuildOnline()
+        {
+            Match m = BuildMatch<OnlineGameLogic>();
+            OnlineGameLogic logic = (OnlineGameLogic)m.logic;
+            logic.collectPoints = true;
+            logic.showDebugLog = true;
+            logic.WindowsToHideOnTurnEnd = m.turnEndWindows;
+            logic.playerNameTextMeshs = m.playerNames;
+            logic.enemyNameTextMeshs = m.enemyNames;
+            logic.timeOverWindow = m.timeOver;
+            Window waiting = Kit.Window<Window>("WaitForReplayWindow");
+            Kit.Text("WaitForReplayText", waiting, 0f, 0f, "Waiting for the other player");
+            waiting.gameObject.SetActive(false);
+            logic.replayWindows = new Window[] { waiting };
+
+            Window chatWindow = Kit.Window<Window>("ChatTextWindow", 0f, 5f);
+            ChatButton chat = Kit.Button<ChatButton>("ChatButton", chatWindow, 0f, 0f);
+            chat.chatTextWindow = chatWindow;
+            chat.textField = Kit.Add<TextField>("ChatTextField", chatWindow.transform);
+            chat.textField.gameObject.AddComponent<MeshRenderer>();
+            chat.textField.textMesh = chat.textField.gameObject.AddComponent<TextMesh>();
+            chat.textField.cursors = new string[] { "_", " " };
+            chat.textField.minChar = 0;
+            chat.textField.maxChar = 40;
+            chatWindow.gameObject.SetActive(false);
+            foreach (bool left in new[] { true, false })
+            {
+                ChatDisplay display = Kit.Button<ChatDisplay>(left ? "LeftChatButton" : "RightChatButton", m.gameUI, left ? -14f : 14f, -6f);
+                display.leftPlayersChatbutton = left;
+                display.chatTextWindow = chatWindow;
+                display.chatText = chat;
+                display.mWindow = left ? m.manager.leftMessageWindow : m.manager.rightMessageWindow;
+            }
         }
     }
 }

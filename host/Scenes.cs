@@ -11,10 +11,12 @@ namespace Host
             Engine.RegisterScene((int)SceneID.InitScene, BuildInit);
             Engine.RegisterScene((int)SceneID.TitleScene, BuildTitle);
             RegisterMatchScenes();
+            RegisterOnlineScene();
         }
 
         // Each area of the game adds its part of the scenes in a file of its own.
         static partial void RegisterMatchScenes();
+        static partial void RegisterOnlineScene();
         static partial void InitFriends();
         static partial void TitleLevels(TitleScreenWindow title, Window mainMenu);
         static partial void TitleShop(TitleScreenWindow title, Window mainMenu);

@@ -160,7 +160,7 @@ namespace Game.Tests
             {
                 CreatePlayer("Alice");
                 string url = ShareByMail();
-                Match m = Regex.Match(url, "^mailto:\\?subject=Invite to Knightflight&body=Alice invites you to a match: "
+                System.Text.RegularExpressions.Match m = Regex.Match(url, "^mailto:\\?subject=Invite to Knightflight&body=Alice invites you to a match: "
                     + "http://invite\\.example/customurl\\.html\\?([A-Za-z0-9_-]+)\nAlice has " + LocalPlayer.Coins + " gems and "
                     + LocalPlayer.TotalScore + " points\\.");
                 Assert.True(m.Success, url);

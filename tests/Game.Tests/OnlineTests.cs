@@ -46,6 +46,16 @@ namespace Game.Tests
             return Answer<List<SaveableGame>>(cb => SaveableGame.LoadGameWithKey(PlayerIOManager.client, game.GetKey(), cb)).Single();
         }
 
+        /// <summary>Steps frames until done (at most the given seconds); whether it got done.</summary>
+        protected static bool Until(Func<bool> done, float seconds = 30f)
+        {
+            for (float t = 0f; t < seconds && !done(); t += Host.Program.FrameTime) Engine.Step(Host.Program.FrameTime);
+            return done();
+        }
+
+        protected static OnlineGameLogic Logic { get { return GameLogic.Instance as OnlineGameLogic; } }
+        protected static Soldier Knight(int side) { return GameObjectManager.Instance.GetPlayerSoldiers(side)[0]; }
+
         /// <summary>The test's own client: a user registered straight with the server stand-in.</summary>
         protected static Client OwnClient(string name)
         {
@@ -181,6 +191,102 @@ namespace Game.Tests
             other.Disconnect();
             Run(0.1f);
             Assert.Equal("1", feed.numConnectedPlayers.text);
+            AssertNoExceptions();
+        }
+    }
+}
+
+namespace Game.Tests
+{
+    public class OnlineMatchTests : OnlineTest
+    {
+        /// <summary>The saved game between the two players.</summary>
+        private static SaveableGame Saved(string one, string other)
+        {
+            return Assert.Single(Answer<List<SaveableGame>>(cb => SaveableGame.LoadAllGamesWithPlayers(PlayerIOManager.client, one, other, cb)));
+        }
+
+        /// <summary>Continues the saved game against that player from the title, until the match has started.</summary>
+        private static void Continue(string other)
+        {
+            MatchMaker.Instance.RefreshMatchList();
+            Run(0.2f);
+            MatchMaker.Instance.ContinueFriendlyMatchAsync(MatchMaker.Instance.GetOpenMatchAgainstPlayer(other, ONLINE));
+            Assert.True(Until(() => Logic != null && Logic.GameStarted()));
+        }
+
+        private static string GameOverText() { return Host.Commands.Find("GameOverText").GetComponent<TextMesh>().text; }
+
+        [Fact]
+        public void MatchIsPlayedOneTurnAtATimeAcrossRuns()
+        {
+            string alice = NewPlayer("Alice", "alice.json");
+            string bob = NewPlayer("Bob", "bob.json");
+            Become("alice.json");
+            Assert.True(Answer<bool>(cb => MatchMaker.CreateInviteForPlayer(bob, "Bob", ONLINE, true, cb)));
+
+            // Bob takes the invite: his knights are saved, both teams come from the saved knights, he shoots.
+            Become("bob.json");
+            Continue(alice);
+            Assert.True(Logged("Message INDEX(0)"));
+            Assert.True(Until(() => Knight(1).IsReady()));
+            Assert.Equal("Alice", Knight(0).Description);
+            Assert.Equal("Bob", Knight(1).Description);
+            Assert.True(Host.Commands.Drag("Bob", 300f, -100f));
+            Assert.True(Until(() => Shown("GameOverWindow")));
+            Assert.Equal("Continue later", GameOverText());
+            SaveableGame game = Saved(bob, alice);
+            Assert.True(game.IsSecondPlayerDataValid() && !game.Initialize);
+            Assert.Equal(alice, game.PlayersTurn);
+            Assert.Equal(Action.shot, game.LastAction);
+            Assert.Matches("^6_-?[0-9.]+_-?[0-9.]+$", game.Shot);
+            Assert.True(game.IsFinalSituationValid());
+            Vector3 bobsKnight = Knight(1).transform.position;
+
+            // Alice's turn starts from the board as Bob's shot left it.
+            Become("alice.json");
+            Continue(bob);
+            Assert.True(Until(() => Knight(0).IsReady()));
+            Assert.Equal(bobsKnight.x, Knight(1).transform.position.x, 1);
+            Assert.True(Host.Commands.Drag("Alice", -300f, -100f));
+            Assert.True(Until(() => Shown("GameOverWindow")));
+            game = Saved(bob, alice);
+            Assert.Equal(bob, game.PlayersTurn);
+            Assert.Matches("^0_", game.Shot);
+
+            // Bob sees Alice's shot replayed from the board before it, then his shot brings down her base.
+            Become("bob.json");
+            int score = LocalPlayer.TotalScore, played = LocalPlayer.PlayedMatches, won = LocalPlayer.WonMatches, coins = LocalPlayer.Coins;
+            Continue(alice);
+            Assert.True(Until(() => Knight(1).IsReady()));
+            Assert.True(Logged("ShowEnemysShot()"));
+            Assert.True(Logged("ExecuteShot((" + game.Shot.Split('_')[1]));
+            GameObjectManager.Instance.GetHomeBaseOfPlayer(0).Die(null);
+            GameLogic.PlayerGems = 7;
+            Assert.True(Host.Commands.Drag("Bob", 300f, -100f));
+            Assert.True(Until(() => Shown("GameOverWindow")));
+            Assert.Equal("You win!", GameOverText());
+            game = Saved(bob, alice);
+            Assert.Equal(bob, game.Winner);
+            Assert.True(game.Player1SawEnd && !game.Player0SawEnd);
+            Assert.Equal(played + 1, LocalPlayer.PlayedMatches);
+            Assert.Equal(won + 1, LocalPlayer.WonMatches);
+            Assert.True(GameLogic.PlayerGems >= 7);
+            Assert.Equal(coins + GameLogic.PlayerGems, LocalPlayer.Coins);
+            Assert.Equal(score + GameLogic.PlayerPoints + 1000, LocalPlayer.TotalScore);
+            UnityEngine.SocialPlatforms.ILeaderboard board = Social.CreateLeaderboard();
+            board.id = "default";
+            Assert.True(Answer<bool>(cb => board.LoadScores(cb)));
+            Assert.Equal(LocalPlayer.TotalScore, board.localUserScore.value);
+
+            // Alice sees the end: a loss, counted once.
+            Become("alice.json");
+            played = LocalPlayer.PlayedMatches;
+            Continue(bob);
+            Assert.True(Until(() => Shown("GameOverWindow")));
+            Assert.Equal("You loose!", GameOverText());
+            Assert.Equal(played + 1, LocalPlayer.PlayedMatches);
+            Assert.True(Saved(bob, alice).Player0SawEnd);
             AssertNoExceptions();
         }
     }
