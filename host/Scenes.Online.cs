@@ -58,15 +58,17 @@ namespace Host
             waiting.gameObject.SetActive(false);
             logic.replayWindows = new Window[] { waiting };
 
+            // The chat field waits, inactive, until a chat button takes it to its side.
             Window chatWindow = Kit.Window<Window>("ChatTextWindow", 0f, 5f);
             ChatButton chat = Kit.Button<ChatButton>("ChatButton", chatWindow, 0f, 0f);
             chat.chatTextWindow = chatWindow;
-            chat.textField = Kit.Add<TextField>("ChatTextField", chatWindow.transform);
+            chat.textField = Kit.Add<TextField>("ChatTextField", m.gameUI.transform);
             chat.textField.gameObject.AddComponent<MeshRenderer>();
             chat.textField.textMesh = chat.textField.gameObject.AddComponent<TextMesh>();
             chat.textField.cursors = new string[] { "_", " " };
             chat.textField.minChar = 0;
             chat.textField.maxChar = 40;
+            chat.textField.gameObject.SetActive(false);
             chatWindow.gameObject.SetActive(false);
             foreach (bool left in new[] { true, false })
             {

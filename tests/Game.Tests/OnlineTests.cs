@@ -291,3 +291,107 @@ namespace Game.Tests
         }
     }
 }
+
+namespace Game.Tests
+{
+    public class LiveMatchTests : OnlineTest
+    {
+        private readonly List<Message> got = new List<Message>();
+        private Connection other;
+
+        /// <summary>The test's own connection to the room, as the other player's client; it keeps what it receives.</summary>
+        private void JoinAsOther(Client client, string room)
+        {
+            other = Answer<Connection>(cb => client.Multiplayer.JoinRoom(room, null, c => { c.OnMessage += (sender, m) => got.Add(m); cb(c); }, e => Assert.Fail(e.Message)));
+        }
+
+        private Message Last(string type) { return got.LastOrDefault(m => m.Type == type); }
+
+        /// <summary>SYNC_DATA in the order OnlineGameLogic.Syncronize writes it.</summary>
+        private void SendSync(string turn, Action action, string before, string after, string shot, string chat)
+        {
+            Message last = Last("SYNC_DATA");
+            other.Send("SYNC_DATA", turn, false, action.ToString(), last.GetString(3), last.GetString(4), before, after, shot, 6, chat, false);
+        }
+
+        [Fact]
+        public void LiveMatchRelaysShotsSyncChatAndReplayBetweenBothClients()
+        {
+            string alice = NewPlayer("Alice", "alice.json");
+            Client bob = OwnClient("BOB1");
+            MatchMaker.Instance.StartNewFriendlyMatch("room1", true);
+            Run(0.2f);
+            JoinAsOther(bob, "room1");
+            Run(0.1f);
+            Assert.Equal(1, Last("INDEX").GetInt(0));
+            Assert.Equal(alice, Last("INDEX").GetString(1));
+            // The second client makes the saved game and names it with READY; the first saves its knights and answers START.
+            SaveableGame game = null;
+            Assert.True(Answer<bool>(cb => game = SaveableGame.CreateInvite(bob, "Bob", bob.ConnectUserId, string.Empty, alice, Soldier.GetDataOfAllSoldiersAsString().Replace("Alice", "Bob"), ONLINE, false, cb)));
+            other.Send("READY", game.GetKey());
+            Assert.True(Until(() => Logic != null && Logic.GameStarted() && Knight(1).IsReady()));
+            Assert.Equal(game.GetKey(), Last("START").GetString(0));
+            Assert.True(Last("SYNC_DATA").GetBoolean(10));
+            Assert.Equal("Bob", Logic.GetEnemyName());
+
+            // Alice shoots: the shot goes to the other side live, the turn is handed over when all is asleep.
+            Assert.True(Host.Commands.Drag("Alice", 300f, -100f));
+            Assert.True(Until(() => Last("SYNC_DATA") != null && !Last("SYNC_DATA").GetBoolean(10)));
+            Assert.Equal(6, Last("RECEIVE_SHOT").GetInt(0));
+            Message sync = Last("SYNC_DATA");
+            Assert.Equal(bob.ConnectUserId, sync.GetString(0));
+            Assert.Equal("shot", sync.GetString(2));
+            string board = sync.GetString(6);
+
+            // Bob chats and shoots: the chat shows in the enemy's window, the shot is replayed on this board.
+            other.Send("CHAT", "nice one");
+            Run(0.1f);
+            Assert.Equal("nice one", GameObjectManager.Instance.leftMessageWindow.messageMesh.text);
+            Vector3 start = Knight(0).transform.position;
+            other.Send("RECEIVE_SHOT", 0, 9000f, 3000f);
+            Assert.True(Until(() => Knight(0).transform.position.x > start.x + 1f, 10f));
+            Assert.True(Until(() => GameObjectManager.Instance.AreAllAsleep(), 20f));
+            SendSync(alice, Action.shot, board, GameObjectManager.Instance.GetSyncronizationString(), "0_9000_3000", "nice one");
+            Assert.True(Until(() => Knight(1).IsReady() && Logic.PlayersTurn == 1, 20f));
+
+            // Alice chats back, then skips: the turn goes to Bob.
+            Click("RightChatButton");
+            Type("thanks");
+            Run(0.1f);
+            Assert.Equal("thanks", Last("CHAT").GetString(0));
+            Click("OpenSkipTurnDialogButton");
+            Run(2f);
+            Click("SkipTurnButton");
+            Run(0.5f);
+            Assert.Equal("skip", Last("SYNC_DATA").GetString(2));
+            Assert.Equal(bob.ConnectUserId, Last("SYNC_DATA").GetString(0));
+            Assert.Equal(0, Logic.PlayersTurn);
+
+            // Bob surrenders: Alice wins.
+            SendSync(alice, Action.surrender, Last("SYNC_DATA").GetString(6), Last("SYNC_DATA").GetString(6), "0_9000_3000", string.Empty);
+            Assert.True(Until(() => Shown("GameOverWindow"), 20f));
+            Assert.Equal(GameResult.win, GameLogic.GetResultOfLastGame());
+            Assert.Equal("I surrender!", GameObjectManager.Instance.leftMessageWindow.messageMesh.text);
+            Run(3f);
+
+            // A replay asked for by both sides loads the match again; the turn goes to the other side.
+            GameObjectManager before = GameObjectManager.Instance;
+            Click("GameOverReplayButton");
+            Run(1f);
+            Assert.NotNull(Last("REQUEST_REPLAY"));
+            Assert.True(Shown("WaitForReplayWindow"));
+            Assert.Same(before, GameObjectManager.Instance);
+            other.Send("REQUEST_REPLAY");
+            Assert.True(Until(() => GameObjectManager.Instance != null && GameObjectManager.Instance != before && Logic.GameStarted()));
+            Assert.Equal(0, Logic.PlayersTurn);
+
+            // Back to the title closes the live connection: the other side is alone in the room.
+            Click("BackToTitleScreenButton");
+            Run(0.1f);
+            Assert.False(PlayerIOManager.connection.Connected);
+            Assert.Equal(1, Last("NUM_PLAYER_UPDATE").GetInt(0));
+            Assert.True(Until(() => Application.loadedLevel == (int)SceneID.TitleScene));
+            AssertNoExceptions();
+        }
+    }
+}
