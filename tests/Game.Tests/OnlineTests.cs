@@ -294,6 +294,75 @@ namespace Game.Tests
 
 namespace Game.Tests
 {
+    public class SavedTurnTests : OnlineTest
+    {
+        private const string BOB = "simpleBOB1";
+        private string alice, knights;
+
+        /// <summary>A new run of Alice (player 0) continuing her saved game with Bob as saved with this turn, last action,
+        /// age, shot and board, until the match logic has started; then its collectPoints and the gems are set.</summary>
+        private void ContinueSaved(string turn, Action action, double hoursOld, bool collectPoints, string shot = "invalid", string board = "invalid")
+        {
+            Become("alice.json");
+            SaveableGame game = SaveableGame.CreateInvite(PlayerIOManager.client, "Alice", alice, "Bob", BOB, knights, ONLINE);
+            game.SetInvitedData("Bob", knights.Replace("Alice", "Bob"), null);
+            game.LastSave = DateTime.UtcNow.AddHours(-hoursOld);
+            Assert.True(Answer<bool>(cb => game.Update(turn, 0, 0, 0, 0, board, shot, board, action, string.Empty, cb)));
+            MatchMaker.Instance.ContinueFriendlyMatchAsync(game);
+            Assert.True(Until(() => Logic != null && GameObjectManager.Instance.soldiers.Count > 0));
+            Logic.collectPoints = collectPoints;
+            GameLogic.PlayerGems = 7;
+        }
+
+        private static GameResult End()
+        {
+            Assert.True(Until(() => Shown("GameOverWindow")));
+            return GameLogic.GetResultOfLastGame();
+        }
+
+        [Fact]
+        public void SavedActionsAndTheTurnsAgeDecideTheEndAndWhatItPays()
+        {
+            alice = NewPlayer("Alice", "alice.json");
+            knights = Soldier.GetDataOfAllSoldiersAsString();
+
+            // Bob surrendered and handed Alice the turn: a win, counted with points and gems.
+            ContinueSaved(alice, Action.surrender, 0, true);
+            string board = GameObjectManager.Instance.GetSyncronizationString();
+            int score = LocalPlayer.TotalScore, played = LocalPlayer.PlayedMatches, won = LocalPlayer.WonMatches, coins = LocalPlayer.Coins;
+            Assert.Equal(GameResult.win, End());
+            Assert.Equal(new[] { played + 1, won + 1, coins + 7, score + GameLogic.PlayerPoints + 1000 },
+                new[] { LocalPlayer.PlayedMatches, LocalPlayer.WonMatches, LocalPlayer.Coins, LocalPlayer.TotalScore });
+
+            // Bob won and handed Alice the turn: a loss, counted without a bonus.
+            ContinueSaved(alice, Action.win, 0, true);
+            score = LocalPlayer.TotalScore; played = LocalPlayer.PlayedMatches; won = LocalPlayer.WonMatches; coins = LocalPlayer.Coins;
+            Assert.Equal(GameResult.loss, End());
+            Assert.Equal(new[] { played + 1, won, coins, score + GameLogic.PlayerPoints },
+                new[] { LocalPlayer.PlayedMatches, LocalPlayer.WonMatches, LocalPlayer.Coins, LocalPlayer.TotalScore });
+
+            // A turn older than 72 hours ends the match against the one whose turn it was.
+            ContinueSaved(alice, Action.shot, 73, true);
+            Assert.Equal(GameResult.loss, End());
+            Assert.Equal(BOB, Answer<List<SaveableGame>>(cb => SaveableGame.LoadAllGamesWithPlayers(PlayerIOManager.client, alice, BOB, cb)).Single().Winner);
+            // Out of collectPoints a win pays the gems only.
+            ContinueSaved(BOB, Action.shot, 73, false);
+            played = LocalPlayer.PlayedMatches; won = LocalPlayer.WonMatches; coins = LocalPlayer.Coins; score = LocalPlayer.TotalScore;
+            Assert.Equal(GameResult.win, End());
+            Assert.Equal(new[] { played, won, coins + 7, score }, new[] { LocalPlayer.PlayedMatches, LocalPlayer.WonMatches, LocalPlayer.Coins, LocalPlayer.TotalScore });
+
+            // A saved shot is replayed only when it is a valid shot of an enemy knight.
+            foreach (string shot in new[] { "invalid", "0_9000_3000", "6_-9000_3000" })
+            {
+                ContinueSaved(alice, Action.shot, 0, true, shot, board);
+                Assert.True(Until(() => Knight(0).IsReady()));
+                Assert.Equal(shot.StartsWith("6"), Logged("ShowEnemysShot()"));
+            }
+            Assert.True(Logged("ExecuteShot((-9000.0, 3000.0), 6)"));
+            AssertNoExceptions();
+        }
+    }
+
     public class LiveMatchTests : OnlineTest
     {
         private readonly List<Message> got = new List<Message>();
@@ -353,6 +422,7 @@ namespace Game.Tests
             Assert.True(Until(() => GameObjectManager.Instance.AreAllAsleep(), 20f));
             SendSync(alice, Action.shot, board, GameObjectManager.Instance.GetSyncronizationString(), "0_9000_3000", "nice one");
             Assert.True(Until(() => Knight(1).IsReady() && Logic.PlayersTurn == 1, 20f));
+            Assert.False(Logged("ShowEnemysShot()"));
 
             // Alice chats back, then skips: the turn goes to Bob.
             Click("RightChatButton");
@@ -391,6 +461,27 @@ namespace Game.Tests
             Assert.False(PlayerIOManager.connection.Connected);
             Assert.Equal(1, Last("NUM_PLAYER_UPDATE").GetInt(0));
             Assert.True(Until(() => Application.loadedLevel == (int)SceneID.TitleScene));
+            AssertNoExceptions();
+        }
+
+        [Fact]
+        public void ContinuedLiveMatchJoinsOnceTheOtherSideHasTheRoomAndNamesTheGame()
+        {
+            string alice = NewPlayer("Alice", "alice.json");
+            Client bob = OwnClient("BOB1");
+            SaveableGame game = SaveableGame.CreateInvite(bob, "Bob", bob.ConnectUserId, "Alice", alice, Soldier.GetDataOfAllSoldiersAsString(), ONLINE);
+            game.SetInvitedData("Alice", Soldier.GetDataOfAllSoldiersAsString(), null);
+            Assert.True(Answer<bool>(cb => game.Update(bob.ConnectUserId, 0, 0, 0, 0, "invalid", "invalid", "invalid", Action.none, string.Empty, cb)));
+
+            // The room is not there yet: the join fails and is tried again until it is.
+            MatchMaker.Instance.ContinueFriendlyMatchLive("room2", game, false);
+            Run(0.5f);
+            Assert.True(Logged("Unknown room 'room2'"));
+            other = Answer<Connection>(cb => bob.Multiplayer.CreateJoinRoom("room2", "Tournament", false, null, null, c => { c.OnMessage += (sender, m) => got.Add(m); cb(c); }, e => Assert.Fail(e.Message)));
+            Assert.True(Until(() => Logic != null && Logic.GameStarted()));
+            Assert.Equal(game.GetKey(), Last("READY").GetString(0));
+            Assert.Equal(0, Logic.PlayersTurn);
+            Assert.Equal(2, Last("NUM_PLAYER_UPDATE").GetInt(0));
             AssertNoExceptions();
         }
     }
