@@ -368,10 +368,10 @@ namespace Game.Tests
         private readonly List<Message> got = new List<Message>();
         private Connection other;
 
-        /// <summary>The test's own connection to the room, as the other player's client; it keeps what it receives.</summary>
-        private void JoinAsOther(Client client, string room)
+        /// <summary>The test's own connection to a room, as the other player's client; it keeps what it receives.</summary>
+        private void OtherJoins(Action<Action<Connection>> join)
         {
-            other = Answer<Connection>(cb => client.Multiplayer.JoinRoom(room, null, c => { c.OnMessage += (sender, m) => got.Add(m); cb(c); }, e => Assert.Fail(e.Message)));
+            other = Answer<Connection>(cb => join(c => { c.OnMessage += (sender, m) => got.Add(m); cb(c); }));
         }
 
         private Message Last(string type) { return got.LastOrDefault(m => m.Type == type); }
@@ -390,7 +390,7 @@ namespace Game.Tests
             Client bob = OwnClient("BOB1");
             MatchMaker.Instance.StartNewFriendlyMatch("room1", true);
             Run(0.2f);
-            JoinAsOther(bob, "room1");
+            OtherJoins(ok => bob.Multiplayer.JoinRoom("room1", null, ok, e => Assert.Fail(e.Message)));
             Run(0.1f);
             Assert.Equal(1, Last("INDEX").GetInt(0));
             Assert.Equal(alice, Last("INDEX").GetString(1));
@@ -477,7 +477,7 @@ namespace Game.Tests
             MatchMaker.Instance.ContinueFriendlyMatchLive("room2", game, false);
             Run(0.5f);
             Assert.True(Logged("Unknown room 'room2'"));
-            other = Answer<Connection>(cb => bob.Multiplayer.CreateJoinRoom("room2", "Tournament", false, null, null, c => { c.OnMessage += (sender, m) => got.Add(m); cb(c); }, e => Assert.Fail(e.Message)));
+            OtherJoins(ok => bob.Multiplayer.CreateJoinRoom("room2", "Tournament", false, null, null, ok, e => Assert.Fail(e.Message)));
             Assert.True(Until(() => Logic != null && Logic.GameStarted()));
             Assert.Equal(game.GetKey(), Last("READY").GetString(0));
             Assert.Equal(0, Logic.PlayersTurn);
