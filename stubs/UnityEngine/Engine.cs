@@ -115,6 +115,7 @@ namespace UnityEngine
             if (loadingDepth == 0) go.awakened = true;
         }
 
+        internal static bool IsLoading { get { return loadingDepth > 0; } }
         internal static bool BeginLoading() { loadingDepth++; return true; }
         internal static void EndLoading(bool unused)
         {

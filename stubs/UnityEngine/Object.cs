@@ -259,6 +259,8 @@ namespace UnityEngine
         {
             Vector3 pos = position;
             Quaternion rot = rotation;
+            bool wasActive = gameObject.activeInHierarchy;
+            List<Behaviour> enabledBefore = Engine.EnabledBehavioursIn(gameObject);
             if (parentTransform != null) parentTransform.children.Remove(this);
             parentTransform = newParent;
             if (newParent != null) newParent.children.Add(this);
@@ -267,6 +269,9 @@ namespace UnityEngine
                 position = pos;
                 rotation = rot;
             }
+            // Moving under an active or an inactive parent activates or deactivates the object, as the engine does.
+            if (!Engine.IsLoading && !wasActive && gameObject.activeInHierarchy) Engine.Activated(gameObject);
+            else if (wasActive && !gameObject.activeInHierarchy) foreach (Behaviour b in enabledBefore) Engine.Disabled(b);
         }
 
         public Transform root { get { return parentTransform == null ? this : parentTransform.root; } }
