@@ -33,6 +33,17 @@ namespace Host
                     if (!TouchScreenKeyboard.Type(rest)) Debug.LogWarning("host: no keyboard is open");
                     Engine.Step(Program.FrameTime);
                     break;
+                case "dpad":
+                    string axis = rest == "left" || rest == "right" ? "D-Pad Horizontal" : "D-Pad Vertical";
+                    Input.SetAxis(axis, rest == "right" || rest == "up" ? 1f : -1f);
+                    Engine.Step(Program.FrameTime);
+                    Input.SetAxis(axis, 0f);
+                    Engine.Step(Program.FrameTime);
+                    break;
+                case "button":
+                    Input.ReleaseButton(rest);
+                    Engine.Step(Program.FrameTime);
+                    break;
                 case "focus":
                     Engine.SetFocus(rest == "on");
                     Engine.Step(Program.FrameTime);

@@ -1,6 +1,6 @@
 // The start: a console program that does the engine's part. It registers the scene builders, loads the
 // init scene and runs frames, printing every Debug line. Standard input stands in for the touch screen and
-// the keyboard: click NAME, drag NAME DX DY, type TEXT, wait SECONDS, focus on|off, quit.
+// the keyboard: click NAME, drag NAME DX DY, type TEXT, wait SECONDS, focus on|off, dpad left|right|up|down, button NAME, quit.
 using System;
 using System.Collections.Concurrent;
 using System.Globalization;
@@ -17,7 +17,10 @@ namespace Host
         {
             CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
             CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+            SystemInfo.deviceModel = Environment.GetEnvironmentVariable("GAME_DEVICE_MODEL") ?? SystemInfo.deviceModel;
+            string pads = Environment.GetEnvironmentVariable("GAME_JOYSTICKS");
             Start();
+            if (!string.IsNullOrEmpty(pads)) Input.SetJoystickNames(pads.Split(','));
             BlockingCollection<string> lines = new BlockingCollection<string>();
             Thread reader = new Thread(() =>
             {

@@ -141,6 +141,7 @@ namespace UnityEngine
                 Send(mb, "Awake", null);
                 if (mb.enabled && !mb.destroyed && mb.gameObject.activeInHierarchy) Send(mb, "OnEnable", null);
             }
+            else if (c is AudioSource source && source.playOnAwake && source.clip != null && source.enabled) source.Play();
         }
 
         internal static void Activated(GameObject go)

@@ -188,15 +188,21 @@ namespace UnityEngine
         public float volume = 1f;
         public float pitch = 1f;
         public bool playOnAwake = true;
-        public float time;
         private bool playing;
+        private float position, playingSince;
         /// <summary>What was played, newest last (played clips and one-shots).</summary>
         public readonly List<AudioClip> played = new List<AudioClip>();
 
         public bool isPlaying { get { return playing; } }
-        public void Play() { playing = true; if (clip != null) played.Add(clip); }
-        public void Pause() { playing = false; }
-        public void Stop() { playing = false; time = 0f; }
+        /// <summary>The playback position: it runs on with the engine's time while playing.</summary>
+        public float time
+        {
+            get { return playing ? position + Time.time - playingSince : position; }
+            set { position = value; playingSince = Time.time; }
+        }
+        public void Play() { if (!playing) playingSince = Time.time; playing = true; if (clip != null) played.Add(clip); }
+        public void Pause() { position = time; playing = false; }
+        public void Stop() { playing = false; position = 0f; }
         public void PlayOneShot(AudioClip c) { PlayOneShot(c, 1f); }
         public void PlayOneShot(AudioClip c, float volumeScale) { played.Add(c); }
 

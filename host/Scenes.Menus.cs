@@ -1,0 +1,105 @@
+// The title's own menus: single-player and two-player entries behind their warnings, the options with music,
+// credits, help and links, and a gamepad cursor (ButtonRotation) over the buttons of every title window.
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Host
+{
+    public static partial class Scenes
+    {
+        static partial void TitleMenus(TitleScreenWindow title, Window mainMenu)
+        {
+            ShowSinglePlayerWarningButton single = Kit.Button<ShowSinglePlayerWarningButton>("SinglePlayerButton", mainMenu, -14f, 6f);
+            single.button = Warning("SinglePlayer", title, "Your knights and gems are kept on this device only.");
+            single.warningWindows = new Window[] { single.button.transform.parent.GetComponent<Window>() };
+            ShowMultiPlayerWarningButton multi = Kit.Button<ShowMultiPlayerWarningButton>("MultiPlayerButton", mainMenu, -14f, 4f);
+            multi.button = Warning("MultiPlayer", title, "Two players take turns on this device.");
+            multi.warningWindows = new Window[] { multi.button.transform.parent.GetComponent<Window>() };
+
+            Window options = Kit.Window<Window>("OptionsWindow");
+            Kit.Button<SwitchScreenButton>("OptionsButton", mainMenu, -14f, 2f).windows = new Window[] { title, options };
+            Kit.Button<ReturnButton>("OptionsBackButton", options, 0f, -6f);
+            Kit.Button<MuteSingleSourceButton>("MusicButton", options, -6f, 4f).audioSource =
+                Object.FindObjectOfType<BackgroundMusic>().GetComponent<AudioSource>();
+            OpenURLButton website = Kit.Button<OpenURLButton>("WebsiteButton", options, 0f, 4f);
+            website.url = "https://example.org/knights";
+            website.gameObject.AddComponent<DisableOnFireTV>();
+            AppstoreButton rate = Kit.Button<AppstoreButton>("RateButton", options, 0f, 2f);
+            rate.urlAndroid = "market://details?id=org.example.knights";
+            rate.gameObject.AddComponent<DisableOnFireTV>();
+
+            Window credits = Kit.Window<Window>("CreditsWindow", 8f, 0f);
+            Kit.Text("CreditsText", credits, 0f, 2f, "Made by the knights' friends - thanks for playing!").gameObject.AddComponent<Scrolltext2>();
+            ShowHideWindowButton showCredits = Kit.Button<ShowHideWindowButton>("CreditsButton", options, -6f, 2f);
+            showCredits.window = credits;
+            ShowHideWindowButton hideCredits = Kit.Button<ShowHideWindowButton>("CreditsCloseButton", credits, 0f, -4f);
+            hideCredits.window = credits;
+            hideCredits.action = ShowHideWindowButton.VisibleAction.Hide;
+
+            Window help = Kit.Window<Window>("HelpWindow");
+            Slots slides = Kit.Add<Slots>("HelpSlots", help.transform, 0f, 2f);
+            for (int i = 0; i <= slides.highestSlotIndex; i++) Kit.Text("HelpSlide" + i, slides, i * slides.slotSize, 0f, "Help " + (i + 1));
+            HelpSlotOnFireTV fireTV = slides.gameObject.AddComponent<HelpSlotOnFireTV>();
+            fireTV.slots = slides;
+            fireTV.deactivatedSlot = slides.transform.GetChild(slides.highestSlotIndex).gameObject;
+            ShowHideWindowsButton showHelp = Kit.Button<ShowHideWindowsButton>("HelpButton", options, -6f, 0f);
+            showHelp.hideWindows = new Window[] { options };
+            showHelp.showWindows = new Window[] { help };
+            ShowHideWindowsButton helpBack = Kit.Button<ShowHideWindowsButton>("HelpBackButton", help, 6f, -4f);
+            helpBack.hideWindows = showHelp.showWindows;
+            helpBack.showWindows = showHelp.hideWindows;
+            Kit.Button<LoadSceneButton>("IntroButton", help, -6f, -4f).sceneID = SceneID.Intro;
+            LoadSceneAndHideWindowsButton tutorial = Kit.Button<LoadSceneAndHideWindowsButton>("TutorialAgainButton", help, 0f, -4f);
+            tutorial.sceneID = SceneID.Tutorial;
+            tutorial.windowsToHide = new Window[] { help };
+
+            foreach (Window w in Object.FindObjectsOfType<Window>()) Rotation<ButtonRotation>(w);
+        }
+
+        /// <summary>An entry's warning window, whose OK button goes on to the entry's own window (with a way back).</summary>
+        static SwitchScreenButton Warning(string name, TitleScreenWindow title, string text)
+        {
+            Window menu = Kit.Window<Window>(name + "Window");
+            Kit.Button<ReturnButton>(name + "BackButton", menu, 0f, -6f);
+            Window warning = Kit.Window<Window>(name + "WarningWindow");
+            Kit.Text(name + "WarningText", warning, 0f, 2f, text);
+            SwitchScreenButton ok = Kit.Button<SwitchScreenButton>(name + "WarningOkButton", warning, 0f, -3f);
+            ok.windows = new Window[] { title, menu };
+            ok.overrideLastWindows = false;
+            return ok;
+        }
+
+        /// <summary>The gamepad cursor over a window's own buttons (not those of windows inside it), each button's
+        /// neighbours in a direction being the buttons that lie that way, nearest first.</summary>
+        public static T Rotation<T>(Window window) where T : ButtonRotation
+        {
+            List<Button> buttons = new List<Button>();
+            foreach (Button b in window.GetComponentsInChildren<Button>())
+            {
+                Transform t = b.transform;
+                while (t.GetComponent<Window>() == null) t = t.parent;
+                if (t == window.transform) buttons.Add(b);
+            }
+            if (buttons.Count == 0) return null;
+            foreach (Button b in buttons)
+            {
+                b.right = Neighbours(b, buttons, Vector3.right);
+                b.left = Neighbours(b, buttons, Vector3.left);
+                b.up = Neighbours(b, buttons, Vector3.up);
+                b.down = Neighbours(b, buttons, Vector3.down);
+            }
+            T rotation = Kit.Add<T>(typeof(T).Name, window.transform);
+            rotation.buttons = buttons.ToArray();
+            rotation.cursor = Kit.Obj("Cursor", rotation.transform);
+            rotation.cursor.AddComponent<MeshRenderer>();
+            return rotation;
+        }
+
+        static Button[] Neighbours(Button b, List<Button> buttons, Vector3 direction)
+        {
+            List<Button> found = buttons.FindAll(o => Vector3.Dot(o.transform.position - b.transform.position, direction) > 0.5f);
+            found.Sort((p, q) => (p.transform.position - b.transform.position).sqrMagnitude.CompareTo((q.transform.position - b.transform.position).sqrMagnitude));
+            return found.ToArray();
+        }
+    }
+}
