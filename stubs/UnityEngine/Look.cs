@@ -194,13 +194,13 @@ namespace UnityEngine
         public readonly List<AudioClip> played = new List<AudioClip>();
 
         public bool isPlaying { get { return playing; } }
-        /// <summary>The playback position: it runs on with the engine's time while playing.</summary>
+        /// <summary>The playback position: it runs on in real time while playing.</summary>
         public float time
         {
-            get { return playing ? position + Time.time - playingSince : position; }
-            set { position = value; playingSince = Time.time; }
+            get { return playing ? position + Time.realtimeSinceStartup - playingSince : position; }
+            set { position = value; playingSince = Time.realtimeSinceStartup; }
         }
-        public void Play() { if (!playing) playingSince = Time.time; playing = true; if (clip != null) played.Add(clip); }
+        public void Play() { if (!playing) playingSince = Time.realtimeSinceStartup; playing = true; if (clip != null) played.Add(clip); }
         public void Pause() { position = time; playing = false; }
         public void Stop() { playing = false; position = 0f; }
         public void PlayOneShot(AudioClip c) { PlayOneShot(c, 1f); }

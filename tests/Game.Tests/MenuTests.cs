@@ -1,0 +1,241 @@
+using System.Linq;
+using Host;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class MenuTests : GameTest
+    {
+        static readonly string[] Menus = { "MainMenuWindow", "SinglePlayerWarningWindow", "SinglePlayerWindow", "MultiPlayerWarningWindow",
+            "MultiPlayerWindow", "OptionsWindow", "CreditsWindow", "HelpWindow" };
+
+        /// <summary>Lets the windows slide, then checks which of the title's menus are up.</summary>
+        static void Shows(params string[] windows)
+        {
+            Run(4f);
+            foreach (string w in Menus) Assert.True(windows.Contains(w) == (Commands.Find(w) != null), w);
+        }
+
+        static void Pad(string command) { Commands.Run(command); }
+
+        static Window Win(string name) { return Commands.Find(name).GetComponent<Window>(); }
+
+        [Fact]
+        public void TitleOpensTheMenuThatShowOnMenuNamesOnce()
+        {
+            CreatePlayer("Alice");
+            string[] own = { "MainMenuWindow", "OptionsWindow", "CreditsWindow", "HelpWindow" };
+            foreach (showOnMenu menu in new[] { showOnMenu.rescuedKnight, showOnMenu.highscore, showOnMenu.playerlist, showOnMenu.title })
+            {
+                TitleScreenWindow.showOnMenu = menu;
+                Application.LoadLevel((int)SceneID.TitleScene);
+                Engine.Step();
+                TitleScreenWindow title = Object.FindObjectOfType<TitleScreenWindow>();
+                title.titleWindows = new[] { Win(own[0]) };
+                title.rescuedKnightWindows = new[] { Win(own[1]) };
+                title.highscoreWindows = new[] { Win(own[2]) };
+                title.playerlistWindows = new[] { Win(own[3]) };
+                Shows(own[(int)menu]);
+                Assert.Equal(showOnMenu.title, TitleScreenWindow.showOnMenu);
+            }
+        }
+
+        [Fact]
+        public void MenuButtonsWarnOnceSwitchShowHideReturnOpenLinksAndLoadScenes()
+        {
+            CreatePlayer("Alice");
+            Shows("MainMenuWindow");
+            Assert.Empty(Object.FindObjectsOfType<ButtonRotation>());
+            foreach (string entry in new[] { "SinglePlayer", "MultiPlayer" })
+            {
+                Click(entry + "Button");
+                Shows(entry + "WarningWindow");
+                Click(entry + "WarningOkButton");
+                Shows(entry + "Window");
+                Click(entry + "BackButton");
+                Shows("MainMenuWindow");
+                Click(entry + "Button");
+                Shows(entry + "Window");
+                Click(entry + "BackButton");
+                Shows("MainMenuWindow");
+            }
+
+            Click("OptionsButton");
+            Shows("OptionsWindow");
+            Click("CreditsButton");
+            Shows("OptionsWindow", "CreditsWindow");
+            Click("CreditsCloseButton");
+            Shows("OptionsWindow");
+            Click("HelpButton");
+            Shows("HelpWindow");
+            Click("HelpBackButton");
+            Shows("OptionsWindow");
+            Click("WebsiteButton");
+            Click("RateButton");
+            Assert.Equal(new[] { "https://example.org/knights", "market://details?id=org.example.knights" }, Application.OpenedURLs);
+            Click("OptionsBackButton");
+            Shows("MainMenuWindow");
+
+            foreach (string load in new[] { "TutorialAgainButton", "IntroButton" })
+            {
+                Click("OptionsButton");
+                Shows("OptionsWindow");
+                Click("HelpButton");
+                Shows("HelpWindow");
+                Click(load);
+                Run(3f);
+                Assert.Equal(load == "IntroButton" ? SceneID.Intro : SceneID.Tutorial, (SceneID)Application.loadedLevel);
+                Application.LoadLevel((int)SceneID.TitleScene);
+                Shows("MainMenuWindow");
+            }
+            AssertNoExceptions();
+        }
+
+        [Fact]
+        public void MusicPlaysFromTheStartStaysOneSourceAndTheMusicButtonMutesIt()
+        {
+            CreatePlayer("Alice");
+            AudioSource music = Object.FindObjectOfType<BackgroundMusic>().audio;
+            Assert.Equal(MusicState.playing, BackgroundMusic.GetMusicState());
+
+            new GameObject("MoreMusic").AddComponent<BackgroundMusic>();
+            Engine.Step();
+            Assert.True(Logged("Multiple instances of BackgroundMusic!"));
+            Assert.Null(Commands.Find("MoreMusic"));
+            BackgroundMusic.Pause();
+            Assert.False(music.isPlaying);
+
+            Click("OptionsButton");
+            Shows("OptionsWindow");
+            Click("MusicButton");
+            Assert.True(music.mute);
+            Click("MusicButton");
+            Assert.False(music.mute);
+        }
+
+        [Fact]
+        public void MusicPausesResumesAndStopsForGood()
+        {
+            Run(1f);
+            BackgroundMusic.Pause();
+            Assert.Equal(MusicState.paused, BackgroundMusic.GetMusicState());
+            BackgroundMusic.Play();
+            Assert.Equal(MusicState.playing, BackgroundMusic.GetMusicState());
+            BackgroundMusic.Stop();
+            Assert.Equal(MusicState.stopped, BackgroundMusic.GetMusicState());
+            BackgroundMusic.Play();
+            Assert.Equal(MusicState.stopped, BackgroundMusic.GetMusicState());
+        }
+
+        [Fact]
+        public void GamepadMovesTheCursorOverTheMenuAndClicksWithA()
+        {
+            Input.SetJoystickNames("Pad");
+            Restart();
+            CreatePlayer("Alice");
+            Shows("MainMenuWindow");
+            ButtonRotation menu = Commands.Find("MainMenuWindow").GetComponentInChildren<ButtonRotation>();
+            menu.SetActiveButton(Commands.Find("SinglePlayerButton").GetComponent<Button>());
+            Pad("dpad down");
+            Run(2f);
+            Assert.True(Vector3.Distance(Commands.Find("MultiPlayerButton").transform.position + menu.cursorOffset, menu.cursor.transform.position) < 0.1f);
+
+            Pad("button A");
+            Assert.False(menu.cursor.activeSelf);
+            Shows("MultiPlayerWarningWindow");
+            Assert.False(menu.IsEnabled());
+            Pad("button A");
+            Shows("MultiPlayerWindow");
+            Pad("button A");
+            Shows("MainMenuWindow");
+            Assert.True(menu.IsEnabled());
+            Assert.True(menu.cursor.activeSelf);
+            AssertNoExceptions();
+        }
+
+        [Fact]
+        public void CursorTakesTheFirstVisibleNeighbourStaysWithoutOneWrapsOverKnightsAndYields()
+        {
+            Input.SetJoystickNames("Pad");
+            Restart();
+            Window w = Kit.Window<Window>("PadWindow", 0f, -6f);
+            OpenURLButton[] b = new OpenURLButton[3];
+            for (int i = 0; i < 3; i++)
+            {
+                b[i] = Kit.Button<OpenURLButton>("Pad" + i, w, 8f * i - 8f, 0f);
+                b[i].url = "pad" + i;
+            }
+            b[0].right = new Button[] { b[1], b[2] };
+            b[2].left = new Button[] { b[1], b[0] };
+            ButtonRotation plain = Kit.Add<ButtonRotation>("Rotation", w.transform);
+            plain.buttons = b;
+            plain.cursor = Kit.Obj("Cursor", plain.transform);
+            Run(4f);
+            b[1].gameObject.SetActive(false);
+            foreach (string step in new[] { "dpad right", "dpad right", "dpad up", "dpad left" })
+            {
+                Pad(step);
+                Pad("button A");
+            }
+            Assert.Equal(new[] { "pad2", "pad2", "pad2", "pad0" }, Application.OpenedURLs);
+
+            Window knights = Kit.Window<Window>("KnightsWindow", 0f, 4f);
+            Button[] k = { Kit.Button<OpenURLButton>("K0", knights, -4f, 0f), Kit.Button<OpenURLButton>("K1", knights, 0f, 0f), Kit.Button<OpenURLButton>("K2", knights, 4f, 0f) };
+            ButtonRotationIngame ingame = Kit.Add<ButtonRotationIngame>("Ingame", knights.transform);
+            ingame.cursor = Kit.Obj("IngameCursor", ingame.transform);
+            ingame.SetButtons(k);
+            Assert.False(plain.IsEnabled());
+            Run(4f);
+            ingame.SetActiveButton(k[2]);
+            Pad("dpad right");
+            Run(2f);
+            Assert.True(Vector3.Distance(k[0].transform.position + ingame.cursorOffset, ingame.cursor.transform.position) < 0.1f);
+            Pad("dpad left");
+            Run(2f);
+            Assert.True(Vector3.Distance(k[2].transform.position + ingame.cursorOffset, ingame.cursor.transform.position) < 0.1f);
+
+            knights.gameObject.SetActive(false);
+            Assert.True(plain.IsEnabled());
+        }
+
+        [Fact]
+        public void FireTvHidesLinksAndTheTouchHelpAndNeverQuitsOnFocusLoss()
+        {
+            SystemInfo.deviceModel = "Amazon AFTB";
+            try
+            {
+                Restart();
+                CreatePlayer("Alice");
+                Assert.NotNull(Commands.Find("MainMenuWindow").GetComponentInChildren<ButtonRotation>());
+                Click("OptionsButton");
+                Shows("OptionsWindow");
+                Assert.Null(Commands.Find("WebsiteButton"));
+                Assert.Null(Commands.Find("RateButton"));
+                Click("HelpButton");
+                Shows("HelpWindow");
+                Assert.Equal(1, Commands.Find("HelpSlots").GetComponent<Slots>().highestSlotIndex);
+                Assert.Null(Commands.Find("HelpSlide2"));
+                Pad("focus off");
+                Pad("focus off");
+                Assert.False(Application.QuitRequested);
+            }
+            finally
+            {
+                SystemInfo.deviceModel = "PC";
+            }
+        }
+
+        [Fact]
+        public void LosingFocusQuitsUnlessOneLossWasAllowed()
+        {
+            Run(1f);
+            QuitOnLoseFocus.AllowOneLoseFocusWithoutQuit();
+            Pad("focus off");
+            Assert.False(Application.QuitRequested);
+            Pad("focus on");
+            Pad("focus off");
+            Assert.True(Application.QuitRequested);
+        }
+    }
+}
