@@ -183,5 +183,32 @@ namespace Game.Tests
             Run(0.5f);
             Assert.False(button.IsClicked());
         }
+
+        [Fact]
+        public void CollisionWidgetsListAndReportContacts()
+        {
+            GameObject floor = null, box = null;
+            Scene(() =>
+            {
+                floor = Kit.Obj("Floor");
+                floor.AddComponent<BoxCollider2D>().size = new Vector2(10f, 1f);
+                floor.AddComponent<CollisionList2D>();
+                floor.AddComponent<CollisionReporter>();
+                box = Kit.Obj("Box", null, 0f, 2f);
+                box.AddComponent<BoxCollider2D>();
+                box.AddComponent<Rigidbody2D>();
+            });
+            Run(1f);
+            CollisionList2D list = floor.GetComponent<CollisionList2D>();
+            Assert.Equal(new[] { box }, list.GetCollidingObjects());
+            Assert.True(Logged("CollisionEnter between Floor and Box"));
+            Assert.True(Logged("CollisionStay between Floor and Box"));
+
+            box.rigidbody2D.WakeUp();
+            box.rigidbody2D.velocity = new Vector2(0f, 10f);
+            Run(0.2f);
+            Assert.Equal(0, list.CountCollisions());
+            Assert.True(Logged("CollisionExit between Floor and Box"));
+        }
     }
 }
