@@ -14,7 +14,7 @@ namespace Game.Tests
         static void Shows(params string[] windows)
         {
             Run(4f);
-            foreach (string w in Menus) Assert.True(windows.Contains(w) == (Commands.Find(w) != null), w);
+            foreach (string w in Menus) Assert.True(windows.Contains(w) == Shown(w), w);
         }
 
         static void Pad(string command) { Commands.Run(command); }
