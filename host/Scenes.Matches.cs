@@ -185,6 +185,7 @@ namespace Host
             m.knightRescued.soldierPrefab = Prefabs.Soldier().GetComponent<Soldier>();
             AfterMatchButtons(m.knightRescued);
             m.knightRescued.gameObject.SetActive(false);
+            MatchGamepad(m);
             return m;
         }
 

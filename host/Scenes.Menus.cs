@@ -1,4 +1,4 @@
-// The title's own menus: single-player and two-player entries behind their warnings, the options with music,
+// The title's own menus: the warnings before the levels and the two-player matches, the options with music,
 // credits, help and links, and a gamepad cursor (ButtonRotation) over the buttons of every title window.
 using System.Collections.Generic;
 using UnityEngine;
@@ -9,15 +9,11 @@ namespace Host
     {
         static partial void TitleMenus(TitleScreenWindow title, Window mainMenu)
         {
-            ShowSinglePlayerWarningButton single = Kit.Button<ShowSinglePlayerWarningButton>("SinglePlayerButton", mainMenu, -14f, 6f);
-            single.button = Warning("SinglePlayer", title, "Your knights and gems are kept on this device only.");
-            single.warningWindows = new Window[] { single.button.transform.parent.GetComponent<Window>() };
-            ShowMultiPlayerWarningButton multi = Kit.Button<ShowMultiPlayerWarningButton>("MultiPlayerButton", mainMenu, -14f, 4f);
-            multi.button = Warning("MultiPlayer", title, "Two players take turns on this device.");
-            multi.warningWindows = new Window[] { multi.button.transform.parent.GetComponent<Window>() };
+            Warning<ShowSinglePlayerWarningButton>("SinglePlayer", mainMenu, 3f, "LevelsButton", "Your knights and gems are kept on this device only.");
+            Warning<ShowMultiPlayerWarningButton>("MultiPlayer", mainMenu, 1.5f, "TwoPlayersButton", "Two players take turns on this device.");
 
             Window options = Kit.Window<Window>("OptionsWindow");
-            Kit.Button<SwitchScreenButton>("OptionsButton", mainMenu, -14f, 2f).windows = new Window[] { title, options };
+            Kit.Button<SwitchScreenButton>("OptionsButton", mainMenu, -6f, 0f).windows = new Window[] { title, options };
             Kit.Button<ReturnButton>("OptionsBackButton", options, 0f, -6f);
             Kit.Button<MuteSingleSourceButton>("MusicButton", options, -6f, 4f).audioSource =
                 Object.FindObjectOfType<BackgroundMusic>().GetComponent<AudioSource>();
@@ -56,17 +52,31 @@ namespace Host
             foreach (Window w in Object.FindObjectsOfType<Window>()) Rotation<ButtonRotation>(w);
         }
 
-        /// <summary>An entry's warning window, whose OK button goes on to the entry's own window (with a way back).</summary>
-        static SwitchScreenButton Warning(string name, TitleScreenWindow title, string text)
+        /// <summary>A main-menu entry that shows its warning the first time and afterwards clicks the menu's own button
+        /// of that name (the levels, the two-player matches) at once; the warning's OK button, of the same kind, does
+        /// the same.</summary>
+        static void Warning<T>(string name, Window mainMenu, float y, string target, string text) where T : SwitchScreenButton
         {
-            Window menu = Kit.Window<Window>(name + "Window");
-            Kit.Button<ReturnButton>(name + "BackButton", menu, 0f, -6f);
+            Button button = Commands.Find(target).GetComponent<Button>();
             Window warning = Kit.Window<Window>(name + "WarningWindow");
             Kit.Text(name + "WarningText", warning, 0f, 2f, text);
-            SwitchScreenButton ok = Kit.Button<SwitchScreenButton>(name + "WarningOkButton", warning, 0f, -3f);
-            ok.windows = new Window[] { title, menu };
-            ok.overrideLastWindows = false;
-            return ok;
+            T ok = Kit.Button<T>(name + "WarningOkButton", warning, 0f, -3f);
+            T entry = Kit.Button<T>(name + "Button", mainMenu, -6f, y);
+            foreach (T b in new[] { ok, entry })
+            {
+                typeof(T).GetField("warningWindows").SetValue(b, new Window[] { warning });
+                typeof(T).GetField("button").SetValue(b, button);
+            }
+        }
+
+        /// <summary>A match's gamepad cursors: one in each dialog, and one over the in-match buttons and the knights that
+        /// the game logic hands over, the buttons lying under the knights.</summary>
+        public static void MatchGamepad(Match m)
+        {
+            foreach (Window w in m.turnEndWindows) Rotation<ButtonRotation>(w);
+            foreach (Window w in new Window[] { m.timeOver, m.gameOver, m.knightRescued }) Rotation<ButtonRotation>(w);
+            ButtonRotationIngame rotation = Rotation<ButtonRotationIngame>(m.gameUI);
+            rotation.underKnights = rotation.buttons;
         }
 
         /// <summary>The gamepad cursor over a window's own buttons (not those of windows inside it), each button's
@@ -74,7 +84,7 @@ namespace Host
         public static T Rotation<T>(Window window) where T : ButtonRotation
         {
             List<Button> buttons = new List<Button>();
-            foreach (Button b in window.GetComponentsInChildren<Button>())
+            foreach (Button b in window.GetComponentsInChildren<Button>(true))
             {
                 Transform t = b.transform;
                 while (t.GetComponent<Window>() == null) t = t.parent;

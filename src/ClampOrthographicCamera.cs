@@ -35,16 +35,20 @@ public class ClampOrthographicCamera : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Whether the view touches a border, within margin, on the side that direction points to.
+	/// Whether the view can come no closer along direction: on each axis the direction is within
+	/// margin of nothing, or points to a border that the view touches (within margin).
 	/// </summary>
 	public bool IsAtBorder(Vector2 direction, float margin)
 	{
 		float halfHeight = attachedCamera.orthographicSize;
 		float halfWidth = halfHeight * attachedCamera.aspect;
 		Vector3 p = transform.position;
-		return (direction.x > 0 && p.x + halfWidth >= maxX - margin)
-			|| (direction.x < 0 && p.x - halfWidth <= minX + margin)
+		bool doneX = Mathf.Abs(direction.x) < margin
+			|| (direction.x > 0 && p.x + halfWidth >= maxX - margin)
+			|| (direction.x < 0 && p.x - halfWidth <= minX + margin);
+		bool doneY = Mathf.Abs(direction.y) < margin
 			|| (direction.y > 0 && p.y + halfHeight >= maxY - margin)
 			|| (direction.y < 0 && p.y - halfHeight <= minY + margin);
+		return doneX && doneY;
 	}
 }

@@ -7,8 +7,8 @@ namespace Game.Tests
 {
     public class MenuTests : GameTest
     {
-        static readonly string[] Menus = { "MainMenuWindow", "SinglePlayerWarningWindow", "SinglePlayerWindow", "MultiPlayerWarningWindow",
-            "MultiPlayerWindow", "OptionsWindow", "CreditsWindow", "HelpWindow" };
+        static readonly string[] Menus = { "MainMenuWindow", "SinglePlayerWarningWindow", "LevelsWindow", "MultiPlayerWarningWindow",
+            "TwoPlayersWindow", "OptionsWindow", "CreditsWindow", "HelpWindow" };
 
         /// <summary>Lets the windows slide, then checks which of the title's menus are up.</summary>
         static void Shows(params string[] windows)
@@ -47,17 +47,19 @@ namespace Game.Tests
             CreatePlayer("Alice");
             Shows("MainMenuWindow");
             Assert.Empty(Object.FindObjectsOfType<ButtonRotation>());
-            foreach (string entry in new[] { "SinglePlayer", "MultiPlayer" })
+            LocalPlayer.HasSeenIntro = true;
+            LocalPlayer.HasPlayedTutorial = true;
+            foreach (string[] entry in new[] { new[] { "SinglePlayer", "Levels" }, new[] { "MultiPlayer", "TwoPlayers" } })
             {
-                Click(entry + "Button");
-                Shows(entry + "WarningWindow");
-                Click(entry + "WarningOkButton");
-                Shows(entry + "Window");
-                Click(entry + "BackButton");
+                Click(entry[0] + "Button");
+                Shows(entry[0] + "WarningWindow");
+                Click(entry[0] + "WarningOkButton");
+                Shows(entry[1] + "Window");
+                Click(entry[1] + "BackButton");
                 Shows("MainMenuWindow");
-                Click(entry + "Button");
-                Shows(entry + "Window");
-                Click(entry + "BackButton");
+                Click(entry[0] + "Button");
+                Shows(entry[1] + "Window");
+                Click(entry[1] + "BackButton");
                 Shows("MainMenuWindow");
             }
 
@@ -146,7 +148,7 @@ namespace Game.Tests
             Shows("MultiPlayerWarningWindow");
             Assert.False(menu.IsEnabled());
             Pad("button A");
-            Shows("MultiPlayerWindow");
+            Shows("TwoPlayersWindow");
             Pad("button A");
             Shows("MainMenuWindow");
             Assert.True(menu.IsEnabled());
@@ -236,6 +238,46 @@ namespace Game.Tests
             Pad("focus on");
             Pad("focus off");
             Assert.True(Application.QuitRequested);
+        }
+    }
+
+    public class MatchGamepadTests : MatchTest
+    {
+        /// <summary>Where the cursor goes over a knight: its screen point through the match camera, in the GUI camera's world.</summary>
+        static Vector3 Over(Soldier knight, ButtonRotation pad)
+        {
+            Vector3 p = GuiCamera.Instance.camera.ScreenToWorldPoint(MatchCamera.Instance.attachedCamera.WorldToScreenPoint(knight.transform.position));
+            p.z = pad.cursor.transform.position.z;
+            return p;
+        }
+
+        [Fact]
+        public void GamepadChoosesAKnightAboveTheButtonsAndTheMatchCameraGoesThere()
+        {
+            Input.SetJoystickNames("Pad");
+            PlayLevel(2);
+            ButtonRotationIngame pad = Object.FindObjectOfType<ButtonRotationIngame>();
+            Assert.Contains(Knight(0, 0).GetComponent<Button>(), pad.buttons);
+            Assert.Contains(Knight(0, 1).GetComponent<Button>(), pad.buttons);
+            Camera cam = MatchCamera.Instance.attachedCamera;
+            Commands.Run("dpad down");
+            Run(1f);
+            Assert.False(pad.IsOverSoldier());
+            Input.SetAxis("Right Stick Horizontal", 1f);
+            Run(0.3f);
+            Input.SetAxis("Right Stick Horizontal", 0f);
+            Run(1f);
+            float x = cam.transform.position.x;
+            Assert.True(x > Knight(0, 0).transform.position.x + 8f);
+            Commands.Run("dpad up");
+            Run(2f);
+            Assert.True(pad.IsOverSoldier());
+            Assert.InRange(cam.transform.position.x, Knight(0, 0).transform.position.x - 5f, Knight(0, 0).transform.position.x + 5f);
+            Assert.True(Vector3.Distance(Over(Knight(0, 0), pad), pad.cursor.transform.position) < 0.1f);
+            Commands.Run("dpad right");
+            Run(2f);
+            Assert.True(Vector3.Distance(Over(Knight(0, 1), pad), pad.cursor.transform.position) < 0.1f);
+            AssertNoExceptions();
         }
     }
 }
