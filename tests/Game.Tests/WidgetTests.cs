@@ -17,7 +17,7 @@ namespace Game.Tests
             Engine.Step();
         }
 
-        static void Near(float expected, float actual) { Assert.InRange(actual, expected - 0.05f, expected + 0.05f); }
+        internal static void Near(float expected, float actual) { Assert.InRange(actual, expected - 0.05f, expected + 0.05f); }
 
         [Fact]
         public void TextWidgetsCountShadowScrollAndTick()
@@ -209,6 +209,45 @@ namespace Game.Tests
             Run(0.2f);
             Assert.Equal(0, list.CountCollisions());
             Assert.True(Logged("CollisionExit between Floor and Box"));
+        }
+    }
+
+    public class MatchWidgetTests : MatchTest
+    {
+        [Fact]
+        public void BlastsDamageAndPushExplodeAndKillKnightsInAMatch()
+        {
+            PlayLevel(1);
+            Vase vase = Object.FindObjectOfType<Vase>();
+            int left = -1;
+            vase.OnDamage += (o, by, hitpoints) => left = hitpoints;
+            AreaDamage blast = Kit.Add<AreaDamage>("Blast", null, vase.transform.position.x - 1f, vase.transform.position.y);
+            blast.ExplosionRadius = 3f;
+            blast.Damage = 10f;
+            blast.ExplosionForce = 3000f;
+            Explosion ring = blast.gameObject.AddComponent<Explosion>();
+            blast.gameObject.AddComponent<ParticleSystem>();
+            ring.autoStart = true;
+            ring.resolution = 8;
+            ring.speed = 10f;
+            ring.maxRadius = 1f;
+            ring.particleSize = 0.5f;
+            Run(0.05f);
+            Assert.Equal(vase.initialhitpoints - 6, left);
+            Assert.True(vase.rigidbody2D.velocity.x > 0f);
+            ParticleSystem.Particle[] points = new ParticleSystem.Particle[8];
+            Assert.Equal(8, blast.particleSystem.GetParticles(points));
+            WidgetTests.Near(points[0].position.x * 0.5f, 0.5f - points[0].size);
+            Run(0.2f);
+            Assert.True(blast == null);
+
+            Soldier enemy = Knight(1);
+            GameObject rock = Kit.Obj("Rock", null, enemy.transform.position.x, enemy.transform.position.y + 3f);
+            rock.AddComponent<BoxCollider2D>();
+            rock.AddComponent<Rigidbody2D>();
+            rock.AddComponent<KillKnightsOnCollision>();
+            Run(1f);
+            Assert.True(enemy == null);
         }
     }
 }
