@@ -1,6 +1,8 @@
 // The title's own menus: the warnings before the levels and the two-player matches, the options with music,
-// credits, help and links, and a gamepad cursor (ButtonRotation) over the buttons of every title window.
+// credits, help and links, and a gamepad cursor (ButtonRotation) over the title's buttons; the match's gamepad cursors.
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 
 namespace Host
@@ -49,7 +51,7 @@ namespace Host
             tutorial.sceneID = SceneID.Tutorial;
             tutorial.windowsToHide = new Window[] { help };
 
-            foreach (Window w in Object.FindObjectsOfType<Window>()) Rotation<ButtonRotation>(w);
+            Rotation<ButtonRotation>(Kit.Gui.transform, SceneButtons());
         }
 
         /// <summary>A main-menu entry that shows its warning the first time and afterwards clicks the menu's own button
@@ -73,24 +75,44 @@ namespace Host
         /// the game logic hands over, the buttons lying under the knights.</summary>
         public static void MatchGamepad(Match m)
         {
-            foreach (Window w in m.turnEndWindows) Rotation<ButtonRotation>(w);
-            foreach (Window w in new Window[] { m.timeOver, m.gameOver, m.knightRescued }) Rotation<ButtonRotation>(w);
-            ButtonRotationIngame rotation = Rotation<ButtonRotationIngame>(m.gameUI);
+            foreach (Window w in m.turnEndWindows.Concat(new Window[] { m.timeOver, m.gameOver, m.knightRescued }))
+                Rotation<ButtonRotation>(w.transform, WindowButtons(w));
+            ButtonRotationIngame rotation = Rotation<ButtonRotationIngame>(m.gameUI.transform, WindowButtons(m.gameUI));
             rotation.underKnights = rotation.buttons;
         }
 
-        /// <summary>The gamepad cursor over a window's own buttons (not those of windows inside it), each button's
-        /// neighbours in a direction being the buttons that lie that way, nearest first.</summary>
-        public static T Rotation<T>(Window window) where T : ButtonRotation
+        /// <summary>A window's own buttons (not those of windows inside it).</summary>
+        static List<Button> WindowButtons(Window window)
         {
-            List<Button> buttons = new List<Button>();
-            foreach (Button b in window.GetComponentsInChildren<Button>(true))
+            return window.GetComponentsInChildren<Button>(true).Where(b => Owner(b.transform) == window.transform).ToList();
+        }
+
+        static Transform Owner(Transform t)
+        {
+            while (t.GetComponent<Window>() == null) t = t.parent;
+            return t;
+        }
+
+        /// <summary>Every button of the scene, those of the windows that start hidden too (found through the scripts
+        /// that show them): one cursor for the whole scene, since windows shown together would each yield to the other.</summary>
+        static List<Button> SceneButtons()
+        {
+            List<Window> windows = Object.FindObjectsOfType<Window>().ToList();
+            foreach (MonoBehaviour script in Object.FindObjectsOfType<MonoBehaviour>())
             {
-                Transform t = b.transform;
-                while (t.GetComponent<Window>() == null) t = t.parent;
-                if (t == window.transform) buttons.Add(b);
+                foreach (FieldInfo f in script.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                {
+                    object value = f.GetValue(script);
+                    windows.AddRange(value as Window[] ?? new Window[] { value as Window });
+                }
             }
-            if (buttons.Count == 0) return null;
+            return windows.Where(w => w != null).SelectMany(w => w.GetComponentsInChildren<Button>(true)).Distinct().ToList();
+        }
+
+        /// <summary>A gamepad cursor over these buttons, each button's neighbours in a direction being the buttons that
+        /// lie that way, nearest first.</summary>
+        public static T Rotation<T>(Transform parent, List<Button> buttons) where T : ButtonRotation
+        {
             foreach (Button b in buttons)
             {
                 b.right = Neighbours(b, buttons, Vector3.right);
@@ -98,7 +120,7 @@ namespace Host
                 b.up = Neighbours(b, buttons, Vector3.up);
                 b.down = Neighbours(b, buttons, Vector3.down);
             }
-            T rotation = Kit.Add<T>(typeof(T).Name, window.transform);
+            T rotation = Kit.Add<T>(typeof(T).Name, parent);
             rotation.buttons = buttons.ToArray();
             rotation.cursor = Kit.Obj("Cursor", rotation.transform);
             rotation.cursor.AddComponent<MeshRenderer>();

@@ -137,27 +137,23 @@ namespace Game.Tests
             Restart();
             CreatePlayer("Alice");
             Shows("MainMenuWindow");
-            ButtonRotation menu = Commands.Find("MainMenuWindow").GetComponentInChildren<ButtonRotation>();
-            menu.SetActiveButton(Commands.Find("SinglePlayerButton").GetComponent<Button>());
+            ButtonRotation pad = Object.FindObjectOfType<ButtonRotation>();
+            pad.SetActiveButton(Commands.Find("SinglePlayerButton").GetComponent<Button>());
             Pad("dpad down");
             Run(2f);
-            Assert.True(Vector3.Distance(Commands.Find("MultiPlayerButton").transform.position + menu.cursorOffset, menu.cursor.transform.position) < 0.1f);
+            Assert.True(Vector3.Distance(Commands.Find("MultiPlayerButton").transform.position + pad.cursorOffset, pad.cursor.transform.position) < 0.1f);
 
             Pad("button A");
-            Assert.False(menu.cursor.activeSelf);
             Shows("MultiPlayerWarningWindow");
-            Assert.False(menu.IsEnabled());
             Pad("button A");
             Shows("TwoPlayersWindow");
             Pad("button A");
             Shows("MainMenuWindow");
-            Assert.True(menu.IsEnabled());
-            Assert.True(menu.cursor.activeSelf);
             AssertNoExceptions();
         }
 
         [Fact]
-        public void CursorTakesTheFirstVisibleNeighbourStaysWithoutOneWrapsOverKnightsAndYields()
+        public void CursorTakesTheFirstVisibleNeighbourStaysWithoutOneFollowsItsWindowWrapsOverKnightsAndYields()
         {
             Input.SetJoystickNames("Pad");
             Restart();
@@ -181,6 +177,12 @@ namespace Game.Tests
                 Pad("button A");
             }
             Assert.Equal(new[] { "pad2", "pad2", "pad2", "pad0" }, Application.OpenedURLs);
+            w.Hide();
+            Engine.Step();
+            Assert.False(plain.cursor.activeSelf);
+            w.Show();
+            Run(4f);
+            Assert.True(plain.cursor.activeSelf);
 
             Window knights = Kit.Window<Window>("KnightsWindow", 0f, 4f);
             Button[] k = { Kit.Button<OpenURLButton>("K0", knights, -4f, 0f), Kit.Button<OpenURLButton>("K1", knights, 0f, 0f), Kit.Button<OpenURLButton>("K2", knights, 4f, 0f) };
@@ -209,7 +211,7 @@ namespace Game.Tests
             {
                 Restart();
                 CreatePlayer("Alice");
-                Assert.NotNull(Commands.Find("MainMenuWindow").GetComponentInChildren<ButtonRotation>());
+                Assert.NotNull(Object.FindObjectOfType<ButtonRotation>());
                 Click("OptionsButton");
                 Shows("OptionsWindow");
                 Assert.Null(Commands.Find("WebsiteButton"));
