@@ -120,9 +120,12 @@ public class UnibillManager : MonoBehaviour {
 	/// </summary>
 	public void UnlockGame()
 	{
-		if (LocalPlayer.GetUnibillPayments(0) > 0)
+		for (int i = 0; i < completedPurchases.Length; i++)
 		{
-			LocalPlayer.HasUnlockedFullGame = true;
+			if (LocalPlayer.GetUnibillPayments(i) > 0)
+			{
+				LocalPlayer.HasUnlockedFullGame = true;
+			}
 		}
 	}
 }

@@ -34,11 +34,7 @@ namespace PlayerIOClient
                         {
                             throw new PlayerIOError("The username '" + username + "' is already taken");
                         }
-                        if (!string.IsNullOrEmpty(email) && FindByEmail(users, email) != null)
-                        {
-                            throw new PlayerIOError("The email '" + email + "' is already in use");
-                        }
-                        users[username] = new Dictionary<string, object> { { "password", Hash(username, password) }, { "email", string.IsNullOrEmpty(email) ? null : email } };
+                        users[username] = new Dictionary<string, object> { { "password", Hash(username, password) } };
                         ServerStore.Write(USERS_FILE, users);
                         UnityEngine.Debug.Log("PlayerIO: registered simple user '" + username + "'");
                         return new Client("simple" + username);
@@ -46,14 +42,13 @@ namespace PlayerIOClient
                 }, successCallback, errorCallback);
             }
 
-            public static void SimpleConnect(string gameId, string usernameOrEmail, string password, Action<Client> successCallback, Action<PlayerIOError> errorCallback)
+            public static void SimpleConnect(string gameId, string username, string password, Action<Client> successCallback, Action<PlayerIOError> errorCallback)
             {
                 ServerStore.Run(() =>
                 {
                     Require(gameId, "A game id");
                     Dictionary<string, Dictionary<string, object>> users = ServerStore.Locked(() => ServerStore.Read(USERS_FILE));
-                    string username = users.ContainsKey(usernameOrEmail ?? string.Empty) ? usernameOrEmail : FindByEmail(users, usernameOrEmail);
-                    if (username == null || !Equals(users[username].GetValueOrDefault("password"), Hash(username, password ?? string.Empty)))
+                    if (username == null || !users.ContainsKey(username) || !Equals(users[username].GetValueOrDefault("password"), Hash(username, password ?? string.Empty)))
                     {
                         throw new PlayerIOError("Unknown user or wrong password");
                     }
@@ -68,11 +63,6 @@ namespace PlayerIOClient
                 {
                     throw new PlayerIOError(what + " is required");
                 }
-            }
-
-            private static string FindByEmail(Dictionary<string, Dictionary<string, object>> users, string email)
-            {
-                return string.IsNullOrEmpty(email) ? null : users.FirstOrDefault(u => string.Equals(u.Value.GetValueOrDefault("email") as string, email, StringComparison.OrdinalIgnoreCase)).Key;
             }
 
             private static string Hash(string username, string password) => Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(username + "\n" + password)));

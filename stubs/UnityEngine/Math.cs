@@ -1,6 +1,6 @@
 // Part of the engine stand-in (math value types): vectors, quaternion, colours, Mathf, Random,
-// Rect, Bounds and Ray, written to follow the engine's documented behaviour (angles in degrees,
-// approximate == on vectors and quaternions, "(x, y, z)" one-decimal ToString).
+// Rect, Bounds and Ray, with the members the scripts and the rest of the stand-in use (angles in degrees,
+// approximate == on vectors and quaternions, "(x, y, z)" one-decimal ToString as the scripts' sync ids show it).
 using System;
 using System.Globalization;
 

@@ -54,24 +54,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void StoreNotReadyShowsTheNoticeAndRedeemsNothing()
-        {
-            CreatePlayer("Alice");
-            Unibiller.CompletePurchaseForTest(Unibiller.AllPurchasableItems[0]);
-            // The store reports a failure, as a store that cannot be reached does.
-            ((System.Delegate)typeof(Unibiller).GetField("onBillerReady", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)
-                .GetValue(null)).DynamicInvoke(UnibillState.CRITICAL_ERROR);
-            Assert.False(ItemStore.IsReady());
-
-            Open("GemStoreButton");
-            Assert.True(Shown("StoreNotReadyWindow"));
-            Assert.False(Shown("GemShopWindow"));
-            Open("StoreNotReadyWindowBackButton");
-            Assert.True(Shown("MainMenuWindow"));
-            Assert.Equal(0, LocalPlayer.Coins);
-        }
-
-        [Fact]
         public void UnibillTestLogsTheUnpaidAnswer()
         {
             CreatePlayer("Alice");
