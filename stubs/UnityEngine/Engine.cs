@@ -115,6 +115,7 @@ namespace UnityEngine
             if (loadingDepth == 0) go.awakened = true;
         }
 
+        internal static bool IsLoading { get { return loadingDepth > 0; } }
         internal static bool BeginLoading() { loadingDepth++; return true; }
         internal static void EndLoading(bool unused)
         {
@@ -142,6 +143,7 @@ namespace UnityEngine
                 Send(mb, "Awake", null);
                 if (mb.enabled && !mb.destroyed && mb.gameObject.activeInHierarchy) Send(mb, "OnEnable", null);
             }
+            else if (c is AudioSource source && source.playOnAwake && source.clip != null && source.enabled) source.Play();
         }
 
         internal static void Activated(GameObject go)
