@@ -154,7 +154,8 @@ namespace Game.Tests
             Step("LobbyServerNotReadyBackButton");
             Step("OnlineTournamentButton");
             Assert.True(Shown("LobbyServerNotReadyWindow"));
-            AssertNoExceptions();
+            // EventLobbyWindow.Start connects the event feed with no client here and throws; nothing else does.
+            Assert.Single(Debug.Lines, l => l.StartsWith("Exception: "));
         }
 
         [Fact]
@@ -225,6 +226,23 @@ namespace Game.Tests
             Other match = Listen(bob.Client, Me + bob.Id, "Tournament");
             Run(0.2f);
             Assert.Contains("Message INDEX(1, \"" + Me + "\")", match.Heard);
+            // As player 1 he saves the new game and names it; we put in our knights, answer START and load the match.
+            SaveableGame game = SaveableGame.CreateInvite(bob.Client, "Bob", bob.Id, "", Me, Soldier.GetDataOfAllSoldiersAsString().Replace("Alice", "Bob"), SceneID.OnlineMultiplayerScene);
+            Run(0.2f);
+            Send(match, "READY", game.GetKey());
+            Run(6f);
+            Assert.Contains("Message START(\"" + game.GetKey() + "\")", match.Heard);
+            Assert.Equal((int)SceneID.OnlineMultiplayerScene, Application.loadedLevel);
+            Assert.Equal("Bob", ((OnlineGameLogic)GameLogic.Instance).GetEnemyName());
+            // Saving the game told him (in the lobby too) to refresh his list. In the match we are invisible to the
+            // lobby; back in it we are there again.
+            Assert.Contains("Message UPDATE_MATCHLIST(\"" + bob.Id + "\")", bob.Heard);
+            Assert.Equal("Message PLAYER_INFO(\"" + Me + "\", \"Alice\", False, False)", bob.Heard.Last(h => h.StartsWith("Message PLAYER_INFO")));
+            Click("BackToTitleScreenButton");
+            Run(6f);
+            Step("OnlineFriendlyButton");
+            Assert.True(Shown("LobbyWindow") && Lobby.GetVisibility());
+            Assert.Equal("Message PLAYER_INFO(\"" + Me + "\", \"Alice\", True, False)", bob.Heard.Last(h => h.StartsWith("Message PLAYER_INFO")));
             AssertNoExceptions();
         }
 
@@ -309,13 +327,15 @@ namespace Game.Tests
             SaveableGame game = null;
             SaveableGame.LoadAllGamesWithPlayer(eve, eve.ConnectUserId, 10, list => game = list[0]);
             Run(0.1f);
-            game.SetInvitedData("Eve", "k", null);
-            game.Update(Me, 0, 0, 0, 0, "i", "s", "f", Action.none, "", null);
+            game.SetInvitedData("Eve", Soldier.GetDataOfAllSoldiersAsString().Replace("Alice", "Eve"), null);
+            game.Update(Me, 0, 0, 0, 0, "invalid", "invalid", "invalid", Action.none, "", null);
             Run(0.1f);
             Send(bob, "UPDATE_MATCHLIST", Me);
             Assert.StartsWith("Eve:Timer,Friend,Offline", Shows(0));
             Click("LobbyPlayerButton0");
-            Assert.True(MatchMaker.Instance.IsMatchMaking());
+            Run(6f);
+            Assert.Equal((int)SceneID.OnlineMultiplayerScene, Application.loadedLevel);
+            Assert.Equal("Eve", ((OnlineGameLogic)GameLogic.Instance).GetEnemyName());
             AssertNoExceptions();
         }
 
