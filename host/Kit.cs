@@ -74,6 +74,42 @@ namespace Host
             return mesh;
         }
 
+        /// <summary>A SwitchScreenButton that switches to the given windows.</summary>
+        public static SwitchScreenButton Switch(string name, Component window, float x, float y, params Window[] windows)
+        {
+            SwitchScreenButton button = Button<SwitchScreenButton>(name, window, x, y);
+            button.windows = windows;
+            return button;
+        }
+
+        /// <summary>A window with one text and, given a button name, a button (the window's name and that) that
+        /// switches to the given windows.</summary>
+        public static TextWindow Notice(string name, string text, string button = null, Window[] to = null, float x = 0f, float y = 0f)
+        {
+            TextWindow window = Window<TextWindow>(name, x, y);
+            window.textMesh = Text(name + "Text", window, 0f, 0f, text);
+            if (button != null) Switch(name + button, window, 4f, -3f, to);
+            return window;
+        }
+
+        /// <summary>A text field with its text mesh and renderer and a blinking cursor; empty allowedChars take every character.</summary>
+        public static TextField Field(string name, Component parent, string allowedChars, int minChar = 3, int maxChar = 12, float y = 0f)
+        {
+            TextField field = Add<TextField>(name, parent.transform, 0f, y);
+            field.allowedChars = allowedChars;
+            field.cursors = new string[] { "_", " " };
+            field.minChar = minChar;
+            field.maxChar = maxChar;
+            field.textMesh = field.gameObject.AddComponent<TextMesh>();
+            field.gameObject.AddComponent<MeshRenderer>();
+            return field;
+        }
+
+        public static Material Material(string name)
+        {
+            return new Material((Shader)null) { name = name };
+        }
+
         public static AudioClip Clip(string name)
         {
             return new AudioClip { name = name };

@@ -15,24 +15,20 @@ namespace Host
         static partial void TitleFriends(TitleScreenWindow title, Window mainMenu)
         {
             Window friends = Kit.Window<Window>("FriendsWindow");
-            SwitchButton("FriendsButton", mainMenu, 14f, -8f, friends);
-            SwitchButton("FriendsBackButton", friends, 0f, -7f, title, mainMenu);
+            Kit.Switch("FriendsButton", mainMenu, 14f, -8f, friends);
+            Kit.Switch("FriendsBackButton", friends, 0f, -7f, title, mainMenu);
 
             TextMesh code = Kit.Text("InviteCodeText", friends, 0f, 7f);
             code.gameObject.AddComponent<InviteCodeText>().textMesh = code;
 
             InsertFriendCodeButton insert = Kit.Button<InsertFriendCodeButton>("InsertFriendCodeButton", friends, 0f, 4f);
             insert.chatTextWindow = Kit.Window<Window>("FriendCodeWindow", 0f, 4f);
-            insert.textField = Kit.Add<TextField>("FriendCodeField", insert.chatTextWindow.transform);
-            insert.textField.allowedChars = "abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789";
-            insert.textField.cursors = new string[] { "_", " " };
-            insert.textField.textMesh = insert.textField.gameObject.AddComponent<TextMesh>();
-            insert.textField.gameObject.AddComponent<MeshRenderer>();
-            insert.invitedWindow = TextWindow("InvitedWindow", friends);
+            insert.textField = Kit.Field("FriendCodeField", insert.chatTextWindow, "abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789");
+            insert.invitedWindow = Kit.Notice("InvitedWindow", "", "OkButton", new Window[] { friends }, 12f, 6f);
 
             string[] names = { "InviteSMSButton", "InviteWhatsAppButton", "InviteMailButton", "InviteMessengerButton", "InviteSkypeButton" };
-            Material normal = new Material((Shader)null) { name = "InviteIcon" };
-            Material ghosted = new Material((Shader)null) { name = "InviteIconGhosted" };
+            Material normal = Kit.Material("InviteIcon");
+            Material ghosted = Kit.Material("InviteIconGhosted");
             for (int i = 0; i < names.Length; i++)
             {
                 InviteFriendsButton share = Kit.Button<InviteFriendsButton>(names[i], friends, -12f + 6f * i, 0f);
@@ -42,27 +38,12 @@ namespace Host
                 share.iconGhosted = ghosted;
             }
 
-            // InviteReader refreshes the MatchMaker's list. The MatchMaker is the online part's; one is added
-            // here only while the title holds none.
-            if (Object.FindObjectOfType<MatchMaker>() == null) Kit.Obj("MatchMaker").AddComponent<MatchMaker>();
+            // InviteReader refreshes the MatchMaker's list: the title's one.
+            TitleMatchMaker();
             InviteReader reader = Kit.Add<InviteReader>("InviteReader");
             reader.showFriendAddedWindowOnlyIfThisWindowIsStillVisible = mainMenu;
-            reader.notificationWindow = TextWindow("FriendAddedWindow", title, mainMenu);
+            reader.notificationWindow = Kit.Notice("FriendAddedWindow", "", "OkButton", new Window[] { title, mainMenu }, 12f, 6f);
             reader.text = "/name\nis now your friend";
-        }
-
-        /// <summary>A window with one text, at the top right, and an OK button that opens the given windows.</summary>
-        static TextWindow TextWindow(string name, params Window[] back)
-        {
-            TextWindow window = Kit.Window<TextWindow>(name, 12f, 6f);
-            window.textMesh = Kit.Text(name + "Text", window, 0f, 0f);
-            SwitchButton(name + "OkButton", window, 0f, -2f, back);
-            return window;
-        }
-
-        static void SwitchButton(string name, Window window, float x, float y, params Window[] windows)
-        {
-            Kit.Button<SwitchScreenButton>(name, window, x, y).windows = windows;
         }
     }
 }

@@ -10,7 +10,7 @@ namespace Host
         {
             MatchMaker matchMaker = TitleMatchMaker();
             Window[] menu = { title, mainMenu };
-            Window notReady = Notice("LobbyServerNotReady", "The server is not ready, try again later", menu);
+            Window notReady = Kit.Notice("LobbyServerNotReadyWindow", "The server is not ready, try again later", "BackButton", menu);
 
             // Created inactive: it connects when it is shown, not when the scene loads.
             ConnectingToLobbyWindow connecting = Kit.Window<ConnectingToLobbyWindow>("LobbyConnectingWindow");
@@ -19,13 +19,13 @@ namespace Host
             Window[] lobbyWindows = { connecting };
             title.playerlistWindows = lobbyWindows;
 
-            TextWindow matchWindow = Notice("LobbyMatch", "Starting match...", null);
+            TextWindow matchWindow = Kit.Notice("LobbyMatchWindow", "Starting match...");
             CancelMatchmakingButton cancelMatch = Kit.Button<CancelMatchmakingButton>("LobbyCancelMatchButton", matchWindow, 0f, -3f);
             cancelMatch.matchmaker = matchMaker;
             cancelMatch.windows = lobbyWindows;
             if (matchMaker.matchmakingFailedWindows.Length == 0)
             {
-                matchMaker.matchmakingFailedWindows = new Window[] { Notice("LobbyMatchFailed", "No match, try again later", lobbyWindows) };
+                matchMaker.matchmakingFailedWindows = new Window[] { Kit.Notice("LobbyMatchFailedWindow", "No match, try again later", "BackButton", lobbyWindows) };
             }
 
             LobbyWindow lobby = Kit.Window<LobbyWindow>("LobbyWindow", -8f, 0f);
@@ -68,20 +68,14 @@ namespace Host
                 chat.lines[i] = Kit.Text("Line" + i, chat, 0f, 6f - i);
             }
             Window chatText = Kit.Window<Window>("LobbyChatTextWindow", 8f, -8f);
-            TextField field = Kit.Add<TextField>("LobbyChatTextField", chatText.transform);
-            field.gameObject.AddComponent<MeshRenderer>();
-            field.textMesh = field.gameObject.AddComponent<TextMesh>();
-            field.allowedChars = "abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789 .,!?:;'-()";
-            field.cursors = new string[] { "_", " " };
-            field.minChar = 0;
-            field.maxChar = 40;
+            TextField field = Kit.Field("LobbyChatTextField", chatText, "abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789 .,!?:;'-()", 0, 40);
             ChatLobbyChatButton chatButton = Kit.Button<ChatLobbyChatButton>("LobbyChatButton", chat, 0f, -5f);
             chatButton.textField = field;
             chatButton.chatTextWindow = chatText;
 
-            TextWindow challenge = Notice("LobbyChallenge", "", null);
+            TextWindow challenge = Kit.Notice("LobbyChallengeWindow", "");
             Kit.Button<LobbyDenieChallangeButton>("LobbyDenyButton", challenge, 0f, -3f);
-            TextWindow inviteInfo = Notice("LobbyInviteInfo", "", null);
+            TextWindow inviteInfo = Kit.Notice("LobbyInviteInfoWindow", "");
             Kit.Button<LobbyCancelChallangeButton>("LobbyCancelChallengeButton", inviteInfo, 0f, -3f);
             challenge.transform.localPosition = inviteInfo.transform.localPosition = chat.transform.localPosition;
 
@@ -91,12 +85,12 @@ namespace Host
             connecting.inviteInfoWindow = inviteInfo;
             connecting.challangingWindows = new Window[] { inviteInfo };
             connecting.matchStartedWindows = new Window[] { matchWindow };
-            connecting.connectionFailedWindows = new Window[] { Notice("LobbyConnectionFailed", "Could not connect to the lobby", menu) };
-            connecting.disconnectWindows = new Window[] { Notice("LobbyDisconnected", "Disconnected from the lobby", menu) };
-            connecting.waitForServerWindows = new Window[] { Notice("LobbyWaitForServer", "Waiting for the server...", menu) };
+            connecting.connectionFailedWindows = new Window[] { Kit.Notice("LobbyConnectionFailedWindow", "Could not connect to the lobby", "BackButton", menu) };
+            connecting.disconnectWindows = new Window[] { Kit.Notice("LobbyDisconnectedWindow", "Disconnected from the lobby", "BackButton", menu) };
+            connecting.waitForServerWindows = new Window[] { Kit.Notice("LobbyWaitForServerWindow", "Waiting for the server...", "BackButton", menu) };
 
             // The main menu's online entries: each warns once, then does what its button does.
-            ShowLobbyButton showLobby = Kit.Button<ShowLobbyButton>("ShowLobbyButton", Notice("LobbyFriendlyWarning", "Friendly matches: challenge the players in the lobby", null), 0f, -3f);
+            ShowLobbyButton showLobby = Kit.Button<ShowLobbyButton>("ShowLobbyButton", Kit.Notice("LobbyFriendlyWarningWindow", "Friendly matches: challenge the players in the lobby"), 0f, -3f);
             showLobby.matchmaker = matchMaker;
             showLobby.overrideLastWindows = false;
             showLobby.lobbyWindows = lobbyWindows;
@@ -107,24 +101,12 @@ namespace Host
             friendly.warningWindows = new Window[] { showLobby.transform.parent.GetComponent<Window>() };
             friendly.serverNotReadyWindow = showLobby.serverNotReadyWindow;
 
-            TextWindow tournamentWarning = Notice("LobbyTournamentWarning", "Tournament: you play the first player who is free", menu);
+            TextWindow tournamentWarning = Kit.Notice("LobbyTournamentWarningWindow", "Tournament: you play the first player who is free", "BackButton", menu);
             ShowTournamentWarningButton tournament = Kit.Button<ShowTournamentWarningButton>("OnlineTournamentButton", mainMenu, 0f, -4.5f);
             tournament.matchmaker = matchMaker;
             tournament.button = Matchmaking("TournamentMatchmakingButton", tournamentWarning, 0f, -5f, matchMaker, matchWindow, notReady);
             tournament.warningWindows = new Window[] { tournamentWarning };
             tournament.serverNotReadyWindow = showLobby.serverNotReadyWindow;
-        }
-
-        /// <summary>A window with one text and, given where to go back to, a button that goes there.</summary>
-        private static TextWindow Notice(string name, string text, Window[] back)
-        {
-            TextWindow window = Kit.Window<TextWindow>(name + "Window");
-            window.textMesh = Kit.Text("Text", window, 0f, 0f, text);
-            if (back != null)
-            {
-                Kit.Button<SwitchScreenButton>(name + "BackButton", window, 4f, -3f).windows = back;
-            }
-            return window;
         }
 
         private static MatchmakingButton Matchmaking(string name, Window window, float x, float y, MatchMaker matchMaker, TextWindow matchWindow, Window notReady)

@@ -70,21 +70,14 @@ namespace Host
         private static void TitleTwoPlayers(Window mainMenu, Window[] menu, MatchMaker matchMaker)
         {
             Window window = Kit.Window<Window>("TwoPlayersWindow");
-            Back("TwoPlayersBackButton", window, menu);
+            Kit.Switch("TwoPlayersBackButton", window, 12f, -6f, menu);
             SceneID[] scenes = { SceneID.LocalMultiplayerScene1, SceneID.LocalMultiplayerScene3, SceneID.LocalMultiplayerScene6 };
             int[] knights = { 1, 3, 6 };
             for (int i = 0; i < 3; i++)
             {
-                StartGameButton button = Kit.Button<StartGameButton>("TwoPlayers" + knights[i] + "Button", window, -5f + 5f * i, 2f);
-                button.matchMaker = matchMaker;
-                button.matchType = MatchType.offlineMultiPlayer;
-                button.numSoldiers = knights[i];
-                button.sceneID = scenes[i];
-                button.checkIfUnlocked = knights[i] > 1;
-                button.lockIcon = Kit.Obj("LockIcon", button.transform);
-                button.lockIcon.SetActive(false);
+                StartButton("TwoPlayers" + knights[i] + "Button", window, -5f + 5f * i, matchMaker, MatchType.offlineMultiPlayer, knights[i], scenes[i], knights[i] > 1);
             }
-            Kit.Button<SwitchScreenButton>("TwoPlayersButton", mainMenu, -13f, 1.5f).windows = new Window[] { window };
+            Kit.Switch("TwoPlayersButton", mainMenu, -13f, 1.5f, window);
         }
     }
 }

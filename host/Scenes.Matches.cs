@@ -126,8 +126,7 @@ namespace Host
             manager.timer1 = MakeTimer("Timer1", 15f);
             manager.Cover = Kit.Obj("Cover", null, guiCam.transform.position.x, 0f);
             manager.Cover.AddComponent<MeshRenderer>();
-            manager.CoverWindow = Kit.Window<Window>("CoverWindow");
-            Kit.Text("CoverText", manager.CoverWindow, 0f, 0f, "Get ready!");
+            manager.CoverWindow = Kit.Notice("CoverWindow", "Get ready!");
             manager.leftMessageWindow = Message("LeftMessageWindow", -10f);
             manager.rightMessageWindow = Message("RightMessageWindow", 10f);
             Kit.Add<SleepTimer>("SleepTimer").time = 8f;
@@ -251,8 +250,8 @@ namespace Host
             homeBase.lifeBar = Kit.Add<Bar>(name + "Bar", homeBase.transform, 0f, 2.2f);
             homeBase.lifeBar.fill = Kit.Obj("Fill", homeBase.lifeBar.transform).transform;
             homeBase.flagRenderer = Kit.Add<MeshRenderer>(name + "Flag", homeBase.transform, 0f, 2f);
-            homeBase.friendlyflag = new Material((Shader)null) { name = "FriendlyFlag" };
-            homeBase.enemyflag = new Material((Shader)null) { name = "EnemyFlag" };
+            homeBase.friendlyflag = Kit.Material("FriendlyFlag");
+            homeBase.enemyflag = Kit.Material("EnemyFlag");
             homeBase.damagedEffect = Kit.Effect(name + "DamagedEffect");
             return homeBase;
         }
@@ -288,8 +287,7 @@ namespace Host
         /// <summary>A window that starts hidden, with a text and a button that closes it.</summary>
         private static Window Dialog(string name, string text)
         {
-            Window window = Kit.Window<Window>(name);
-            Kit.Text(name + "Text", window, 0f, 1f, text);
+            Window window = Kit.Notice(name, text);
             ShowHideWindowButton close = Kit.Button<ShowHideWindowButton>(name + "CloseButton", window, 3f, -2f);
             close.window = window;
             close.action = ShowHideWindowButton.VisibleAction.Hide;
@@ -338,21 +336,13 @@ namespace Host
             start.teamSelector = team;
             start.matchType = MatchType.offlineSinglePlayer;
             start.matchMaker = matchMaker;
-            Window locked = Kit.Window<Window>("UnlockMoreSoldiersWindow");
-            Kit.Text("UnlockMoreSoldiersText", locked, 0f, 2f, "Win the level before to rescue more knights");
-            Back("UnlockMoreSoldiersBackButton", locked, new Window[] { levels });
-            Back("TeamSelectorBackButton", team, new Window[] { levels });
-            Back("LevelsBackButton", levels, menu);
+            Window locked = Kit.Notice("UnlockMoreSoldiersWindow", "Win the level before to rescue more knights", "BackButton", new Window[] { levels });
+            Kit.Switch("TeamSelectorBackButton", team, 12f, -6f, levels);
+            Kit.Switch("LevelsBackButton", levels, 12f, -6f, menu);
             for (int level = 1; level <= 6; level++)
             {
-                StartGameButton button = Kit.Button<StartGameButton>("Level" + level + "Button", levels, -12.5f + 5f * (level - 1), 2f);
-                button.matchMaker = matchMaker;
-                button.matchType = MatchType.offlineSinglePlayer;
-                button.numSoldiers = level;
-                button.sceneID = SceneID.LocalSingleplayerScene1 + level - 1;
-                button.checkIfUnlocked = true;
-                button.lockIcon = Kit.Obj("LockIcon", button.transform);
-                button.lockIcon.SetActive(false);
+                StartGameButton button = StartButton("Level" + level + "Button", levels, -12.5f + 5f * (level - 1), matchMaker,
+                    MatchType.offlineSinglePlayer, level, SceneID.LocalSingleplayerScene1 + level - 1, true);
                 button.soldierSelectorWindows = new Window[] { team };
                 button.unlockMoreSoldiersWindows = new Window[] { locked };
             }
@@ -361,10 +351,18 @@ namespace Host
             TitleTwoPlayers(mainMenu, menu, matchMaker);
         }
 
-        /// <summary>A button that switches to the given windows (a way back).</summary>
-        private static void Back(string name, Window window, Window[] to)
+        /// <summary>A button that starts a match of that many knights a side in that scene, with a lock icon.</summary>
+        private static StartGameButton StartButton(string name, Window window, float x, MatchMaker matchMaker, MatchType type, int knights, SceneID scene, bool checkIfUnlocked)
         {
-            Kit.Button<SwitchScreenButton>(name, window, 12f, -6f).windows = to;
+            StartGameButton button = Kit.Button<StartGameButton>(name, window, x, 2f);
+            button.matchMaker = matchMaker;
+            button.matchType = type;
+            button.numSoldiers = knights;
+            button.sceneID = scene;
+            button.checkIfUnlocked = checkIfUnlocked;
+            button.lockIcon = Kit.Obj("LockIcon", button.transform);
+            button.lockIcon.SetActive(false);
+            return button;
         }
     }
 }

@@ -15,7 +15,7 @@ namespace Host
             Warning<ShowMultiPlayerWarningButton>("MultiPlayer", mainMenu, 1.5f, "TwoPlayersButton", "Two players take turns on this device.");
 
             Window options = Kit.Window<Window>("OptionsWindow");
-            Kit.Button<SwitchScreenButton>("OptionsButton", mainMenu, -6f, 0f).windows = new Window[] { title, options };
+            Kit.Switch("OptionsButton", mainMenu, -6f, 0f, title, options);
             Kit.Button<ReturnButton>("OptionsBackButton", options, 0f, -6f);
             Kit.Button<MuteSingleSourceButton>("MusicButton", options, -6f, 4f).audioSource =
                 Object.FindObjectOfType<BackgroundMusic>().GetComponent<AudioSource>();
@@ -60,8 +60,7 @@ namespace Host
         static void Warning<T>(string name, Window mainMenu, float y, string target, string text) where T : SwitchScreenButton
         {
             Button button = Commands.Find(target).GetComponent<Button>();
-            Window warning = Kit.Window<Window>(name + "WarningWindow");
-            Kit.Text(name + "WarningText", warning, 0f, 2f, text);
+            Window warning = Kit.Notice(name + "WarningWindow", text);
             T ok = Kit.Button<T>(name + "WarningOkButton", warning, 0f, -3f);
             T entry = Kit.Button<T>(name + "Button", mainMenu, -6f, y);
             foreach (T b in new[] { ok, entry })

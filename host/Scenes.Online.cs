@@ -18,11 +18,7 @@ namespace Host
             feed.lines = Enumerable.Range(0, 10).Select(i => Kit.Text("EventLine" + i, feed, 0f, 4f - 0.8f * i)).ToArray();
             feed.numConnectedPlayers = Kit.Text("NumConnectedPlayers", feed, 0f, 5f);
             Window chatWindow = Kit.Window<Window>("EventLobbyChatWindow", 6f, -5f);
-            TextField field = Kit.Add<TextField>("EventLobbyTextField", chatWindow.transform);
-            field.cursors = new string[] { "_", " " };
-            field.minChar = 0;
-            field.maxChar = 60;
-            field.textMesh = field.gameObject.AddComponent<TextMesh>();
+            TextField field = Kit.Field("EventLobbyTextField", chatWindow, "", 0, 60);
             EventLobbyChatButton chat = Kit.Button<EventLobbyChatButton>("EventLobbyChatButton", feed, 0f, -4f);
             chat.chatTextWindow = chatWindow;
             chat.textField = field;
@@ -53,8 +49,7 @@ namespace Host
             logic.playerNameTextMeshs = m.playerNames;
             logic.enemyNameTextMeshs = m.enemyNames;
             logic.timeOverWindow = m.timeOver;
-            Window waiting = Kit.Window<Window>("WaitForReplayWindow");
-            Kit.Text("WaitForReplayText", waiting, 0f, 0f, "Waiting for the other player");
+            Window waiting = Kit.Notice("WaitForReplayWindow", "Waiting for the other player");
             waiting.gameObject.SetActive(false);
             logic.replayWindows = new Window[] { waiting };
 
@@ -62,12 +57,7 @@ namespace Host
             Window chatWindow = Kit.Window<Window>("ChatTextWindow", 0f, 5f);
             ChatButton chat = Kit.Button<ChatButton>("ChatButton", chatWindow, 0f, 0f);
             chat.chatTextWindow = chatWindow;
-            chat.textField = Kit.Add<TextField>("ChatTextField", m.gameUI.transform);
-            chat.textField.gameObject.AddComponent<MeshRenderer>();
-            chat.textField.textMesh = chat.textField.gameObject.AddComponent<TextMesh>();
-            chat.textField.cursors = new string[] { "_", " " };
-            chat.textField.minChar = 0;
-            chat.textField.maxChar = 40;
+            chat.textField = Kit.Field("ChatTextField", m.gameUI, "", 0, 40);
             chat.textField.gameObject.SetActive(false);
             chatWindow.gameObject.SetActive(false);
             foreach (bool left in new[] { true, false })

@@ -21,13 +21,12 @@ namespace Host
             Window[] menu = { title, mainMenu };
             Kit.Add<ItemStore>("ItemStore").GotCoinsEffect = Kit.Effect("GotGemsEffect");
 
-            Window gemShop = Kit.Window<Window>("GemShopWindow");
-            Kit.Text("GemShopText", gemShop, 0f, 2f, "Gem packs are bought in the store");
+            Window gemShop = Kit.Notice("GemShopWindow", "Gem packs are bought in the store");
             Kit.Button<RedeemCoinsAndGoBackButton>("RedeemGemsButton", gemShop, 0f, -8f);
             Window[] gemShopWindows = { gemShop };
             PaymentAvailableCheckButton gemStore = Kit.Button<PaymentAvailableCheckButton>("GemStoreButton", mainMenu, -13f, -3f);
             gemStore.windows = gemShopWindows;
-            gemStore.warningWindows = new Window[] { SocialNotice("StoreNotReadyWindow", "The store is not available", menu) };
+            gemStore.warningWindows = new Window[] { Kit.Notice("StoreNotReadyWindow", "The store is not available", "BackButton", menu) };
             Kit.Button<OpenShopButton>("ShopButton", mainMenu, -13f, -4.5f).sceneID = SceneID.TitleScene;
 
             SoldierDisplay knights = Inactive<SoldierDisplay>("KnightsWindow");
@@ -64,7 +63,7 @@ namespace Host
             back.soldierDisplay = next.soldierDisplay = knights;
             back.otherButton = next;
             next.otherButton = back;
-            SocialBack("KnightsBackButton", knights, menu);
+            Kit.Switch("KnightsBackButton", knights, 0f, -8f, menu);
 
             items.effekt = Kit.Text("ItemEffectText", items, -6f, 6f);
             items.mass = Kit.Text("ItemWeightText", items, 0f, 6f);
@@ -106,8 +105,7 @@ namespace Host
             buy.gemShopWindows = gemShopWindows;
             buy.itemDisplay = items;
             buy.purchaseDisplay = purchase;
-            SwitchScreenButton itemsBack = Kit.Button<SwitchScreenButton>("ItemsBackButton", items, 6f, -8f);
-            itemsBack.windows = knightWindows;
+            SwitchScreenButton itemsBack = Kit.Switch("ItemsBackButton", items, 6f, -8f, knightWindows);
             items.windowButtons = new Button[] { buy, itemsBack };
 
             purchase.questionText = Kit.Text("PurchaseQuestionText", purchase, 0f, 2f);
@@ -116,7 +114,7 @@ namespace Host
             confirm.AfterPurchaseWindow = knightWindows;
             confirm.BuyCoinsWindow = gemShopWindows;
             confirm.buyEffect = Kit.Effect("BuyEffect").gameObject;
-            Kit.Button<SwitchScreenButton>("CancelBuyButton", purchase, 6f, -8f).windows = itemWindows;
+            Kit.Switch("CancelBuyButton", purchase, 6f, -8f, itemWindows);
         }
 
         /// <summary>A window that wakes (and shows) when first switched to, not when the scene is built.</summary>

@@ -9,7 +9,7 @@ namespace Host
         static partial void TitleSocial(TitleScreenWindow title, Window mainMenu)
         {
             Window[] menu = { title, mainMenu };
-            Window[] notSignedIn = { SocialNotice("SocialNotAvailableWindow", "Not signed in to the social service", menu) };
+            Window[] notSignedIn = { Kit.Notice("SocialNotAvailableWindow", "Not signed in to the social service", "BackButton", menu) };
 
             AchievementsWindow achievementsWindow = Kit.Window<AchievementsWindow>("AchievementsWindow");
             SimpleAchievements achievements = achievementsWindow.gameObject.AddComponent<SimpleAchievements>();
@@ -27,7 +27,7 @@ namespace Host
                 achievements.rewardButtons[i] = Kit.Button<CollectRevardButton>(id + "Reward", achievementsWindow, 6f, 5f - 2f * i);
             }
             achievementsWindow.achievements = achievements;
-            SocialBack("AchievementsBackButton", achievementsWindow, menu);
+            Kit.Switch("AchievementsBackButton", achievementsWindow, 0f, -8f, menu);
 
             LeaderboardWindow leaderboardWindow = Kit.Window<LeaderboardWindow>("LeaderboardWindow");
             SimpleLeaderboard leaderboard = leaderboardWindow.gameObject.AddComponent<SimpleLeaderboard>();
@@ -41,10 +41,10 @@ namespace Host
                 leaderboard.nameTextMeshes[i].gameObject.AddComponent<MeshRenderer>();
                 leaderboard.scoreTextMeshes[i].gameObject.AddComponent<MeshRenderer>();
             }
-            leaderboard.defaultMaterial = new Material((Shader)null) { name = "LeaderboardDefault" };
-            leaderboard.playerScoreMaterial = new Material((Shader)null) { name = "LeaderboardPlayer" };
+            leaderboard.defaultMaterial = Kit.Material("LeaderboardDefault");
+            leaderboard.playerScoreMaterial = Kit.Material("LeaderboardPlayer");
             leaderboardWindow.leaderboard = leaderboard;
-            leaderboardWindow.loadingLeaderboardFailedWindows = new Window[] { SocialNotice("LeaderboardFailedWindow", "The leaderboard could not be loaded", menu) };
+            leaderboardWindow.loadingLeaderboardFailedWindows = new Window[] { Kit.Notice("LeaderboardFailedWindow", "The leaderboard could not be loaded", "BackButton", menu) };
             SimpleLeaderboardNextPrevButton previous = Kit.Button<SimpleLeaderboardNextPrevButton>("LeaderboardPreviousButton", leaderboardWindow, -12f, -5f);
             previous.leaderboard = leaderboard;
             previous.direction = LoadDirection.previous;
@@ -54,7 +54,7 @@ namespace Host
             next.leaderboard = leaderboard;
             next.direction = LoadDirection.next;
             Kit.Button<SimpleLeaderboardRefreshButton>("LeaderboardRefreshButton", leaderboardWindow, 12f, -5f).leaderboard = leaderboard;
-            SocialBack("LeaderboardBackButton", leaderboardWindow, menu);
+            Kit.Switch("LeaderboardBackButton", leaderboardWindow, 0f, -8f, menu);
 
             ProfileWindow profile = Kit.Window<ProfileWindow>("ProfileWindow");
             profile.playerName = Kit.Text("ProfileName", profile, 0f, 5f);
@@ -62,7 +62,7 @@ namespace Host
             profile.matcheslost = Kit.Text("ProfileLost", profile, 0f, 1f);
             profile.league = Kit.Text("ProfileLeague", profile, 0f, -1f);
             profile.score = Kit.Text("ProfileScore", profile, 0f, -3f);
-            SocialBack("ProfileBackButton", profile, menu);
+            Kit.Switch("ProfileBackButton", profile, 0f, -8f, menu);
 
             AchievementsUIButton openAchievements = Kit.Button<AchievementsUIButton>("AchievementsButton", mainMenu, 13f, 3f);
             openAchievements.windows = new Window[] { achievementsWindow };
@@ -74,20 +74,6 @@ namespace Host
             ShowProfileButton openProfile = Kit.Button<ShowProfileButton>("ProfileButton", mainMenu, 13f, -1.5f);
             openProfile.windows = new Window[] { profile };
             openProfile.errorWindows = notSignedIn;
-        }
-
-        /// <summary>A window with one line of text and a button back to the menu.</summary>
-        private static Window SocialNotice(string name, string text, Window[] menu)
-        {
-            Window notice = Kit.Window<Window>(name);
-            Kit.Text(name + "Text", notice, 0f, 2f, text);
-            SocialBack(name + "BackButton", notice, menu);
-            return notice;
-        }
-
-        private static void SocialBack(string name, Window window, Window[] menu)
-        {
-            Kit.Button<SwitchScreenButton>(name, window, 0f, -8f).windows = menu;
         }
     }
 }

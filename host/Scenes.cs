@@ -48,17 +48,14 @@ namespace Host
             Kit.Manager<Friendlist>();
             SoldierHead heads = Kit.Obj("SoldierHead").AddComponent<SoldierHead>();
             heads.friendlySoldierHeadMaterials = new Material[6];
-            for (int i = 0; i < 6; i++) heads.friendlySoldierHeadMaterials[i] = new Material((Shader)null) { name = "FriendlyHead" + i };
-            heads.enemySoldierHeadMaterials = new Material[] { new Material((Shader)null) { name = "EnemyHead" } };
+            for (int i = 0; i < 6; i++) heads.friendlySoldierHeadMaterials[i] = Kit.Material("FriendlyHead" + i);
+            heads.enemySoldierHeadMaterials = new Material[] { Kit.Material("EnemyHead") };
             Kit.Manager<BackgroundMusic>().GetComponent<AudioSource>().clip = Kit.Clip("music");
             Kit.Obj("QuitOnLoseFocus").AddComponent<QuitOnLoseFocus>();
             Kit.Obj("CustomUrlSchemeAndroid").AddComponent<CustomUrlSchemeAndroid>();
 
             Window nameWindow = Kit.Window<Window>("NameWindow");
-            TextField field = Kit.Add<TextField>("TextField", nameWindow.transform, 0f, 2f);
-            field.allowedChars = "abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789 ";
-            field.cursors = new string[] { "_", " " };
-            field.textMesh = field.gameObject.AddComponent<TextMesh>();
+            TextField field = Kit.Field("TextField", nameWindow, "abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789 ", y: 2f);
             Kit.Button<TextFieldToggle>("TextFieldToggle", nameWindow, 0f, 2f).textField = field;
             Kit.Button<SaveNameButton>("SaveNameButton", nameWindow, 0f, -2f).textField = field;
             InitFriends();

@@ -128,7 +128,7 @@ namespace Game.Tests
             second.Disconnect();
             Enter(NewClient("Bob"), "Lobby", "Tournament");
             Enter(NewClient("Carl"), "Lobby", "Tournament");
-            Step("LobbyDisconnectedBackButton");
+            Step("LobbyDisconnectedWindowBackButton");
             Step("OnlineFriendlyButton");
             Assert.True(Shown("LobbyConnectionFailedWindow"));
             Assert.Equal(ConnectionState.disconnected, Lobby.GetConnectionState());
@@ -148,10 +148,10 @@ namespace Game.Tests
             Assert.True(Shown("LobbyWaitForServerWindow"));
             Assert.Equal(ConnectionState.connecting, Lobby.GetConnectionState());
 
-            Step("LobbyWaitForServerBackButton");
+            Step("LobbyWaitForServerWindowBackButton");
             Step("OnlineFriendlyButton");
             Assert.True(Shown("LobbyServerNotReadyWindow"));
-            Step("LobbyServerNotReadyBackButton");
+            Step("LobbyServerNotReadyWindowBackButton");
             Step("OnlineTournamentButton");
             Assert.True(Shown("LobbyServerNotReadyWindow"));
             // EventLobbyWindow.Start connects the event feed with no client here and throws; nothing else does.
