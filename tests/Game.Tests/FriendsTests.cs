@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Host;
@@ -17,17 +16,7 @@ namespace Game.Tests
             PlayerPrefs.SetString("UrlQuery", url.Split('?')[1]);
         }
 
-        private static T Get<T>(string name) where T : Component { return Commands.Find(name).GetComponent<T>(); }
-
         private static string[] Friends() { return Friendlist.GetFriendlist().Select(f => f.name + "|" + f.id).ToArray(); }
-
-        private static List<SaveableGame> GamesBetween(string a, string b)
-        {
-            List<SaveableGame> games = null;
-            SaveableGame.LoadAllGamesWithPlayers(PlayerIOManager.client, a, b, g => games = g);
-            Run(0.1f);
-            return games;
-        }
 
         /// <summary>From the title (its menu sliding in) to the friends window, there to be clicked.</summary>
         private static void OpenFriends()
@@ -114,7 +103,7 @@ namespace Game.Tests
             string alice = AliceThenBob();
             string bob = LocalPlayer.ID;
             OpenFriends();
-            Assert.Equal("My Code: " + bob, Get<TextMesh>("InviteCodeText").text);
+            Assert.Equal("My Code: " + bob, Text("InviteCodeText"));
 
             Click("InsertFriendCodeButton");
             Type(alice.ToLowerInvariant());
@@ -124,8 +113,8 @@ namespace Game.Tests
             Assert.True(game.Friends);
             Assert.Equal("<pending>", game.Player1Name);
             Assert.Equal(SceneID.OnlineMultiplayerScene, game.Scene);
-            Assert.True(Get<TextWindow>("InvitedWindow").IsBecomingVisible() || Get<TextWindow>("InvitedWindow").IsVisible());
-            Assert.Equal("Player\n" + alice + "\nhas been invited", Get<TextMesh>("InvitedWindowText").text);
+            Assert.True(Shown("InvitedWindow"));
+            Assert.Equal("Player\n" + alice + "\nhas been invited", Text("InvitedWindowText"));
             AssertNoExceptions();
         }
 
@@ -201,7 +190,7 @@ namespace Game.Tests
             Assert.True(game.Friends);
             Assert.Equal("Alice", game.Player1Name);
             Assert.True(Get<TextWindow>("FriendAddedWindow").IsVisible());
-            Assert.Equal("Alice\nis now your friend", Get<TextMesh>("FriendAddedWindowText").text);
+            Assert.Equal("Alice\nis now your friend", Text("FriendAddedWindowText"));
 
             // Alice's next start finds the friendly game and adds Bob.
             UsePrefs("prefs.json");

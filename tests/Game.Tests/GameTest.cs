@@ -1,10 +1,12 @@
 // The base of the tests: each test starts from a fresh engine, fresh static state of the scripts, and its own
 // prefs file and server folder in a temporary directory.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Reflection.Emit;
+using PlayerIOClient;
 using UnityEngine;
 using Xunit;
 
@@ -78,6 +80,42 @@ namespace Game.Tests
         }
 
         protected static void Run(float seconds) { Engine.Run(seconds, Host.Program.FrameTime); }
+
+        /// <summary>Steps frames until done (at most the given seconds); whether it got done.</summary>
+        protected static bool RunUntil(Func<bool> done, float seconds = 30f)
+        {
+            for (float t = 0f; t < seconds && !done(); t += Host.Program.FrameTime) Engine.Step(Host.Program.FrameTime);
+            return done();
+        }
+
+        /// <summary>Starts a call of the server and runs frames until its callback answers.</summary>
+        protected static T Answer<T>(Action<Action<T>> call)
+        {
+            T got = default(T);
+            bool done = false;
+            call(value => { got = value; done = true; });
+            for (int i = 0; i < 120 && !done; i++) Engine.Step(Host.Program.FrameTime);
+            Assert.True(done, "no answer");
+            return got;
+        }
+
+        /// <summary>The test's own client: a user registered (or signed in) straight with the server stand-in.</summary>
+        protected static Client NewClient(string name, string password = "pw", bool register = true)
+        {
+            if (!register) return Answer<Client>(cb => PlayerIO.QuickConnect.SimpleConnect("game", name, password, cb, e => Assert.Fail(e.Message)));
+            return Answer<Client>(cb => PlayerIO.QuickConnect.SimpleRegister("game", name, password, null, cb, e => Assert.Fail(e.Message)));
+        }
+
+        protected static List<SaveableGame> GamesBetween(string one, string other)
+        {
+            return Answer<List<SaveableGame>>(cb => SaveableGame.LoadAllGamesWithPlayers(PlayerIOManager.client, one, other, cb));
+        }
+
+        protected static T Get<T>(string name) where T : Component { return Host.Commands.Find(name).GetComponent<T>(); }
+
+        protected static string Text(string name) { return Get<TextMesh>(name).text; }
+
+        protected static bool Clickable(string name) { return Get<Button>(name).Clickable; }
 
         protected static void Click(string name)
         {

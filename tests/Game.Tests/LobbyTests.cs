@@ -22,15 +22,6 @@ namespace Game.Tests
 
         private static string Me { get { return PlayerIOManager.client.ConnectUserId; } }
 
-        private static Client NewClient(string name, string password = "pw", bool register = true)
-        {
-            Client client = null;
-            if (register) PlayerIO.QuickConnect.SimpleRegister("game", name, password, null, c => client = c, e => Assert.Fail(e.Message));
-            else PlayerIO.QuickConnect.SimpleConnect("game", name, password, c => client = c, e => Assert.Fail(e.Message));
-            Run(0.1f);
-            return client;
-        }
-
         private static Connection Enter(Client client, string roomId = "Lobby", string roomType = "Lobby", List<string> heard = null)
         {
             Connection con = null;
@@ -66,11 +57,10 @@ namespace Game.Tests
             Run(0.2f);
         }
 
-        private static bool Shown(string window) { return Window.ShownWindows.Any(w => w.name == window); }
+        /// <summary>Whether the window is in the list of shown windows (those hiding stay there until hidden).</summary>
+        private static bool Listed(string window) { return Window.ShownWindows.Any(w => w.name == window); }
 
-        private static T Get<T>(string name) { return Host.Commands.Find(name).GetComponent<T>(); }
 
-        private static string Text(string window) { return Get<TextWindow>(window).textMesh.text; }
 
         private static LobbyButton PlayerButton(int i) { return Get<LobbyButton>("LobbyPlayerButton" + i); }
 
@@ -115,14 +105,14 @@ namespace Game.Tests
             CreatePlayer("Alice");
             OpenLobby();
             Assert.Equal(ConnectionState.connected, Lobby.GetConnectionState());
-            Assert.True(Shown("LobbyChatWindow") && Shown("LobbyWindow"));
-            Assert.False(Shown("LobbyConnectingWindow"));
+            Assert.True(Listed("LobbyChatWindow") && Listed("LobbyWindow"));
+            Assert.False(Listed("LobbyConnectingWindow"));
 
             // The same player joins from another device: the server drops this connection.
             Connection second = Enter(NewClient(LocalPlayer.ID, LocalPlayer.Password, false));
             Run(2f);
             Assert.Equal(ConnectionState.disconnected, Lobby.GetConnectionState());
-            Assert.True(Shown("LobbyDisconnectedWindow"));
+            Assert.True(Listed("LobbyDisconnectedWindow"));
 
             // A room of that name that takes nobody more: joining it fails.
             second.Disconnect();
@@ -130,7 +120,7 @@ namespace Game.Tests
             Enter(NewClient("Carl"), "Lobby", "Tournament");
             Step("LobbyDisconnectedWindowBackButton");
             Step("OnlineFriendlyButton");
-            Assert.True(Shown("LobbyConnectionFailedWindow"));
+            Assert.True(Listed("LobbyConnectionFailedWindow"));
             Assert.Equal(ConnectionState.disconnected, Lobby.GetConnectionState());
             AssertNoExceptions();
         }
@@ -145,15 +135,15 @@ namespace Game.Tests
             TitleScreenWindow.showOnMenu = showOnMenu.playerlist;
             Run(8f);
             Assert.False(PlayerIOManager.IsReady());
-            Assert.True(Shown("LobbyWaitForServerWindow"));
+            Assert.True(Listed("LobbyWaitForServerWindow"));
             Assert.Equal(ConnectionState.connecting, Lobby.GetConnectionState());
 
             Step("LobbyWaitForServerWindowBackButton");
             Step("OnlineFriendlyButton");
-            Assert.True(Shown("LobbyServerNotReadyWindow"));
+            Assert.True(Listed("LobbyServerNotReadyWindow"));
             Step("LobbyServerNotReadyWindowBackButton");
             Step("OnlineTournamentButton");
-            Assert.True(Shown("LobbyServerNotReadyWindow"));
+            Assert.True(Listed("LobbyServerNotReadyWindow"));
             // EventLobbyWindow.Start connects the event feed with no client here and throws; nothing else does.
             Assert.Single(Debug.Lines, l => l.StartsWith("Exception: "));
         }
@@ -210,17 +200,17 @@ namespace Game.Tests
             Other bob = Join("Bob");
             Step("LobbyPlayerButton0");
             Assert.Contains("Message CHALLENGE(\"" + Me + "\", \"" + bob.Id + "\", \"Alice\")", bob.Heard);
-            Assert.False(Shown("LobbyInviteInfoWindow"));
+            Assert.False(Listed("LobbyInviteInfoWindow"));
             Send(bob, "CHALLENGE_RECEIVED", bob.Id, Me);
             Run(2f);
-            Assert.True(Shown("LobbyInviteInfoWindow"));
-            Assert.Equal("You sent a challenge to " + System.Environment.NewLine + "Bob", Text("LobbyInviteInfoWindow"));
+            Assert.True(Listed("LobbyInviteInfoWindow"));
+            Assert.Equal("You sent a challenge to " + System.Environment.NewLine + "Bob", Text("LobbyInviteInfoWindowText"));
             Assert.Equal(new[] { bob.Id }, Lobby.GetListOfChallengedPlayers());
 
             // He starts it: we make the match room as player 0, he joins it as player 1.
             Send(bob, "START", bob.Id, Me);
             Run(1f);
-            Assert.True(Shown("LobbyMatchWindow"));
+            Assert.True(Listed("LobbyMatchWindow"));
             Assert.False(Lobby.GetVisibility());
             Assert.True(MatchMaker.Instance.IsMatchMaking());
             Other match = Listen(bob.Client, Me + bob.Id, "Tournament");
@@ -241,7 +231,7 @@ namespace Game.Tests
             Click("BackToTitleScreenButton");
             Run(6f);
             Step("OnlineFriendlyButton");
-            Assert.True(Shown("LobbyWindow") && Lobby.GetVisibility());
+            Assert.True(Listed("LobbyWindow") && Lobby.GetVisibility());
             Assert.Equal("Message PLAYER_INFO(\"" + Me + "\", \"Alice\", True, False)", bob.Heard.Last(h => h.StartsWith("Message PLAYER_INFO")));
             AssertNoExceptions();
         }
@@ -261,8 +251,8 @@ namespace Game.Tests
             Send(bob, "CHALLENGE", bob.Id, Me, "Bob");
             Run(2f);
             Assert.Contains("Message CHALLENGE_RECEIVED(\"" + Me + "\", \"" + bob.Id + "\")", bob.Heard);
-            Assert.True(Shown("LobbyChallengeWindow") && Shown("LobbyWindow"));
-            Assert.Equal("Bob challenges you", Text("LobbyChallengeWindow"));
+            Assert.True(Listed("LobbyChallengeWindow") && Listed("LobbyWindow"));
+            Assert.Equal("Bob challenges you", Text("LobbyChallengeWindowText"));
             Assert.Equal(new[] { true, false }, new[] { PlayerButton(0).Clickable, PlayerButton(1).Clickable });
             Assert.Contains("Message PLAYER_INFO(\"" + Me + "\", \"Alice\", True, True)", carl.Heard);
             Send(carl, "CHALLENGE", carl.Id, Me, "Carl");
@@ -271,14 +261,14 @@ namespace Game.Tests
             // We deny it: he hears so and we are back in the lobby.
             Step("LobbyDenyButton");
             Assert.Contains("Message CANCEL(\"" + Me + "\", \"" + bob.Id + "\")", bob.Heard);
-            Assert.True(Shown("LobbyChatWindow") && Shown("LobbyWindow"));
+            Assert.True(Listed("LobbyChatWindow") && Listed("LobbyWindow"));
 
             // He challenges again and withdraws it.
             Send(bob, "CHALLENGE", bob.Id, Me, "Bob");
             Run(2f);
             Send(bob, "CANCEL", bob.Id, Me);
             Run(2f);
-            Assert.True(Shown("LobbyChatWindow") && !Shown("LobbyChallengeWindow"));
+            Assert.True(Listed("LobbyChatWindow") && !Listed("LobbyChallengeWindow"));
 
             // We challenge Carl and withdraw it; then Carl is busy elsewhere and refuses.
             Step("LobbyPlayerButton1");
@@ -286,11 +276,11 @@ namespace Game.Tests
             Run(2f);
             Step("LobbyCancelChallengeButton");
             Assert.Contains("Message CANCEL(\"" + Me + "\", \"" + carl.Id + "\")", carl.Heard);
-            Assert.True(Shown("LobbyChatWindow"));
+            Assert.True(Listed("LobbyChatWindow"));
             Step("LobbyPlayerButton1");
             Send(carl, "BUSY", carl.Id, Me);
             Run(2f);
-            Assert.Equal("try again later", Text("LobbyInviteInfoWindow"));
+            Assert.Equal("try again later", Text("LobbyInviteInfoWindowText"));
             Step("LobbyCancelChallengeButton");
 
             // Bob's third challenge we take by clicking him: he hears START and we join his match room as player 1.
@@ -313,8 +303,8 @@ namespace Game.Tests
             Other bob = Join("Bob");
             Assert.Equal("Eve:Friend,Offline", Shows(0));
             Step("LobbyPlayerButton0");
-            Assert.True(Shown("LobbyInviteInfoWindow"));
-            Assert.Equal("You sent a challenge to " + System.Environment.NewLine + "Eve", Text("LobbyInviteInfoWindow"));
+            Assert.True(Listed("LobbyInviteInfoWindow"));
+            Assert.Equal("You sent a challenge to " + System.Environment.NewLine + "Eve", Text("LobbyInviteInfoWindowText"));
             // The saved invite tells Eve to refresh her list; it is her turn now.
             Assert.Contains("Message UPDATE_MATCHLIST(\"simple0000\")", bob.Heard);
             Step("LobbyCancelChallengeButton");
@@ -377,28 +367,28 @@ namespace Game.Tests
         {
             CreatePlayer("Alice");
             Step("OnlineFriendlyButton");
-            Assert.True(Shown("LobbyFriendlyWarningWindow"));
+            Assert.True(Listed("LobbyFriendlyWarningWindow"));
             Step("ShowLobbyButton");
-            Assert.True(Shown("LobbyWindow"));
+            Assert.True(Listed("LobbyWindow"));
             Join("Dave", busy: true);
             Step("LobbyLeaveButton");
-            Assert.True(Shown("MainMenuWindow"));
+            Assert.True(Listed("MainMenuWindow"));
             Step("OnlineFriendlyButton");
-            Assert.True(Shown("LobbyWindow"));
+            Assert.True(Listed("LobbyWindow"));
             Step("LobbyLeaveButton");
 
             // Nobody is free, so matchmaking only waits.
             Step("OnlineTournamentButton");
-            Assert.True(Shown("LobbyTournamentWarningWindow"));
+            Assert.True(Listed("LobbyTournamentWarningWindow"));
             Step("TournamentMatchmakingButton");
-            Assert.True(Shown("LobbyMatchWindow"));
-            Assert.Equal("Seeking Opponent... please wait", Text("LobbyMatchWindow"));
+            Assert.True(Listed("LobbyMatchWindow"));
+            Assert.Equal("Seeking Opponent... please wait", Text("LobbyMatchWindowText"));
             Step("LobbyCancelMatchButton");
-            Assert.True(Shown("LobbyChatWindow"));
+            Assert.True(Listed("LobbyChatWindow"));
             Assert.False(MatchMaker.Instance.IsMatchMaking());
             Step("LobbyLeaveButton");
             Step("OnlineTournamentButton");
-            Assert.True(Shown("LobbyMatchWindow"));
+            Assert.True(Listed("LobbyMatchWindow"));
             AssertNoExceptions();
         }
 

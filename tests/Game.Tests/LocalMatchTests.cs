@@ -6,7 +6,14 @@ namespace Game.Tests
 {
     public class LocalMatchTests : MatchTest
     {
-        private static bool Ready(int side) { return GameObjectManager.Instance != null && Logic.PlayersTurn == side && Knight(side).IsReady(); }
+        /// <summary>A new player who has seen the intro, in the tutorial that the levels button starts, his turn.</summary>
+        private void StartTutorial()
+        {
+            CreatePlayer("Alice");
+            LocalPlayer.HasSeenIntro = true;
+            Click("LevelsButton");
+            Assert.True(RunUntil(() => Application.loadedLevel == (int)SceneID.Tutorial && Ready(0)));
+        }
 
         [Fact]
         public void ANewPlayerSeesTheIntroThenWinsTheTutorialWhichOpensTheFirstLevel()
@@ -19,15 +26,14 @@ namespace Game.Tests
             Assert.True(LocalPlayer.HasSeenIntro);
             Assert.True(RunUntil(() => Ready(0)));
             Assert.Empty(GameObjectManager.Instance.GetPlayerSoldiers(1));
-            Assert.Equal("Black Knight", Host.Commands.Find("EnemyNameText").GetComponent<TextMesh>().text);
+            Assert.Equal("Black Knight", Text("EnemyNameText"));
             Assert.True(GameObjectManager.Instance.timer0.Counting);
 
             int coins = LocalPlayer.Coins;
             GameObjectManager.Instance.GetHomeBaseOfPlayer(1).Die(null);
             Shoot();
-            Assert.True(RunUntil(() => Host.Commands.Find("GameOverWindow") != null, 20f));
-            Run(3f);
-            Assert.Equal("You win!", Host.Commands.Find("GameOverText").GetComponent<TextMesh>().text);
+            GameOver(20f);
+            Assert.Equal("You win!", Text("GameOverText"));
             Assert.Equal(coins + GameLogic.PlayerGems + 5, LocalPlayer.Coins);
             Assert.True(LocalPlayer.HasPlayedTutorial);
             Assert.False(Logic.IsReplayPossible());
@@ -39,14 +45,10 @@ namespace Game.Tests
         [Fact]
         public void TheLevelsButtonLeadsToTheTutorialOrTheLevelsAndALostTutorialOffersAReplay()
         {
-            CreatePlayer("Alice");
-            LocalPlayer.HasSeenIntro = true;
-            Click("LevelsButton");
-            Assert.True(RunUntil(() => Application.loadedLevel == (int)SceneID.Tutorial && Ready(0)));
+            StartTutorial();
             Knight(0).Die(null);
             SkipTurn();
-            Assert.True(RunUntil(() => Host.Commands.Find("GameOverWindow") != null, 10f));
-            Run(3f);
+            GameOver(10f);
             Assert.True(Logic.IsReplayPossible());
             Assert.False(LocalPlayer.HasPlayedTutorial);
             Assert.False(LocalPlayer.IsLevelUnlocked(SceneID.LocalSingleplayerScene1));
@@ -74,10 +76,7 @@ namespace Game.Tests
         [Fact]
         public void TheTurnTimerPassesTheTurnAndAStunnedKnightWaitsItOut()
         {
-            CreatePlayer("Alice");
-            LocalPlayer.HasSeenIntro = true;
-            Click("LevelsButton");
-            Assert.True(RunUntil(() => Application.loadedLevel == (int)SceneID.Tutorial && Ready(0)));
+            StartTutorial();
             Knight(0).SkipTurns = 2;
             Run(16f);
             Assert.Equal(1, Knight(0).SkipTurns);
@@ -92,8 +91,8 @@ namespace Game.Tests
             CreatePlayer("Alice");
             Click("TwoPlayersButton");
             Run(2f);
-            Assert.True(Host.Commands.Find("TwoPlayers3Button").GetComponent<StartGameButton>().lockIcon.activeSelf);
-            Assert.True(Host.Commands.Find("TwoPlayers6Button").GetComponent<StartGameButton>().lockIcon.activeSelf);
+            Assert.True(Get<StartGameButton>("TwoPlayers3Button").lockIcon.activeSelf);
+            Assert.True(Get<StartGameButton>("TwoPlayers6Button").lockIcon.activeSelf);
             Click("TwoPlayers1Button");
             Assert.True(RunUntil(() => Application.loadedLevel == (int)SceneID.LocalMultiplayerScene1 && Logic.PlayersTurn >= 0 && Knight(Logic.PlayersTurn).IsReady()));
             int first = Logic.PlayersTurn, second = 1 - first;
@@ -108,9 +107,8 @@ namespace Game.Tests
 
             Knight(1).Die(null);
             SkipTurn();
-            Assert.True(RunUntil(() => Host.Commands.Find("GameOverWindow") != null, 10f));
-            Run(1f);
-            Assert.Equal("Player 1 wins!", Host.Commands.Find("GameOverText").GetComponent<TextMesh>().text);
+            GameOver(10f, 1f);
+            Assert.Equal("Player 1 wins!", Text("GameOverText"));
             AssertNoExceptions();
         }
 
@@ -125,9 +123,8 @@ namespace Game.Tests
             Click("OpenSurrenderDialogButton");
             Run(2f);
             Click("SurrenderButton");
-            Assert.True(RunUntil(() => Host.Commands.Find("GameOverWindow") != null, 10f));
-            Run(1f);
-            Assert.Equal("Player 2 wins!", Host.Commands.Find("GameOverText").GetComponent<TextMesh>().text);
+            GameOver(10f, 1f);
+            Assert.Equal("Player 2 wins!", Text("GameOverText"));
         }
 
         [Fact]

@@ -6,18 +6,14 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>The base of the match tests: stepping until something happens, the knights, starting a level, shooting.</summary>
+    /// <summary>The base of the match tests: the knights, starting a level, skipping a turn, shooting.</summary>
     public abstract class MatchTest : GameTest
     {
-        /// <summary>Steps frames until done (at most the given seconds); whether it got done.</summary>
-        protected static bool RunUntil(Func<bool> done, float seconds = 30f)
-        {
-            for (float t = 0f; t < seconds && !done(); t += Host.Program.FrameTime) Engine.Step(Host.Program.FrameTime);
-            return done();
-        }
-
         protected static Soldier Knight(int side, int i = 0) { return GameObjectManager.Instance.GetPlayerSoldiers(side)[i]; }
         protected static GameLogic Logic { get { return GameLogic.Instance; } }
+
+        /// <summary>Whether it is that side's turn with its knight ready.</summary>
+        protected static bool Ready(int side) { return GameObjectManager.Instance != null && Logic.PlayersTurn == side && Knight(side).IsReady(); }
 
         /// <summary>A player who has won the levels before this one, at the title with the levels window open.</summary>
         protected void PlayerAtLevel(int level)
@@ -38,7 +34,14 @@ namespace Game.Tests
         {
             PlayerAtLevel(level);
             Click("Level" + level + "Button");
-            Assert.True(RunUntil(() => GameObjectManager.Instance != null && Logic.PlayersTurn == 0 && Knight(0).IsReady()));
+            Assert.True(RunUntil(() => Ready(0)));
+        }
+
+        /// <summary>Waits (at most the given seconds) for the game-over window, then lets it slide in.</summary>
+        protected static void GameOver(float seconds, float slideIn = 3f)
+        {
+            Assert.True(RunUntil(() => Host.Commands.Find("GameOverWindow") != null, seconds));
+            Run(slideIn);
         }
 
         protected static void SkipTurn()
@@ -65,7 +68,7 @@ namespace Game.Tests
             // A locked level shows its lock and refuses the click.
             Click("Level4Button");
             Run(2f);
-            Assert.True(Host.Commands.Find("Level4Button").GetComponent<StartGameButton>().lockIcon.activeSelf);
+            Assert.True(Get<StartGameButton>("Level4Button").lockIcon.activeSelf);
             Assert.Null(Host.Commands.Find("UnlockMoreSoldiersWindow"));
             Assert.Equal((int)SceneID.TitleScene, Application.loadedLevel);
 
@@ -157,8 +160,8 @@ namespace Game.Tests
             Assert.Equal(coins + GameLogic.PlayerGems + 10, LocalPlayer.Coins);
             Assert.True(LocalPlayer.IsLevelUnlocked(SceneID.LocalSingleplayerScene2));
             Assert.False(Soldier.GetDead(1));
-            Assert.Equal("You rescued " + Soldier.GetName(1), Host.Commands.Find("KnightRescuedText").GetComponent<TextMesh>().text);
-            Assert.Equal("10", Host.Commands.Find("BonusGemsText").GetComponent<TextMesh>().text);
+            Assert.Equal("You rescued " + Soldier.GetName(1), Text("KnightRescuedText"));
+            Assert.Equal("10", Text("BonusGemsText"));
 
             Click("PlayNextLevelButton");
             Assert.True(RunUntil(() => Application.loadedLevel == (int)SceneID.LocalSingleplayerScene2 && Logic.GameStarted()));
@@ -172,9 +175,8 @@ namespace Game.Tests
             PlayLevel(1);
             Knight(0).Die(null);
             SkipTurn();
-            Assert.True(RunUntil(() => Host.Commands.Find("GameOverWindow") != null, 10f));
-            Run(3f);
-            Assert.Equal("You loose!", Host.Commands.Find("GameOverText").GetComponent<TextMesh>().text);
+            GameOver(10f);
+            Assert.Equal("You loose!", Text("GameOverText"));
             Assert.Null(Host.Commands.Find("LoadLastUnlockedLevelButton"));
             Assert.False(LocalPlayer.IsLevelUnlocked(SceneID.LocalSingleplayerScene2));
 
@@ -191,12 +193,11 @@ namespace Game.Tests
             Click("Level1Button");
             Run(2.5f);
             Click("StartSingeplayerButton");
-            Assert.True(RunUntil(() => GameObjectManager.Instance != null && Logic.PlayersTurn == 0 && Knight(0).IsReady()));
+            Assert.True(RunUntil(() => Ready(0)));
             Knight(1).Die(null);
             Shoot();
-            Assert.True(RunUntil(() => Host.Commands.Find("GameOverWindow") != null, 20f));
-            Run(3f);
-            Assert.Equal("You win!", Host.Commands.Find("GameOverText").GetComponent<TextMesh>().text);
+            GameOver(20f);
+            Assert.Equal("You win!", Text("GameOverText"));
 
             Click("LoadLastUnlockedLevelButton");
             Assert.True(RunUntil(() => Application.loadedLevel == (int)SceneID.LocalSingleplayerScene3 && Logic.GameStarted()));
@@ -214,7 +215,7 @@ namespace Game.Tests
 
             SkipTurn();
             Assert.Equal(1, Logic.PlayersTurn);
-            Assert.True(RunUntil(() => Logic.PlayersTurn == 0 && Knight(0).IsReady(), 20f));
+            Assert.True(RunUntil(() => Ready(0), 20f));
 
             GameObjectManager before = GameObjectManager.Instance;
             Click("ReplayButton");
@@ -222,14 +223,13 @@ namespace Game.Tests
 
             Click("ShowSurrenderDialogButton");
             Run(2f);
-            Assert.True(Host.Commands.Find("SurrenderWindow").GetComponent<Window>().IsBecomingVisible());
+            Assert.True(Get<Window>("SurrenderWindow").IsBecomingVisible());
             Click("SurrenderWindowCloseButton");
             Run(0.5f);
             Click("OpenSurrenderDialogButton");
             Run(2f);
             Click("SurrenderButton");
-            Assert.True(RunUntil(() => Host.Commands.Find("GameOverWindow") != null, 10f));
-            Run(3f);
+            GameOver(10f);
             Assert.Equal(GameResult.loss, GameLogic.GetResultOfLastGame());
             Click("LoadSceneButton");
             Assert.True(RunUntil(() => Application.loadedLevel == (int)SceneID.TitleScene));
@@ -242,7 +242,6 @@ namespace Game.Tests
             PlayLevel(1);
             Soldier knight = Knight(0);
             knight.SetItem(ItemCategory.shield, ItemLabels.shieldFist);
-            Func<string, Obstacle> obstacle = name => Host.Commands.Find(name).GetComponent<Obstacle>();
             Func<float, float, float> dropOn = (x, y) =>
             {
                 float before = knight.lifeBar.Current;
@@ -258,13 +257,13 @@ namespace Game.Tests
             float hurt = knight.lifeBar.Current;
             dropOn(6f, 4f);                               // the heal potion
             Assert.True(knight.lifeBar.Current > hurt);
-            Assert.False(obstacle("HealPotion").IsAlive());
+            Assert.False(Get<Obstacle>("HealPotion").IsAlive());
             dropOn(-6f, 4f);                              // a coin
             Assert.Equal(5, GameLogic.PlayerGems);
             dropOn(-8f, 1.5f);                            // the chest
             Assert.Equal(ItemLabels.weapon2, knight.Weapon.Label);
 
-            Vase vase = (Vase)obstacle("Vase");
+            Vase vase = Get<Vase>("Vase");
             vase.Damage(20, knight);
             Assert.False(vase.IsAlive());
             Assert.Equal(3, Array.FindAll(vase.gems, g => g.IsAlive()).Length);
@@ -302,10 +301,10 @@ namespace Game.Tests
         {
             PlayLevel(1);
             Soldier enemy = Knight(1);
-            Obstacle spikes = Host.Commands.Find("Spikes").GetComponent<Obstacle>();
+            Obstacle spikes = Get<Obstacle>("Spikes");
             // Spikes right in front of the player's knight block the ray to it; the base behind is aimed at.
-            Host.Commands.Find("Vase").GetComponent<Obstacle>().Hide();
-            Host.Commands.Find("Chest").GetComponent<Obstacle>().Hide();
+            Get<Obstacle>("Vase").Hide();
+            Get<Obstacle>("Chest").Hide();
             spikes.transform.position = Knight(0).transform.position + new Vector3(1f, 0f, 0f);
             spikes.GetComponent<BoxCollider2D>().size = new Vector2(1f, 1f);
             SkipTurn();
@@ -315,12 +314,12 @@ namespace Game.Tests
             Assert.Equal(toBase.normalized.y, enemy.rigidbody2D.velocity.normalized.y, 3);
 
             // With every target behind something that blocks, the computer passes the turn.
-            Assert.True(RunUntil(() => Logic.PlayersTurn == 0 && Knight(0).IsReady(), 20f));
+            Assert.True(RunUntil(() => Ready(0), 20f));
             GameObjectManager.Instance.GetHomeBaseOfPlayer(0).isIndestructible = true;
             spikes.GetComponent<BoxCollider2D>().size = new Vector2(1f, 40f);
             Vector3 before = enemy.transform.position;
             SkipTurn();
-            Assert.True(RunUntil(() => Logic.PlayersTurn == 0 && Knight(0).IsReady(), 20f));
+            Assert.True(RunUntil(() => Ready(0), 20f));
             Assert.Equal(before, enemy.transform.position);
         }
 

@@ -19,7 +19,6 @@ namespace Game.Tests
 
         static void Pad(string command) { Commands.Run(command); }
 
-        static Window Win(string name) { return Commands.Find(name).GetComponent<Window>(); }
 
         [Fact]
         public void TitleOpensTheMenuThatShowOnMenuNamesOnce()
@@ -32,10 +31,10 @@ namespace Game.Tests
                 Application.LoadLevel((int)SceneID.TitleScene);
                 Engine.Step();
                 TitleScreenWindow title = Object.FindObjectOfType<TitleScreenWindow>();
-                title.titleWindows = new[] { Win(own[0]) };
-                title.rescuedKnightWindows = new[] { Win(own[1]) };
-                title.highscoreWindows = new[] { Win(own[2]) };
-                title.playerlistWindows = new[] { Win(own[3]) };
+                title.titleWindows = new[] { Get<Window>(own[0]) };
+                title.rescuedKnightWindows = new[] { Get<Window>(own[1]) };
+                title.highscoreWindows = new[] { Get<Window>(own[2]) };
+                title.playerlistWindows = new[] { Get<Window>(own[3]) };
                 Shows(own[(int)menu]);
                 Assert.Equal(showOnMenu.title, TitleScreenWindow.showOnMenu);
             }
@@ -138,7 +137,7 @@ namespace Game.Tests
             CreatePlayer("Alice");
             Shows("MainMenuWindow");
             ButtonRotation pad = Object.FindObjectOfType<ButtonRotation>();
-            pad.SetActiveButton(Commands.Find("SinglePlayerButton").GetComponent<Button>());
+            pad.SetActiveButton(Get<Button>("SinglePlayerButton"));
             Pad("dpad down");
             Run(2f);
             Assert.True(Vector3.Distance(Commands.Find("MultiPlayerButton").transform.position + pad.cursorOffset, pad.cursor.transform.position) < 0.1f);
@@ -218,7 +217,7 @@ namespace Game.Tests
                 Assert.Null(Commands.Find("RateButton"));
                 Click("HelpButton");
                 Shows("HelpWindow");
-                Assert.Equal(1, Commands.Find("HelpSlots").GetComponent<Slots>().highestSlotIndex);
+                Assert.Equal(1, Get<Slots>("HelpSlots").highestSlotIndex);
                 Assert.Null(Commands.Find("HelpSlide2"));
                 Pad("focus off");
                 Pad("focus off");

@@ -8,7 +8,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>Two players on one machine (two prefs files, one server folder).</summary>
-    public abstract class OnlineTest : GameTest
+    public abstract class OnlineTest : MatchTest
     {
         protected const SceneID ONLINE = SceneID.OnlineMultiplayerScene;
 
@@ -30,37 +30,12 @@ namespace Game.Tests
             Assert.True(PlayerIOManager.IsReady());
         }
 
-        /// <summary>Starts a call of the server and runs frames until its callback answers.</summary>
-        protected static T Answer<T>(Action<Action<T>> call)
-        {
-            T got = default(T);
-            bool done = false;
-            call(value => { got = value; done = true; });
-            for (int i = 0; i < 120 && !done; i++) Engine.Step(Host.Program.FrameTime);
-            Assert.True(done, "no answer");
-            return got;
-        }
-
         protected static SaveableGame Reload(SaveableGame game)
         {
             return Answer<List<SaveableGame>>(cb => SaveableGame.LoadGameWithKey(PlayerIOManager.client, game.GetKey(), cb)).Single();
         }
 
-        /// <summary>Steps frames until done (at most the given seconds); whether it got done.</summary>
-        protected static bool Until(Func<bool> done, float seconds = 30f)
-        {
-            for (float t = 0f; t < seconds && !done(); t += Host.Program.FrameTime) Engine.Step(Host.Program.FrameTime);
-            return done();
-        }
-
-        protected static OnlineGameLogic Logic { get { return GameLogic.Instance as OnlineGameLogic; } }
-        protected static Soldier Knight(int side) { return GameObjectManager.Instance.GetPlayerSoldiers(side)[0]; }
-
-        /// <summary>The test's own client: a user registered straight with the server stand-in.</summary>
-        protected static Client OwnClient(string name)
-        {
-            return Answer<Client>(cb => PlayerIO.QuickConnect.SimpleRegister("game", name, "pw", null, cb, e => Assert.Fail(e.Message)));
-        }
+        protected static new OnlineGameLogic Logic { get { return GameLogic.Instance as OnlineGameLogic; } }
     }
 
     public class SavedGameTests : OnlineTest
@@ -120,7 +95,7 @@ namespace Game.Tests
             Assert.True(!game.IsWinnerValid() && !game.Player0SawEnd && !game.Player1SawEnd);
 
             Assert.True(Answer<bool>(cb => game.Delete(cb)));
-            Assert.Empty(Answer<List<SaveableGame>>(cb => SaveableGame.LoadAllGamesWithPlayers(PlayerIOManager.client, bob, alice, cb)));
+            Assert.Empty(GamesBetween(bob, alice));
             MatchMaker.Instance.RefreshMatchList();
             Run(0.2f);
             Assert.Empty(MatchMaker.Instance.GetOpenMatches(ONLINE));
@@ -171,7 +146,7 @@ namespace Game.Tests
             Assert.Equal("Alice has joined", feed.lines[0].text);
             Assert.Equal("1", feed.numConnectedPlayers.text);
 
-            Connection other = Answer<Connection>(cb => OwnClient("BOB1").Multiplayer.CreateJoinRoom("$service-room$", "EventLobby", true, null, null, cb, e => Assert.Fail(e.Message)));
+            Connection other = Answer<Connection>(cb => NewClient("BOB1").Multiplayer.CreateJoinRoom("$service-room$", "EventLobby", true, null, null, cb, e => Assert.Fail(e.Message)));
             Run(0.1f);
             Assert.Equal("2", feed.numConnectedPlayers.text);
             for (int i = 1; i <= 10; i++) other.Send("EVENT", "event " + i);
@@ -201,10 +176,7 @@ namespace Game.Tests
     public class OnlineMatchTests : OnlineTest
     {
         /// <summary>The saved game between the two players.</summary>
-        private static SaveableGame Saved(string one, string other)
-        {
-            return Assert.Single(Answer<List<SaveableGame>>(cb => SaveableGame.LoadAllGamesWithPlayers(PlayerIOManager.client, one, other, cb)));
-        }
+        private static SaveableGame Saved(string one, string other) { return Assert.Single(GamesBetween(one, other)); }
 
         /// <summary>Continues the saved game against that player from the title, until the match has started.</summary>
         private static void Continue(string other)
@@ -212,10 +184,9 @@ namespace Game.Tests
             MatchMaker.Instance.RefreshMatchList();
             Run(0.2f);
             MatchMaker.Instance.ContinueFriendlyMatchAsync(MatchMaker.Instance.GetOpenMatchAgainstPlayer(other, ONLINE));
-            Assert.True(Until(() => Logic != null && Logic.GameStarted()));
+            Assert.True(RunUntil(() => Logic != null && Logic.GameStarted()));
         }
 
-        private static string GameOverText() { return Host.Commands.Find("GameOverText").GetComponent<TextMesh>().text; }
 
         [Fact]
         public void MatchIsPlayedOneTurnAtATimeAcrossRuns()
@@ -229,12 +200,12 @@ namespace Game.Tests
             Become("bob.json");
             Continue(alice);
             Assert.True(Logged("Message INDEX(0)"));
-            Assert.True(Until(() => Knight(1).IsReady()));
+            Assert.True(RunUntil(() => Knight(1).IsReady()));
             Assert.Equal("Alice", Knight(0).Description);
             Assert.Equal("Bob", Knight(1).Description);
             Assert.True(Host.Commands.Drag("Bob", 300f, -100f));
-            Assert.True(Until(() => Shown("GameOverWindow")));
-            Assert.Equal("Continue later", GameOverText());
+            Assert.True(RunUntil(() => Shown("GameOverWindow")));
+            Assert.Equal("Continue later", Text("GameOverText"));
             SaveableGame game = Saved(bob, alice);
             Assert.True(game.IsSecondPlayerDataValid() && !game.Initialize);
             Assert.Equal(alice, game.PlayersTurn);
@@ -246,11 +217,11 @@ namespace Game.Tests
             // Alice sees Bob's shot replayed from the board before it; her turn starts from the board it left.
             Become("alice.json");
             Continue(bob);
-            Assert.True(Until(() => Knight(0).IsReady()));
+            Assert.True(RunUntil(() => Knight(0).IsReady()));
             Assert.True(Logged("ShowEnemysShot()"));
             Assert.Equal(bobsKnight.x, Knight(1).transform.position.x, 1);
             Assert.True(Host.Commands.Drag("Alice", -300f, -100f));
-            Assert.True(Until(() => Shown("GameOverWindow")));
+            Assert.True(RunUntil(() => Shown("GameOverWindow")));
             game = Saved(bob, alice);
             Assert.Equal(bob, game.PlayersTurn);
             Assert.Matches("^0_", game.Shot);
@@ -259,14 +230,14 @@ namespace Game.Tests
             Become("bob.json");
             int score = LocalPlayer.TotalScore, played = LocalPlayer.PlayedMatches, won = LocalPlayer.WonMatches, coins = LocalPlayer.Coins;
             Continue(alice);
-            Assert.True(Until(() => Knight(1).IsReady()));
+            Assert.True(RunUntil(() => Knight(1).IsReady()));
             Assert.True(Logged("ShowEnemysShot()"));
             Assert.True(Logged("ExecuteShot((" + game.Shot.Split('_')[1]));
             GameObjectManager.Instance.GetHomeBaseOfPlayer(0).Die(null);
             GameLogic.PlayerGems = 7;
             Assert.True(Host.Commands.Drag("Bob", 300f, -100f));
-            Assert.True(Until(() => Shown("GameOverWindow")));
-            Assert.Equal("You win!", GameOverText());
+            Assert.True(RunUntil(() => Shown("GameOverWindow")));
+            Assert.Equal("You win!", Text("GameOverText"));
             game = Saved(bob, alice);
             Assert.Equal(bob, game.Winner);
             Assert.True(game.Player1SawEnd && !game.Player0SawEnd);
@@ -284,8 +255,8 @@ namespace Game.Tests
             Become("alice.json");
             played = LocalPlayer.PlayedMatches;
             Continue(bob);
-            Assert.True(Until(() => Shown("GameOverWindow")));
-            Assert.Equal("You loose!", GameOverText());
+            Assert.True(RunUntil(() => Shown("GameOverWindow")));
+            Assert.Equal("You loose!", Text("GameOverText"));
             Assert.Equal(played + 1, LocalPlayer.PlayedMatches);
             Assert.True(Saved(bob, alice).Player0SawEnd);
             AssertNoExceptions();
@@ -310,14 +281,14 @@ namespace Game.Tests
             game.LastSave = DateTime.UtcNow.AddHours(-hoursOld);
             Assert.True(Answer<bool>(cb => game.Update(turn, 0, 0, 0, 0, board, shot, board, action, string.Empty, cb)));
             MatchMaker.Instance.ContinueFriendlyMatchAsync(game);
-            Assert.True(Until(() => Logic != null && GameObjectManager.Instance.soldiers.Count > 0));
+            Assert.True(RunUntil(() => Logic != null && GameObjectManager.Instance.soldiers.Count > 0));
             Logic.collectPoints = collectPoints;
             GameLogic.PlayerGems = 7;
         }
 
         private static GameResult End()
         {
-            Assert.True(Until(() => Shown("GameOverWindow")));
+            Assert.True(RunUntil(() => Shown("GameOverWindow")));
             return GameLogic.GetResultOfLastGame();
         }
 
@@ -345,7 +316,7 @@ namespace Game.Tests
             // A turn older than 72 hours ends the match against the one whose turn it was.
             ContinueSaved(alice, Action.shot, 73, true);
             Assert.Equal(GameResult.loss, End());
-            Assert.Equal(BOB, Answer<List<SaveableGame>>(cb => SaveableGame.LoadAllGamesWithPlayers(PlayerIOManager.client, alice, BOB, cb)).Single().Winner);
+            Assert.Equal(BOB, GamesBetween(alice, BOB).Single().Winner);
             // Out of collectPoints a win pays the gems only.
             ContinueSaved(BOB, Action.shot, 73, false);
             played = LocalPlayer.PlayedMatches; won = LocalPlayer.WonMatches; coins = LocalPlayer.Coins; score = LocalPlayer.TotalScore;
@@ -356,7 +327,7 @@ namespace Game.Tests
             foreach (string shot in new[] { "invalid", "0_9000_3000", "6_-9000_3000" })
             {
                 ContinueSaved(alice, Action.shot, 0, true, shot, board);
-                Assert.True(Until(() => Knight(0).IsReady()));
+                Assert.True(RunUntil(() => Knight(0).IsReady()));
                 Assert.Equal(shot.StartsWith("6"), Logged("ShowEnemysShot()"));
             }
             Assert.True(Logged("ExecuteShot((-9000.0, 3000.0), 6)"));
@@ -388,7 +359,7 @@ namespace Game.Tests
         public void LiveMatchRelaysShotsSyncChatAndReplayBetweenBothClients()
         {
             string alice = NewPlayer("Alice", "alice.json");
-            Client bob = OwnClient("BOB1");
+            Client bob = NewClient("BOB1");
             MatchMaker.Instance.StartNewFriendlyMatch("room1", true);
             Run(0.2f);
             OtherJoins(ok => bob.Multiplayer.JoinRoom("room1", null, ok, e => Assert.Fail(e.Message)));
@@ -399,14 +370,14 @@ namespace Game.Tests
             SaveableGame game = null;
             Assert.True(Answer<bool>(cb => game = SaveableGame.CreateInvite(bob, "Bob", bob.ConnectUserId, string.Empty, alice, Soldier.GetDataOfAllSoldiersAsString().Replace("Alice", "Bob"), ONLINE, false, cb)));
             other.Send("READY", game.GetKey());
-            Assert.True(Until(() => Logic != null && Logic.GameStarted() && Knight(1).IsReady()));
+            Assert.True(RunUntil(() => Logic != null && Logic.GameStarted() && Knight(1).IsReady()));
             Assert.Equal(game.GetKey(), Last("START").GetString(0));
             Assert.True(Last("SYNC_DATA").GetBoolean(10));
             Assert.Equal("Bob", Logic.GetEnemyName());
 
             // Alice shoots: the shot goes to the other side live, the turn is handed over when all is asleep.
             Assert.True(Host.Commands.Drag("Alice", 300f, -100f));
-            Assert.True(Until(() => Last("SYNC_DATA") != null && !Last("SYNC_DATA").GetBoolean(10)));
+            Assert.True(RunUntil(() => Last("SYNC_DATA") != null && !Last("SYNC_DATA").GetBoolean(10)));
             Assert.Equal(6, Last("RECEIVE_SHOT").GetInt(0));
             Message sync = Last("SYNC_DATA");
             Assert.Equal(bob.ConnectUserId, sync.GetString(0));
@@ -419,10 +390,10 @@ namespace Game.Tests
             Assert.Equal("nice one", GameObjectManager.Instance.leftMessageWindow.messageMesh.text);
             Vector3 start = Knight(0).transform.position;
             other.Send("RECEIVE_SHOT", 0, 9000f, 3000f);
-            Assert.True(Until(() => Knight(0).transform.position.x > start.x + 1f, 10f));
-            Assert.True(Until(() => GameObjectManager.Instance.AreAllAsleep(), 20f));
+            Assert.True(RunUntil(() => Knight(0).transform.position.x > start.x + 1f, 10f));
+            Assert.True(RunUntil(() => GameObjectManager.Instance.AreAllAsleep(), 20f));
             SendSync(alice, Action.shot, board, GameObjectManager.Instance.GetSyncronizationString(), "0_9000_3000", "nice one");
-            Assert.True(Until(() => Knight(1).IsReady() && Logic.PlayersTurn == 1, 20f));
+            Assert.True(RunUntil(() => Ready(1), 20f));
             Assert.False(Logged("ShowEnemysShot()"));
 
             // Alice chats back, then skips: the turn goes to Bob.
@@ -430,9 +401,7 @@ namespace Game.Tests
             Type("thanks");
             Run(0.1f);
             Assert.Equal("thanks", Last("CHAT").GetString(0));
-            Click("OpenSkipTurnDialogButton");
-            Run(2f);
-            Click("SkipTurnButton");
+            SkipTurn();
             Run(0.5f);
             Assert.Equal("skip", Last("SYNC_DATA").GetString(2));
             Assert.Equal(bob.ConnectUserId, Last("SYNC_DATA").GetString(0));
@@ -440,7 +409,7 @@ namespace Game.Tests
 
             // Bob surrenders: Alice wins.
             SendSync(alice, Action.surrender, Last("SYNC_DATA").GetString(6), Last("SYNC_DATA").GetString(6), "0_9000_3000", string.Empty);
-            Assert.True(Until(() => Shown("GameOverWindow"), 20f));
+            Assert.True(RunUntil(() => Shown("GameOverWindow"), 20f));
             Assert.Equal(GameResult.win, GameLogic.GetResultOfLastGame());
             Assert.Equal("I surrender!", GameObjectManager.Instance.leftMessageWindow.messageMesh.text);
             Run(3f);
@@ -453,7 +422,7 @@ namespace Game.Tests
             Assert.True(Shown("WaitForReplayWindow"));
             Assert.Same(before, GameObjectManager.Instance);
             other.Send("REQUEST_REPLAY");
-            Assert.True(Until(() => GameObjectManager.Instance != null && GameObjectManager.Instance != before && Logic.GameStarted()));
+            Assert.True(RunUntil(() => GameObjectManager.Instance != null && GameObjectManager.Instance != before && Logic.GameStarted()));
             Assert.Equal(0, Logic.PlayersTurn);
 
             // Back to the title closes the live connection: the other side is alone in the room.
@@ -461,7 +430,7 @@ namespace Game.Tests
             Run(0.1f);
             Assert.False(PlayerIOManager.connection.Connected);
             Assert.Equal(1, Last("NUM_PLAYER_UPDATE").GetInt(0));
-            Assert.True(Until(() => Application.loadedLevel == (int)SceneID.TitleScene));
+            Assert.True(RunUntil(() => Application.loadedLevel == (int)SceneID.TitleScene));
             AssertNoExceptions();
         }
 
@@ -469,7 +438,7 @@ namespace Game.Tests
         public void ContinuedLiveMatchJoinsOnceTheOtherSideHasTheRoomAndNamesTheGame()
         {
             string alice = NewPlayer("Alice", "alice.json");
-            Client bob = OwnClient("BOB1");
+            Client bob = NewClient("BOB1");
             SaveableGame game = SaveableGame.CreateInvite(bob, "Bob", bob.ConnectUserId, "Alice", alice, Soldier.GetDataOfAllSoldiersAsString(), ONLINE);
             game.SetInvitedData("Alice", Soldier.GetDataOfAllSoldiersAsString(), null);
             Assert.True(Answer<bool>(cb => game.Update(bob.ConnectUserId, 0, 0, 0, 0, "invalid", "invalid", "invalid", Action.none, string.Empty, cb)));
@@ -479,7 +448,7 @@ namespace Game.Tests
             Run(0.5f);
             Assert.True(Logged("Unknown room 'room2'"));
             OtherJoins(ok => bob.Multiplayer.CreateJoinRoom("room2", "Tournament", false, null, null, ok, e => Assert.Fail(e.Message)));
-            Assert.True(Until(() => Logic != null && Logic.GameStarted()));
+            Assert.True(RunUntil(() => Logic != null && Logic.GameStarted()));
             Assert.Equal(game.GetKey(), Last("READY").GetString(0));
             Assert.Equal(0, Logic.PlayersTurn);
             Assert.Equal(2, Last("NUM_PLAYER_UPDATE").GetInt(0));

@@ -90,11 +90,9 @@ namespace Game.Tests
             AssertNoExceptions();
         }
 
-        private static string Text(string name) { return Host.Commands.Find(name).GetComponent<TextMesh>().text; }
 
-        private static bool Clickable(string name) { return Host.Commands.Find(name).GetComponent<Button>().Clickable; }
 
-        private static Soldier Knight(int slot) { return Host.Commands.Find("Knight" + slot).GetComponent<Soldier>(); }
+        private static Soldier Knight(int slot) { return Get<Soldier>("Knight" + slot); }
 
         /// <summary>A player with that many gems in the shop, the items of the first knight open.</summary>
         private void OpenItems(int gems)

@@ -29,9 +29,7 @@ namespace Game.Tests
 
         private static double Progress(string id) { return Achievements().Single(a => a.id == id).percentCompleted; }
 
-        private static string Text(string name) { return Host.Commands.Find(name).GetComponent<TextMesh>().text; }
 
-        private static bool Clickable(string name) { return Host.Commands.Find(name).GetComponent<Button>().Clickable; }
 
         /// <summary>Players who each play on this machine once and submit a score, then Alice (score 350) again.</summary>
         private void Scores(int others)
@@ -193,7 +191,7 @@ namespace Game.Tests
             Assert.Equal("7. Alice", Text("LeaderboardName1"));
             Assert.Equal("350", Text("LeaderboardScore1"));
             Assert.Equal("", Text("LeaderboardName2"));
-            Assert.Equal("LeaderboardPlayer", Host.Commands.Find("LeaderboardName1").GetComponent<Renderer>().material.name);
+            Assert.Equal("LeaderboardPlayer", Get<Renderer>("LeaderboardName1").material.name);
 
             Click("LeaderboardPreviousButton");
             Assert.Equal("1. Player1", Text("LeaderboardName0"));

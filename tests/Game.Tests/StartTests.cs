@@ -34,7 +34,7 @@ namespace Game.Tests
             Click("TextFieldToggle");
             Type("Al");
             Run(0.5f);
-            Assert.False(Host.Commands.Find("SaveNameButton").GetComponent<SaveNameButton>().Clickable);
+            Assert.False(Get<SaveNameButton>("SaveNameButton").Clickable);
             Click("SaveNameButton");
             Run(3f);
             Assert.False(LocalPlayer.ExistsPlayerData);
