@@ -27,13 +27,13 @@ namespace PlayerIOClient
                 ServerRoom.Fail(errorCallback, "A room type is required");
                 return;
             }
-            ServerRoom.Join(client.ConnectUserId, roomId, roomType, roomData, joinData, successCallback, errorCallback);
+            ServerRoom.Join(client.ConnectUserId, roomId, roomType, successCallback, errorCallback);
         }
 
         /// <summary>Joins a room that exists; an unknown room id is an error.</summary>
         public void JoinRoom(string roomId, Dictionary<string, string> joinData, Action<Connection> successCallback, Action<PlayerIOError> errorCallback)
         {
-            ServerRoom.Join(client.ConnectUserId, roomId, null, null, joinData, successCallback, errorCallback);
+            ServerRoom.Join(client.ConnectUserId, roomId, null, successCallback, errorCallback);
         }
     }
 
@@ -42,14 +42,12 @@ namespace PlayerIOClient
     {
         internal ServerRoom room;
         internal readonly string userId;
-        internal readonly Dictionary<string, string> joinData;
         internal int slot;
 
-        internal Connection(ServerRoom room, string userId, Dictionary<string, string> joinData)
+        internal Connection(ServerRoom room, string userId)
         {
             this.room = room;
             this.userId = userId;
-            this.joinData = joinData == null ? new Dictionary<string, string>() : new Dictionary<string, string>(joinData);
         }
 
         public event MessageReceivedEventHandler OnMessage;
@@ -138,8 +136,7 @@ namespace PlayerIOClient
         }
 
         public string Type { get; private set; }
-        public int Count => values.Count;
-
+        
         public string GetString(int index) => (string)At(index, "string", v => v == null || v is string);
         public int GetInt(int index) => checked(Convert.ToInt32(At(index, "int", v => IsNumber(v) && !(v is float || v is double))));
         public float GetFloat(int index) => Convert.ToSingle(At(index, "float", IsNumber));
@@ -176,7 +173,6 @@ namespace PlayerIOClient
 
         internal readonly string id;
         private readonly string type;
-        private readonly Dictionary<string, string> data;
         private readonly List<Connection> members = new List<Connection>();
 
         static ServerRoom()
@@ -184,11 +180,10 @@ namespace PlayerIOClient
             UnityEngine.Engine.Resetting += Reset;
         }
 
-        private ServerRoom(string id, string type, Dictionary<string, string> data)
+        private ServerRoom(string id, string type)
         {
             this.id = id;
             this.type = type;
-            this.data = data == null ? new Dictionary<string, string>() : new Dictionary<string, string>(data);
         }
 
         internal static void Fail(Action<PlayerIOError> errorCallback, string text)
@@ -197,7 +192,7 @@ namespace PlayerIOClient
         }
 
         /// <summary>Joins now; the answer and then the room's greetings arrive at the next frame, in that order.</summary>
-        internal static void Join(string userId, string roomId, string createType, Dictionary<string, string> roomData, Dictionary<string, string> joinData, Action<Connection> successCallback, Action<PlayerIOError> errorCallback)
+        internal static void Join(string userId, string roomId, string createType, Action<Connection> successCallback, Action<PlayerIOError> errorCallback)
         {
             ServerRoom room;
             if (string.IsNullOrEmpty(roomId))
@@ -212,7 +207,7 @@ namespace PlayerIOClient
                     Fail(errorCallback, "Unknown room '" + roomId + "'");
                     return;
                 }
-                room = new ServerRoom(roomId, createType, roomData);
+                room = new ServerRoom(roomId, createType);
                 rooms[roomId] = room;
             }
             if (room.type == TOURNAMENT && room.members.Count >= 2)
@@ -220,7 +215,7 @@ namespace PlayerIOClient
                 Fail(errorCallback, "The room '" + roomId + "' is full");
                 return;
             }
-            Connection connection = new Connection(room, userId, joinData);
+            Connection connection = new Connection(room, userId);
             if (successCallback != null)
             {
                 ServerStore.Post(() => successCallback(connection));

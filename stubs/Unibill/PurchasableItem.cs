@@ -3,12 +3,10 @@
 public class PurchasableItem
 {
     public string Id { get; private set; }
-    public string name { get; private set; }
 
-    internal PurchasableItem(string id, string name)
+    internal PurchasableItem(string id)
     {
         Id = id;
-        this.name = name;
     }
 
     public override string ToString()

@@ -3,6 +3,5 @@
 public enum UnibillState
 {
     SUCCESS,
-    SUCCESS_WITH_ERRORS,
     CRITICAL_ERROR
 }

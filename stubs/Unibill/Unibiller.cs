@@ -13,9 +13,9 @@ public static class Unibiller
 
     static readonly PurchasableItem[] items =
     {
-        new PurchasableItem("coinpack1", "Small coin pack"),
-        new PurchasableItem("coinpack2", "Medium coin pack"),
-        new PurchasableItem("coinpack3", "Large coin pack")
+        new PurchasableItem("coinpack1"),
+        new PurchasableItem("coinpack2"),
+        new PurchasableItem("coinpack3")
     };
 
     /// <summary>The store's products, always the same objects.</summary>

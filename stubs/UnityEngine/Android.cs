@@ -6,11 +6,7 @@ namespace UnityEngine
     {
         protected readonly string className;
         public AndroidJavaObject(string className, params object[] args) { this.className = className; }
-        public T Get<T>(string fieldName) { Debug.Log("AndroidJavaObject(" + className + ").Get(" + fieldName + "): no Android runtime"); return default(T); }
         public T GetStatic<T>(string fieldName) { Debug.Log("AndroidJavaObject(" + className + ").GetStatic(" + fieldName + "): no Android runtime"); return default(T); }
-        public T Call<T>(string methodName, params object[] args) { Debug.Log("AndroidJavaObject(" + className + ")." + methodName + "(): no Android runtime"); return default(T); }
-        public void Call(string methodName, params object[] args) { Debug.Log("AndroidJavaObject(" + className + ")." + methodName + "(): no Android runtime"); }
-        public T CallStatic<T>(string methodName, params object[] args) { Debug.Log("AndroidJavaObject(" + className + ")." + methodName + "(): no Android runtime"); return default(T); }
         public void CallStatic(string methodName, params object[] args) { Debug.Log("AndroidJavaObject(" + className + ")." + methodName + "(): no Android runtime"); }
         public void Dispose() { }
     }

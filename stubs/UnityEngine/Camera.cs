@@ -1,5 +1,5 @@
 // Stand-in for the game engine (UnityEngine): orthographic cameras mapping world and screen points, and the
-// 3D Physics.Raycast against box and sphere colliders, so that a click at a button's screen point reaches the
+// 3D Physics.Raycast against box colliders, so that a click at a button's screen point reaches the
 // button's own collider. Nothing is drawn.
 using System.Collections.Generic;
 
@@ -10,9 +10,6 @@ namespace UnityEngine
         public bool orthographic = true;
         public float orthographicSize = 5f;
         public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000f;
-        public float depth;
-        public Color backgroundColor = Color.black;
 
         public float aspect { get { return Screen.height == 0 ? 1f : (float)Screen.width / Screen.height; } }
 
@@ -78,21 +75,9 @@ namespace UnityEngine
         }
     }
 
-    public class SphereCollider : Collider
-    {
-        public Vector3 center = Vector3.zero;
-        public float radius = 0.5f;
-        public override Bounds bounds
-        {
-            get { Vector3 s = transform.lossyScale; float r = radius * Mathf.Max(s.x, s.y) * 2f; return new Bounds(transform.TransformPoint(center), new Vector3(r, r, r)); }
-        }
-    }
-
     public struct RaycastHit
     {
         public Collider collider;
-        public Vector3 point;
-        public float distance;
         public Transform transform { get { return collider == null ? null : collider.transform; } }
     }
 
@@ -111,8 +96,6 @@ namespace UnityEngine
                 if (!c.enabled || !c.bounds.IntersectRay(ray, out d) || d > best) continue;
                 best = d;
                 hit.collider = c;
-                hit.distance = d;
-                hit.point = ray.GetPoint(d);
             }
             return hit.collider != null;
         }

@@ -257,11 +257,6 @@ namespace UnityEngine
         {
             invokes.RemoveAll(i => i.target == (object)target && (method == null || i.method == method));
         }
-        internal static bool IsInvoking(MonoBehaviour target, string method)
-        {
-            return invokes.Exists(i => i.target == (object)target && i.method == method);
-        }
-
         private static void RunInvokes()
         {
             foreach (Invocation inv in invokes.ToArray())
@@ -405,7 +400,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime;
-        public static float unscaledDeltaTime;
         public static float time;
         public static float timeScale = 1f;
         public static float fixedDeltaTime = 0.02f;
@@ -414,12 +408,11 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            deltaTime = 0f; unscaledDeltaTime = 0f; time = 0f; timeScale = 1f; fixedDeltaTime = 0.02f;
+            deltaTime = 0f; time = 0f; timeScale = 1f; fixedDeltaTime = 0.02f;
             realtimeSinceStartup = 0f; frameCount = 0;
         }
         internal static void Advance(float dt)
         {
-            unscaledDeltaTime = dt;
             deltaTime = dt * timeScale;
             time += deltaTime;
             realtimeSinceStartup += dt;
@@ -432,7 +425,6 @@ namespace UnityEngine
         /// <summary>Every line logged since the last engine reset, with its level, for the host and the tests.</summary>
         public static readonly List<string> Lines = new List<string>();
         public static bool Echo = true;
-        public static bool isDebugBuild = true;
 
         private static void Write(string level, object message)
         {
@@ -441,22 +433,14 @@ namespace UnityEngine
             if (Echo) Console.WriteLine(line);
         }
         public static void Log(object message) { Write("", message); }
-        public static void Log(object message, Object context) { Write("", message); }
         public static void LogWarning(object message) { Write("Warning: ", message); }
-        public static void LogWarning(object message, Object context) { Write("Warning: ", message); }
         public static void LogError(object message) { Write("Error: ", message); }
-        public static void LogError(object message, Object context) { Write("Error: ", message); }
         public static void LogException(Exception exception) { Write("Exception: ", exception); }
-        public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
     }
 
     public static class Application
     {
         public static int loadedLevel;
-        public static bool isEditor = false;
         public static readonly List<string> OpenedURLs = new List<string>();
         public static bool QuitRequested;
 

@@ -8,14 +8,9 @@ namespace UnityEngine
 {
     public enum KeyCode { None, Backspace, Tab, Return, Escape, Space, Alpha0, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9, A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z, UpArrow, DownArrow, RightArrow, LeftArrow, Menu, JoystickButton0, JoystickButton1, JoystickButton2, JoystickButton3, Mouse0, Mouse1 }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-
     public struct Touch
     {
-        public int fingerId;
         public Vector2 position;
-        public Vector2 deltaPosition;
-        public TouchPhase phase;
     }
 
     public static class Input
@@ -69,7 +64,7 @@ namespace UnityEngine
         public static Touch GetTouch(int index) { return touchList[index]; }
     }
 
-    public enum TouchScreenKeyboardType { Default, ASCIICapable, NumbersAndPunctuation, URL, NumberPad, PhonePad, NamePhonePad, EmailAddress }
+    public enum TouchScreenKeyboardType { Default }
 
     /// <summary>The on-screen keyboard: the host's "type" command sets the text of the open one and marks it done.</summary>
     public class TouchScreenKeyboard

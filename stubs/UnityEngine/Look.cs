@@ -9,11 +9,9 @@ namespace UnityEngine
     public class Renderer : Component
     {
         public bool enabled = true;
-        public int sortingOrder;
         private Material sharedMat;
         private bool instanced;
 
-        public Material sharedMaterial { get { return sharedMat; } set { sharedMat = value; instanced = false; } }
         /// <summary>The renderer's own copy of its material, made on first use, as the engine does.</summary>
         public Material material
         {
@@ -40,23 +38,19 @@ namespace UnityEngine
                 return false;
             }
         }
-        public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
     }
 
     public class MeshRenderer : Renderer { }
-    public class SpriteRenderer : Renderer { public Color color = Color.white; }
 
     public class LineRenderer : Renderer
     {
         public bool useWorldSpace = true;
         public Vector3[] positions = new Vector3[2];
         public float startWidth, endWidth;
-        public Color startColor = Color.white, endColor = Color.white;
 
         public void SetVertexCount(int count) { Array.Resize(ref positions, count); }
         public void SetPosition(int index, Vector3 position) { positions[index] = position; }
         public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
-        public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
     }
 
     public class Shader : Object { }
@@ -80,7 +74,6 @@ namespace UnityEngine
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
         public Color GetColor(string propertyName) { Color c; return colors.TryGetValue(propertyName, out c) ? c : Color.white; }
         public void SetColor(string propertyName, Color value) { colors[propertyName] = value; }
-        public bool HasProperty(string propertyName) { return colors.ContainsKey(propertyName); }
     }
 
     public class Texture : Object
@@ -89,7 +82,7 @@ namespace UnityEngine
         public virtual int height { get; protected set; }
     }
 
-    public enum TextureFormat { Alpha8, RGB24, RGBA32, ARGB32 }
+    public enum TextureFormat { ARGB32 }
 
     public class Texture2D : Texture
     {
@@ -108,14 +101,12 @@ namespace UnityEngine
             return pixels[y * width + x];
         }
         public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = c; }
-        public Color[] GetPixels() { return (Color[])pixels.Clone(); }
         public void SetPixels(Color[] colors) { Array.Copy(colors, pixels, Math.Min(colors.Length, pixels.Length)); }
         public void Apply() { }
     }
 
     public class Font : Object { }
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+    public enum FontStyle { }
 
     public class TextMesh : Component
     {
@@ -123,9 +114,6 @@ namespace UnityEngine
         public Font font;
         public int fontSize;
         public FontStyle fontStyle;
-        public Color color = Color.white;
-        public TextAnchor anchor;
-        public float characterSize = 1f;
     }
 
     public class GUIElement : Behaviour { }
@@ -133,14 +121,12 @@ namespace UnityEngine
     {
         public Color color = Color.white;
         public Rect pixelInset;
-        public Texture texture;
     }
 
     /// <summary>The immediate-mode GUI: a button is pressed when the mouse is released inside its rectangle
     /// (GUI rectangles count from the top of the screen). Shown keeps the texts of the last frame's GUI.</summary>
     public static class GUI
     {
-        public static Color color = Color.white;
         public static readonly List<string> Shown = new List<string>();
         public static bool Button(Rect position, string text)
         {
@@ -149,7 +135,6 @@ namespace UnityEngine
             return Input.GetMouseButtonUp(0) && position.Contains(new Vector2(m.x, Screen.height - m.y));
         }
         public static string TextField(Rect position, string text) { Shown.Add(text); return text; }
-        public static void Label(Rect position, string text) { Shown.Add(text); }
     }
 
     public static class Gizmos
@@ -157,7 +142,6 @@ namespace UnityEngine
         public static Color color;
         public static void DrawWireSphere(Vector3 center, float radius) { }
         public static void DrawIcon(Vector3 center, string name, bool allowScaling) { }
-        public static void DrawLine(Vector3 from, Vector3 to) { }
     }
 
     public class Animator : Behaviour
@@ -169,26 +153,15 @@ namespace UnityEngine
         public void Play(string stateName) { Play(stateName, -1, 0f); }
         public void Play(string stateName, int layer, float normalizedTime) { currentState = stateName; }
         public void SetBool(string name, bool value) { parameters[name] = value; }
-        public bool GetBool(string name) { object v; return parameters.TryGetValue(name, out v) && (bool)v; }
         public void SetTrigger(string name) { parameters[name] = true; }
-        public void ResetTrigger(string name) { parameters.Remove(name); }
-        public void SetFloat(string name, float value) { parameters[name] = value; }
-        public void SetInteger(string name, int value) { parameters[name] = value; }
-        public bool IsTriggered(string name) { object v; return parameters.TryGetValue(name, out v) && v is bool b && b; }
     }
 
-    public class AudioClip : Object
-    {
-        public float length = 1f;
-    }
+    public class AudioClip : Object { }
 
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
         public bool mute;
-        public bool loop;
-        public float volume = 1f;
-        public float pitch = 1f;
         public bool playOnAwake = true;
         private bool playing;
         private float position, playingSince;
@@ -200,7 +173,6 @@ namespace UnityEngine
         public float time
         {
             get { return playing ? position + Time.realtimeSinceStartup - playingSince : position; }
-            set { position = value; playingSince = Time.realtimeSinceStartup; }
         }
         public void Play() { if (!playing) playingSince = Time.realtimeSinceStartup; playing = true; if (clip != null) played.Add(clip); }
         public void Pause() { position = time; playing = false; }
@@ -217,7 +189,6 @@ namespace UnityEngine
     public class AudioListener : Behaviour
     {
         public static float volume = 1f;
-        public static bool pause;
     }
 
     public class ParticleSystem : Component
@@ -225,16 +196,11 @@ namespace UnityEngine
         public struct Particle
         {
             public Vector3 position;
-            public Vector3 velocity;
             public Color32 color;
             public float size;
-            public float lifetime;
-            public float startLifetime;
-            public float rotation;
         }
 
         private Particle[] particles = new Particle[0];
-        public bool isPlaying;
         public void SetParticles(Particle[] source, int size)
         {
             particles = new Particle[size];
@@ -246,9 +212,5 @@ namespace UnityEngine
             Array.Copy(particles, target, n);
             return n;
         }
-        public int particleCount { get { return particles.Length; } }
-        public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
-        public void Emit(int count) { }
     }
 }

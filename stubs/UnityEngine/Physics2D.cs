@@ -36,7 +36,6 @@ namespace UnityEngine
         }
         public void Sleep() { sleeping = true; velocity = Vector2.zero; angularVelocity = 0f; }
         public bool IsSleeping() { return sleeping; }
-        public bool IsAwake() { return !sleeping; }
         public void WakeUp() { sleeping = false; restTime = 0f; }
 
         /// <summary>A solid disc's moment of inertia with its circle collider, else the mass.</summary>
@@ -106,20 +105,13 @@ namespace UnityEngine
     public class Collision2D
     {
         public Collider2D collider;
-        public Rigidbody2D rigidbody;
         public Vector2 relativeVelocity;
         public GameObject gameObject { get { return collider == null ? null : collider.gameObject; } }
-        public Transform transform { get { return collider == null ? null : collider.transform; } }
     }
 
     public struct RaycastHit2D
     {
         public Collider2D collider;
-        public Vector2 point;
-        public Vector2 normal;
-        public float distance;
-        public float fraction;
-        public Transform transform { get { return collider == null ? null : collider.transform; } }
         public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
     }
 
@@ -132,12 +124,7 @@ namespace UnityEngine
             // and Obstacle's LAYER_PHYSIC_DISABLED, LAYER_PHYSIC_ENABLED, LAYER_SOLDIER_ONCLICK.
             { "GUI", 8 }, { "AIObstacle", 9 }, { "PhysicDisabled", 10 }, { "PhysicEnabled", 11 }, { "SoldierOnClick", 12 }
         };
-        public int value;
-        public static implicit operator int(LayerMask mask) { return mask.value; }
-        public static implicit operator LayerMask(int v) { return new LayerMask { value = v }; }
 
-        /// <summary>Names a layer (the engine's project settings do this).</summary>
-        public static void SetLayerName(int layer, string layerName) { names[layerName] = layer; }
         public static int NameToLayer(string layerName) { int l; return names.TryGetValue(layerName, out l) ? l : -1; }
         public static int GetMask(params string[] layerNames)
         {
@@ -312,7 +299,7 @@ namespace UnityEngine
         private static void Tell(Collider2D self, Collider2D other, Vector2 relative, string message)
         {
             if (self.destroyed || self.gameObject.destroyed) return;
-            Collision2D collision = new Collision2D { collider = other, rigidbody = other.attachedRigidbody, relativeVelocity = relative };
+            Collision2D collision = new Collision2D { collider = other, relativeVelocity = relative };
             foreach (Component comp in self.gameObject.GetComponents<Component>())
             {
                 if (comp is MonoBehaviour mb && mb.awoken && !mb.destroyed) Engine.Send(mb, message, new object[] { collision });
@@ -384,8 +371,6 @@ namespace UnityEngine
             return best;
         }
 
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction) { return Raycast(origin, direction, Mathf.Infinity, DefaultRaycastLayers); }
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance) { return Raycast(origin, direction, distance, DefaultRaycastLayers); }
         /// <summary>The first enabled collider of an active object on the mask along the ray; one that holds the origin is hit at once.</summary>
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask)
         {
@@ -397,17 +382,17 @@ namespace UnityEngine
             {
                 Collider2D c = (Collider2D)o;
                 if (!c.enabled || ((1 << c.gameObject.layer) & layerMask) == 0) continue;
-                float t; Vector2 n;
-                if (!RayHits(c, origin, dir, out t, out n) || t > nearest) continue;
+                float t;
+                if (!RayHits(c, origin, dir, out t) || t > nearest) continue;
                 nearest = t;
-                best = new RaycastHit2D { collider = c, point = origin + dir * t, normal = n, distance = t, fraction = float.IsInfinity(distance) ? 0f : t / distance };
+                best = new RaycastHit2D { collider = c };
             }
             return best;
         }
 
-        private static bool RayHits(Collider2D c, Vector2 origin, Vector2 dir, out float t, out Vector2 normal)
+        private static bool RayHits(Collider2D c, Vector2 origin, Vector2 dir, out float t)
         {
-            t = 0f; normal = -dir;
+            t = 0f;
             if (c.OverlapPoint(origin)) return true;
             if (c is CircleCollider2D circle)
             {
@@ -415,28 +400,24 @@ namespace UnityEngine
                 float r = circle.WorldRadius, bq = Vector2.Dot(m, dir), cq = m.sqrMagnitude - r * r, disc = bq * bq - cq;
                 if (disc < 0f) return false;
                 t = -bq - Mathf.Sqrt(disc);
-                if (t < 0f) return false;
-                normal = (origin + dir * t - circle.WorldCenter).normalized;
-                return true;
+                return t >= 0f;
             }
             if (c is BoxCollider2D box)
             {
                 Quaternion rot = box.transform.rotation, inv = Quaternion.Inverse(rot);
                 Vector2 o = inv * (Vector3)(origin - box.WorldCenter), d = inv * (Vector3)dir, h = box.WorldHalfSize;
                 float tMin = float.NegativeInfinity, tMax = float.PositiveInfinity;
-                Vector2 n = Vector2.zero;
                 for (int axis = 0; axis < 2; axis++)
                 {
                     float oa = axis == 0 ? o.x : o.y, da = axis == 0 ? d.x : d.y, ha = axis == 0 ? h.x : h.y;
                     if (Mathf.Abs(da) < 1e-8f) { if (Mathf.Abs(oa) > ha) return false; continue; }
                     float t1 = (-ha - oa) / da, t2 = (ha - oa) / da;
                     float near = Mathf.Min(t1, t2), far = Mathf.Max(t1, t2);
-                    if (near > tMin) { tMin = near; n = axis == 0 ? new Vector2(da > 0 ? -1f : 1f, 0f) : new Vector2(0f, da > 0 ? -1f : 1f); }
+                    tMin = Mathf.Max(tMin, near);
                     tMax = Mathf.Min(tMax, far);
                 }
                 if (tMin > tMax || tMin < 0f) return false;
                 t = tMin;
-                normal = rot * (Vector3)n;
                 return true;
             }
             return false;

@@ -72,7 +72,6 @@ namespace UnityEngine
 				if (callback != null) Engine.Post(() => callback(value));
 			}
 
-			public void Authenticate(Action<bool> callback) { Answer(callback, false); }
 			public void LoadScores(Action<bool> callback) { Answer(callback, false); }
 			public void ReportProgress(string achievementID, double progress, Action<bool> callback) { Answer(callback, false); }
 			public void ReportScore(long score, string board, Action<bool> callback) { Answer(callback, false); }

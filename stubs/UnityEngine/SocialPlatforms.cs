@@ -24,13 +24,12 @@ namespace UnityEngine.SocialPlatforms
 	public interface ILocalUser : IUserProfile
 	{
 		bool authenticated { get; }
-		void Authenticate(Action<bool> callback);
 	}
 
 	public interface IAchievement
 	{
-		string id { get; set; }
-		double percentCompleted { get; set; }
+		string id { get; }
+		double percentCompleted { get; }
 	}
 
 	public interface IScore

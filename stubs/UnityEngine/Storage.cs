@@ -54,11 +54,9 @@ namespace UnityEngine
         }
 
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
-        public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
         public static void DeleteAll() { Values.Clear(); Save(); }
 
         public static void SetInt(string key, int value) { Set(key, "i:" + value.ToString(CultureInfo.InvariantCulture)); }
-        public static void SetFloat(string key, float value) { Set(key, "f:" + value.ToString("R", CultureInfo.InvariantCulture)); }
         public static void SetString(string key, string value) { Set(key, "s:" + value); }
 
         public static int GetInt(string key) { return GetInt(key, 0); }
@@ -67,12 +65,6 @@ namespace UnityEngine
             int v;
             return int.TryParse(Get(key, 'i'), NumberStyles.Integer, CultureInfo.InvariantCulture, out v) ? v : defaultValue;
         }
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
-        public static float GetFloat(string key, float defaultValue)
-        {
-            float v;
-            return float.TryParse(Get(key, 'f'), NumberStyles.Float, CultureInfo.InvariantCulture, out v) ? v : defaultValue;
-        }
         public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string defaultValue) { return Get(key, 's') ?? defaultValue; }
     }
@@ -80,7 +72,6 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         public string text { get; internal set; }
-        public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(text); } }
     }
 
     /// <summary>Resources.Load: "X" finds Resources/X.txt (a TextAsset) or Resources/X.prefab, a plain-text prefab:
@@ -93,7 +84,6 @@ namespace UnityEngine
 
         public static string Folder { get { return Path.Combine(AppContext.BaseDirectory, "Resources"); } }
 
-        public static T Load<T>(string path) where T : Object { return Load(path) as T; }
         public static Object Load(string path)
         {
             Object asset;
