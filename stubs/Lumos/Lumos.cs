@@ -1,12 +1,12 @@
 // Stands in for the Lumos sign-in and social service client: Lumos (ready state, OnReady, LogError) and the
-// service's storage. The "server" is one JSON file, lumos.json, in the folder named by GAME_SERVER_DIR
-// (default game-data/server under the current directory), read again on every call so it lasts across runs.
+// service's storage. The "server" is one JSON file, lumos.json, in the PlayerIO stand-in's server folder
+// (ServerStore: GAME_SERVER_DIR, locked the same way), read again on every call so it lasts across runs.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text.Json;
 using System.Text.Json.Serialization;
-using System.Threading;
+using PlayerIOClient;
 using UnityEngine;
 
 public static class Lumos
@@ -85,35 +85,18 @@ public static class Lumos
 		NumberHandling = JsonNumberHandling.AllowNamedFloatingPointLiterals,
 	};
 
-	/// <summary>Reads the store, runs work on it and writes it back when work changed it; the file is locked meanwhile.</summary>
+	/// <summary>Reads the store, runs work on it and writes it back when work changed it; the server folder is locked meanwhile.</summary>
 	internal static T Store<T>(bool change, Func<LumosData, T> work)
 	{
-		string dir = Environment.GetEnvironmentVariable("GAME_SERVER_DIR");
-		if (string.IsNullOrEmpty(dir)) dir = Path.Combine(Directory.GetCurrentDirectory(), "game-data", "server");
-		Directory.CreateDirectory(dir);
-		string path = Path.Combine(dir, "lumos.json");
-		for (int attempt = 0; ; attempt++)
+		return ServerStore.Locked(() =>
 		{
-			try
-			{
-				using (FileStream file = new FileStream(path, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.None))
-				{
-					LumosData data = file.Length == 0 ? new LumosData() : JsonSerializer.Deserialize<LumosData>(file, Options);
-					T result = work(data);
-					if (change)
-					{
-						file.SetLength(0);
-						file.Position = 0;
-						JsonSerializer.Serialize(file, data, Options);
-					}
-					return result;
-				}
-			}
-			catch (IOException) when (attempt < 200)
-			{
-				Thread.Sleep(10);
-			}
-		}
+			string path = Path.Combine(ServerStore.Folder, "lumos.json");
+			string text = File.Exists(path) ? File.ReadAllText(path) : "";
+			LumosData data = text.Length == 0 ? new LumosData() : JsonSerializer.Deserialize<LumosData>(text, Options);
+			T result = work(data);
+			if (change) File.WriteAllText(path, JsonSerializer.Serialize(data, Options));
+			return result;
+		});
 	}
 }
 
