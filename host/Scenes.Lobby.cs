@@ -23,10 +23,6 @@ namespace Host
             CancelMatchmakingButton cancelMatch = Kit.Button<CancelMatchmakingButton>("LobbyCancelMatchButton", matchWindow, 0f, -3f);
             cancelMatch.matchmaker = matchMaker;
             cancelMatch.windows = lobbyWindows;
-            if (matchMaker.matchmakingFailedWindows.Length == 0)
-            {
-                matchMaker.matchmakingFailedWindows = new Window[] { Kit.Notice("LobbyMatchFailedWindow", "No match, try again later", "BackButton", lobbyWindows) };
-            }
 
             LobbyWindow lobby = Kit.Window<LobbyWindow>("LobbyWindow", -8f, 0f);
             lobby.lobbyButtons = new LobbyButton[4];

@@ -23,7 +23,6 @@ namespace Host
             chat.chatTextWindow = chatWindow;
             chat.textField = field;
             title.titleWindows = title.titleWindows.Append(feed).ToArray();
-            title.playerlistWindows = title.playerlistWindows.Append(feed).ToArray();
         }
     }
 }

@@ -260,10 +260,6 @@ public static class Lobby
 
 	private static void HandleDisconnect(object sender, string reason)
 	{
-		if (sender != connection)
-		{
-			return;
-		}
 		Debug.Log("Lobby: disconnected: " + reason);
 		connection = null;
 		connectionState = ConnectionState.disconnected;
@@ -278,10 +274,6 @@ public static class Lobby
 
 	private static void HandleMessage(object sender, Message m)
 	{
-		if (sender != connection)
-		{
-			return;
-		}
 		switch (m.Type)
 		{
 		case MSG_TYPE_PLAYER_JOINED:

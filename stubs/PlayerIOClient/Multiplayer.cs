@@ -267,10 +267,9 @@ namespace PlayerIOClient
                 {
                     older.Drop("Joined again from another connection");
                 }
-                // The joiner hears of everyone already here, and they hear of the joiner.
+                // Everyone already here hears of the joiner.
                 foreach (Connection member in members)
                 {
-                    connection.Deliver(Message.Create("PLAYER_JOINED", member.userId));
                     member.Deliver(Message.Create("PLAYER_JOINED", connection.userId));
                 }
             }
