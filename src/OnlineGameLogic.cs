@@ -187,20 +187,20 @@ public class OnlineGameLogic : GameLogic {
 			if(IsGameOver()) {
 				StartMatchHandler = EndMatch;
 			} else if(game.Initialize) {
-				string situation = GameObjectManager.Instance.GetSyncronizationString();
-				// Before and after situations are the same string, because no shot has
-				// happened yet.
-				game.Update(enemyID, 
-							playerIndex == 0 ? PlayerPoints : EnemyPoints, 
-							playerIndex == 1 ? PlayerPoints : EnemyPoints, 
-							playerIndex == 0 ? PlayerGems : EnemyGems, 
-							playerIndex == 1 ? PlayerGems : EnemyGems, 
-							situation, 
-							lastShot.ToString(), 
-							situation, Action.none, 
-							string.Empty,
-							null);
 				if(!Alone()) {
+					string situation = GameObjectManager.Instance.GetSyncronizationString();
+					// Before and after situations are the same string, because no shot has
+					// happened yet.
+					game.Update(enemyID, 
+								playerIndex == 0 ? PlayerPoints : EnemyPoints, 
+								playerIndex == 1 ? PlayerPoints : EnemyPoints, 
+								playerIndex == 0 ? PlayerGems : EnemyGems, 
+								playerIndex == 1 ? PlayerGems : EnemyGems, 
+								situation, 
+								lastShot.ToString(), 
+								situation, Action.none, 
+								string.Empty,
+								null);
 					Syncronize(true);
 				}
 				StartMatchHandler = StartPlayersTurn;

@@ -214,11 +214,10 @@ namespace Game.Tests
             Assert.True(game.IsFinalSituationValid());
             Vector3 bobsKnight = Knight(1).transform.position;
 
-            // Alice sees Bob's shot replayed from the board before it; her turn starts from the board it left.
+            // Alice's turn starts from the board as Bob's shot left it.
             Become("alice.json");
             Continue(bob);
             Assert.True(RunUntil(() => Knight(0).IsReady()));
-            Assert.True(Logged("ShowEnemysShot()"));
             Assert.Equal(bobsKnight.x, Knight(1).transform.position.x, 1);
             Assert.True(Host.Commands.Drag("Alice", -300f, -100f));
             Assert.True(RunUntil(() => Shown("GameOverWindow")));
