@@ -18,7 +18,6 @@ namespace UnityEngine
         private static List<Invocation> invokes = new List<Invocation>();
         private static List<Coroutine> coroutines = new List<Coroutine>();
         private static List<Object> toDestroy = new List<Object>();
-        private static List<KeyValuePair<float, Object>> timedDestroy = new List<KeyValuePair<float, Object>>();
         private static Dictionary<int, Action> sceneBuilders = new Dictionary<int, Action>();
         private static Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
         private static int loadingDepth;
@@ -38,7 +37,6 @@ namespace UnityEngine
             invokes = new List<Invocation>();
             coroutines = new List<Coroutine>();
             toDestroy = new List<Object>();
-            timedDestroy = new List<KeyValuePair<float, Object>>();
             sceneBuilders = new Dictionary<int, Action>();
             loadingDepth = 0;
             pendingLevel = -1;
@@ -277,11 +275,11 @@ namespace UnityEngine
             return co;
         }
 
-        internal static void StopCoroutine(MonoBehaviour owner, Coroutine co)
+        private static void StopCoroutines(MonoBehaviour owner)
         {
             foreach (Coroutine c in coroutines)
             {
-                if (c.owner == (object)owner && (co == null || c == co)) c.done = true;
+                if (c.owner == (object)owner) c.done = true;
             }
             coroutines.RemoveAll(c => c.done);
         }
@@ -319,11 +317,9 @@ namespace UnityEngine
             co.done = true;
         }
 
-        internal static void Destroy(Object o, float t)
+        internal static void Destroy(Object o)
         {
-            if (ReferenceEquals(o, null)) return;
-            if (t > 0f) timedDestroy.Add(new KeyValuePair<float, Object>(Time.time + t, o));
-            else if (!toDestroy.Contains(o)) toDestroy.Add(o);
+            if (!ReferenceEquals(o, null) && !toDestroy.Contains(o)) toDestroy.Add(o);
         }
 
         internal static void DestroyNow(Object o)
@@ -354,17 +350,13 @@ namespace UnityEngine
                 if (active && mb.enabled) Send(mb, "OnDisable", null);
                 Send(mb, "OnDestroy", null);
                 CancelInvoke(mb, null);
-                StopCoroutine(mb, null);
+                StopCoroutines(mb);
             }
             c.destroyed = true;
         }
 
         private static void EndOfFrame()
         {
-            foreach (KeyValuePair<float, Object> due in timedDestroy.ToArray())
-            {
-                if (due.Key <= Time.time + 1e-5f) { timedDestroy.Remove(due); toDestroy.Add(due.Value); }
-            }
             while (toDestroy.Count > 0)
             {
                 Object[] batch = toDestroy.ToArray();

@@ -33,7 +33,7 @@ namespace UnityEngine
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Cloner.Clone(original, position, rotation); }
         public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original, null, null); }
 
-        public static void Destroy(Object o) { Engine.Destroy(o, 0f); }
+        public static void Destroy(Object o) { Engine.Destroy(o); }
         public static void DestroyImmediate(Object o) { Engine.DestroyNow(o); }
         public static void DontDestroyOnLoad(Object o)
         {
