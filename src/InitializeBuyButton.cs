@@ -14,11 +14,11 @@ public class InitializeBuyButton : SwitchScreenButton {
 	/// otherwise the price picks the purchase or gem shop windows.
 	/// </summary>
 	override public void Click () {
+		ItemStore.chosenItemLabel = itemDisplay.ChosenSlot.GetItemInCurrentSlot().Label;
+		ItemStore.chosenItemCategory = itemDisplay.ChosenSlot.GetItemInCurrentSlot().category;
 		if (ItemStore.chosenSoldier.HasItem(ItemStore.chosenItemCategory, ItemStore.chosenItemLabel)) {
 			Window.SwitchWindows("InitializeBuyButton 1 " + gameObject.name, soldierWindows, overrideLastWindows);
 		} else {
-			ItemStore.chosenItemLabel = itemDisplay.ChosenSlot.GetItemInCurrentSlot().Label;
-			ItemStore.chosenItemCategory = itemDisplay.ChosenSlot.GetItemInCurrentSlot().category;
 			purchaseDisplay.UpdateDialog();
 			if (PurchaseDisplay.shownItem.value > LocalPlayer.Coins) {
 				Window.SwitchWindows("InitializeBuyButton 2 " + gameObject.name, gemShopWindows, true);

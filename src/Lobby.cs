@@ -170,8 +170,9 @@ public static class Lobby
 
 	/// <summary>
 	/// An online player can be challenged unless he is busy or already challenged by us; with an offline
-	/// player the match is playable without a saved game (an invite) or when it is our turn in it. While we
-	/// answer a challenge only the challenger is playable, and while we wait for an answer nobody.
+	/// player the match is playable without a saved game (an invite), when it is our turn or the other's
+	/// turn time ran out, and when it is finished and we have not seen its end or both have (a rematch).
+	/// While we answer a challenge only the challenger is playable, and while we wait for an answer nobody.
 	/// </summary>
 	public static bool IsMatchPlayable(LobbyPlayer player, SaveableGame game)
 	{
@@ -191,7 +192,17 @@ public static class Lobby
 		{
 			return !player.busy && !challengedPlayers.Contains(player.playerID);
 		}
-		return game == null || (game.PlayersTurn == MyID() && !game.IsWinnerValid());
+		if (game == null)
+		{
+			return true;
+		}
+		if (game.IsWinnerValid())
+		{
+			// The end is shown to whoever has not seen it yet; once both have, the match is replayed.
+			bool sawEnd = game.Player0ID == MyID() ? game.Player0SawEnd : game.Player1SawEnd;
+			return !sawEnd || (game.Player0SawEnd && game.Player1SawEnd);
+		}
+		return game.PlayersTurn == MyID() || (game.GetRemainingTimeForTurn().TotalSeconds <= 0 && !game.Initialize);
 	}
 
 	/// <summary>

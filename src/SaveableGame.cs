@@ -476,9 +476,9 @@ public class SaveableGame
         if (!IsKeyValid())
         {
             string sceneIDRepresentation = ((int)Scene).ToString();
-            // Example: scene 3 and IDs of 10 and 12 characters give min(48, 9, 11) = 9 ID
-            // characters, so the key is 10 long.
-            int amountOfPLayerIDSign = Mathf.Min(new int[]{ 49 - sceneIDRepresentation.Length , Player0ID.Length - sceneIDRepresentation.Length, Player1ID.Length - sceneIDRepresentation.Length });
+            // Example: scene 3 and IDs of 10 and 12 characters give min(48, 10, 12) = 10 ID
+            // characters, so the key is 11 long.
+            int amountOfPLayerIDSign = Mathf.Min(new int[]{ 49 - sceneIDRepresentation.Length , Player0ID.Length, Player1ID.Length });
             char[] playerSign = new char[amountOfPLayerIDSign];
             for (int i = 0; i < amountOfPLayerIDSign; i++)
             {

@@ -346,8 +346,19 @@ namespace Game.Tests
             Assert.False(Lobby.IsMatchPlayable(offline, game));
             game.Update(Me, 0, 0, 0, 0, "i", "s", "f", Action.none, "", null);
             Assert.True(Lobby.IsMatchPlayable(offline, game));
-            game.SaveFinishedGame(Me, true, false, null);
+            // His turn is ours to end once its time ran out.
+            game.Update("simple0000", 0, 0, 0, 0, "i", "s", "f", Action.none, "", null);
             Assert.False(Lobby.IsMatchPlayable(offline, game));
+            game.LastSave = System.DateTime.UtcNow.AddHours(-73);
+            Assert.True(Lobby.IsMatchPlayable(offline, game));
+            // A finished match opens while we have not seen its end, and again once both have (a rematch).
+            game.SaveFinishedGame("simple0000", false, true, null);
+            Assert.True(Lobby.IsMatchPlayable(offline, game));
+            game.SaveFinishedGame("simple0000", true, false, null);
+            Assert.True(Lobby.IsMatchPlayable(offline, game));
+            SaveableGame ended = Game("Eve", "simple0000");
+            ended.SaveFinishedGame(Me, true, false, null);
+            Assert.False(Lobby.IsMatchPlayable(offline, ended));
 
             // A game on his turn is played live while he is online, and waits for him while he is invisible.
             SaveableGame his = Game("Bob", bob.Id);

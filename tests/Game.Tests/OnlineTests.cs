@@ -110,11 +110,13 @@ namespace Game.Tests
             SaveableGame one = SaveableGame.CreateInvite(client, "A", "simpleQZBC", "B", "simpleRAXY", "k", ONLINE);
             SaveableGame two = SaveableGame.CreateInvite(client, "B", "RAXY", "A", "QZBC", "k", ONLINE);
             SaveableGame tutorial = SaveableGame.CreateInvite(client, "A", "QZBC", "B", "RAXY", "k", SceneID.Tutorial);
-            Assert.Equal("11simpleQA", one.GetKey());
+            Assert.Equal("11simpleQABC", one.GetKey());
             Assert.Equal(one.GetKey(), two.GetKey());
-            Assert.Equal("12simpleQA", tutorial.GetKey());
+            Assert.Equal("12simpleQABC", tutorial.GetKey());
+            // Another pair whose ids start alike keeps its own match.
+            Assert.Equal("11simpleQABA", SaveableGame.CreateInvite(client, "A", "QZBC", "C", "RAXA", "k", ONLINE).GetKey());
             Run(0.2f);
-            Assert.Equal(2, Answer<List<SaveableGame>>(cb => SaveableGame.LoadAllGamesWithPlayer(client, "simpleQZBC", 10, cb)).Count);
+            Assert.Equal(3, Answer<List<SaveableGame>>(cb => SaveableGame.LoadAllGamesWithPlayer(client, "simpleQZBC", 10, cb)).Count);
         }
 
         [Fact]

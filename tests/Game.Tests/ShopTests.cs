@@ -148,6 +148,11 @@ namespace Game.Tests
             int bought = 0;
             BuyButton.OnBoughtItem += (category, label) => bought++;
             OpenItems(100);
+            // The shown item is his own: buying it goes back to the knights and costs nothing.
+            Open("BuyItemButton");
+            Assert.True(Shown("KnightsWindow"));
+            Assert.Equal(100, LocalPlayer.Coins);
+            Open("Knight0");
             Click("NextweaponButton");
             Open("BuyItemButton");
             Assert.True(Shown("PurchaseWindow"));
