@@ -59,7 +59,8 @@ namespace Host
             return true;
         }
 
-        /// <summary>The first active object of that name, else the knight of that name.</summary>
+        /// <summary>The first active object of that name, else the knight of that name, else the alive knight of the side
+        /// that the player of that name plays (mayhem's Left and Right).</summary>
         public static GameObject Find(string name)
         {
             foreach (UnityEngine.Object o in UnityEngine.Object.FindObjectsOfType(typeof(GameObject)))
@@ -69,6 +70,10 @@ namespace Host
             foreach (Soldier s in UnityEngine.Object.FindObjectsOfType<Soldier>())
             {
                 if (s.Description == name) return s.gameObject;
+            }
+            foreach (Soldier s in UnityEngine.Object.FindObjectsOfType<Soldier>())
+            {
+                if (s.IsAlive() && GameLogic.Instance != null && name == (GameLogic.Instance.IsSoldierLocalPlayersSoldier(s) ? GameLogic.Instance.GetPlayerName() : GameLogic.Instance.GetEnemyName())) return s.gameObject;
             }
             return null;
         }

@@ -1,7 +1,7 @@
 // The start: a console program that does the engine's part. It registers the scene builders, loads the
-// init scene and runs frames, printing every Debug line. Standard input stands in for the touch screen and
-// the keyboard: click NAME, tap X Y, drag NAME DX DY, type TEXT, wait SECONDS, focus on|off, dpad left|right|up|down,
-// button NAME, quit.
+// init scene (or the scene that its argument names: mayhem) and runs frames, printing every Debug line.
+// Standard input stands in for the touch screen and the keyboard: click NAME, tap X Y, drag NAME DX DY, type TEXT,
+// wait SECONDS, focus on|off, dpad left|right|up|down, button NAME, quit.
 using System;
 using System.Collections.Concurrent;
 using System.Globalization;
@@ -20,7 +20,7 @@ namespace Host
             CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
             SystemInfo.deviceModel = Environment.GetEnvironmentVariable("GAME_DEVICE_MODEL") ?? SystemInfo.deviceModel;
             string pads = Environment.GetEnvironmentVariable("GAME_JOYSTICKS");
-            Start();
+            Start(args.Length > 0 ? args[0] : null);
             if (!string.IsNullOrEmpty(pads)) Input.SetJoystickNames(pads.Split(','));
             BlockingCollection<string> lines = new BlockingCollection<string>();
             Thread reader = new Thread(() =>
@@ -47,12 +47,13 @@ namespace Host
             return 0;
         }
 
-        /// <summary>A fresh engine with the game's scenes, and the init scene loaded, as the engine starts.</summary>
-        public static void Start()
+        /// <summary>A fresh engine with the game's scenes, and the init scene loaded, as the engine starts; or the
+        /// scene of that name (mayhem, which no SceneID names), as the engine opens one scene by itself.</summary>
+        public static void Start(string scene = null)
         {
             Engine.Reset();
             Scenes.RegisterAll();
-            Engine.LoadFirstLevel((int)SceneID.InitScene);
+            Engine.LoadFirstLevel(scene == "mayhem" ? Scenes.MayhemLevel : (int)SceneID.InitScene);
         }
     }
 }

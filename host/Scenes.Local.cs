@@ -1,6 +1,6 @@
 // The intro, the tutorial, the matches of two players on one device (SceneID.LocalMultiplayerScene1/3/6) and the
-// mayhem match, which no SceneID names and nothing in the game loads (level MayhemLevel here); the title's
-// buttons for two players.
+// mayhem match, which no SceneID names and no button loads (level MayhemLevel here, opened by the host started
+// with its name: `dotnet run --project host -- mayhem`); the title's buttons for two players.
 using UnityEngine;
 
 namespace Host

@@ -70,6 +70,7 @@ public class LocalMayhemGameLogic : GameLogic {
     {
         yield return new WaitForSeconds(0.8f);
         GameObjectManager.Instance.Cover.SetActive(false);
+        gameStarted = true;
         SpawnSoldier(0);
         SpawnSoldier(1);
     }
@@ -82,7 +83,8 @@ public class LocalMayhemGameLogic : GameLogic {
     public override void ExecuteShot(Vector2 force, int soldierIndex)
     {
         // soldierIndex indexes the local spawn list; SpawnSoldier sets each soldier's index to its
-        // position in that list.
+        // position in that list. Set before the shot, whose first hit may end the match.
+        waitingForPhysics = true;
         soldiers[soldierIndex].Shoot(force);
         soldiers[soldierIndex].SetReady(false);
     }
@@ -97,9 +99,12 @@ public class LocalMayhemGameLogic : GameLogic {
             // list slots and indexes stay aligned.
             newSoldier.soldierIndex = numSoldiers;
             newSoldier.soldierOwner = player;
+            newSoldier.LoadPrefab(ItemLabels.weaponFist, ItemLabels.shieldFist, ItemLabels.bareFeet);
             newSoldier.OnDie += SoldierDieHandler;
+            GameObjectManager.Instance.obstacles.Add(newSoldier);
             numSoldiers++;
             newSoldier.Revive();
+            newSoldier.SetReady(true);
         }
         else
         {
@@ -107,9 +112,12 @@ public class LocalMayhemGameLogic : GameLogic {
             soldiers.Add(newSoldier);
             newSoldier.soldierIndex = numSoldiers;
             newSoldier.soldierOwner = player;
+            newSoldier.LoadPrefab(ItemLabels.weaponFist, ItemLabels.shieldFist, ItemLabels.bareFeet);
             newSoldier.OnDie += SoldierDieHandler;
+            GameObjectManager.Instance.obstacles.Add(newSoldier);
             numSoldiers++;
             newSoldier.Revive();
+            newSoldier.SetReady(true);
         }
     }
 
@@ -141,11 +149,17 @@ public class LocalMayhemGameLogic : GameLogic {
 
     public override void ChangeTurn()
     {
-        Debug.LogError("LocalMayhemGameLogic.ChangeTurn() called, not implemented!");
+        // No turns here: once all is at rest after a shot, every knight alive may shoot again.
+        foreach (Soldier s in soldiers)
+        {
+            s.SetAttacking(false);
+            s.SetReady(s.IsAlive());
+        }
     }
 
     protected override void ProcessGameOver(GameResult r)
     {
+        waitingForPhysics = false;
         foreach (Soldier s in soldiers)
         {
             s.SetReady(false);

@@ -41,8 +41,9 @@ namespace Game.Tests
 
         protected string PrefsFile { get { return PlayerPrefs.FilePath; } }
 
-        /// <summary>A new run of the program: the scripts' static state as at start, a fresh engine, the init scene.</summary>
-        protected void Restart()
+        /// <summary>A new run of the program: the scripts' static state as at start, a fresh engine, the init scene
+        /// (or the scene of that name, as the host is started with it).</summary>
+        protected void Restart(string scene = null)
         {
             ResetStatics(typeof(LocalPlayer).Assembly);
             foreach (Type t in typeof(Engine).Assembly.GetTypes().Where(t => t.Namespace == null))
@@ -52,7 +53,7 @@ namespace Game.Tests
                     if (typeof(Delegate).IsAssignableFrom(f.FieldType)) f.SetValue(null, null);
                 }
             }
-            Host.Program.Start();
+            Host.Program.Start(scene);
         }
 
         private static void ResetStatics(Assembly assembly)

@@ -128,26 +128,33 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void InMayhemADeadKnightRespawnsAndOnlyAFallenBaseEndsTheMatch()
+        public void MayhemStartedByNameLetsBothSidesShootRespawnsADeadKnightAndEndsWhenABaseFalls()
         {
-            CreatePlayer("Alice");
-            Application.LoadLevel(Host.Scenes.MayhemLevel);
-            Soldier[] knights = null;
-            Assert.True(RunUntil(() => (knights = Object.FindObjectsOfType<Soldier>()).Length == 2));
-            Soldier left = System.Array.Find(knights, k => k.soldierOwner == 0);
-            Vector3 spawn = new Vector3(-16f, 0.5f, 0f);
-            Assert.Equal(spawn, left.transform.position);
+            Restart("mayhem");
+            Assert.True(RunUntil(() => Host.Commands.Find("Left") != null && Host.Commands.Find("Right") != null));
+            Soldier left = Host.Commands.Find("Left").GetComponent<Soldier>();
+            Soldier right = Host.Commands.Find("Right").GetComponent<Soldier>();
+            Assert.True(Logic.GameStarted() && left.IsReady() && right.IsReady());
+
+            // Both sides shoot at once; a shot knight may shoot again once all is at rest.
+            Assert.True(Host.Commands.Drag("Left", -300f, -100f));
+            Assert.True(Host.Commands.Drag("Right", 300f, -100f));
+            Assert.True(left.rigidbody2D.velocity.magnitude > 5f && right.rigidbody2D.velocity.magnitude > 5f);
+            Assert.False(left.IsReady());
+            Assert.True(RunUntil(() => left.IsReady() && right.IsReady(), 15f));
 
             left.Die(null);
             Run(1f);
-            Soldier[] now = System.Array.FindAll(Object.FindObjectsOfType<Soldier>(), k => k.soldierOwner == 0 && k.IsAlive());
-            Assert.Single(now);
-            Assert.NotSame(left, now[0]);
-            Assert.True((spawn - now[0].transform.position).magnitude < 0.01f);
-            Assert.Null(Host.Commands.Find("GameOverWindow"));
+            Soldier now = Host.Commands.Find("Left").GetComponent<Soldier>();
+            Assert.NotSame(left, now);
+            Assert.True(now.IsReady() && (new Vector3(-16f, 0.5f, 0f) - now.transform.position).magnitude < 0.01f);
 
+            Click("OpenSurrenderDialogButton");
+            Run(2f);
+            Assert.True(Clickable("SurrenderButton"));
+            Assert.Null(Host.Commands.Find("GameOverWindow"));
             GameObjectManager.Instance.GetHomeBaseOfPlayer(1).Die(null);
-            Assert.True(RunUntil(() => Host.Commands.Find("GameOverWindow") != null, 5f));
+            GameOver(5f, 0f);
             Assert.True(GameObjectManager.Instance.Cover.activeSelf);
             AssertNoExceptions();
         }
