@@ -1,7 +1,7 @@
 // The title scene's shop: the six knights (the shop menu that OpenShopButton opens), the items they are equipped
 // with for gems (a row of arrows per category), the purchase question, and the gem store (opened only when the
-// billing service is ready). The knights, items and purchase windows start inactive, as their scripts fill them
-// when first shown.
+// billing service is ready; a button per pack of the billing service, GemPack1Button..GemPack3Button). The
+// knights, items and purchase windows start inactive, as their scripts fill them when first shown.
 using UnityEngine;
 
 namespace Host
@@ -23,6 +23,10 @@ namespace Host
 
             Window gemShop = Kit.Notice("GemShopWindow", "Gem packs are bought in the store");
             Kit.Button<RedeemCoinsAndGoBackButton>("RedeemGemsButton", gemShop, 0f, -8f);
+            for (int i = 0; i < Unibiller.AllPurchasableItems.Length; i++)
+            {
+                Kit.Button<BuyCoinsButton>("GemPack" + (i + 1) + "Button", gemShop, -6f + 6f * i, -4f).itemIndex = i;
+            }
             Window[] gemShopWindows = { gemShop };
             PaymentAvailableCheckButton gemStore = Kit.Button<PaymentAvailableCheckButton>("GemStoreButton", mainMenu, -13f, -3f);
             gemStore.windows = gemShopWindows;

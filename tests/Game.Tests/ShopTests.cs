@@ -10,13 +10,13 @@ namespace Game.Tests
         private static int Effects(string name) { return Object.FindObjectsOfType<GameObject>().Count(g => g.name == name + "(Clone)"); }
 
         [Fact]
-        public void GemStoreOpensWhenReadyAndAnUnpaidPurchaseAddsNoGems()
+        public void GemStoreOpensWhenReadyAndAPacksButtonBuysUnpaidAddingNoGems()
         {
             CreatePlayer("Alice");
             Open("GemStoreButton");
             Assert.True(Shown("GemShopWindow"));
 
-            ItemStore.StartOnlineShop(1);
+            Click("GemPack2Button");
             Run(1f);
             Assert.True(Logged("Unibiller.initiatePurchase(coinpack2): not paid"));
             Open("RedeemGemsButton");
