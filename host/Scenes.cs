@@ -34,10 +34,6 @@ namespace Host
             SceneLoader loader = Kit.Manager<SceneLoader>();
             loader.fader = loader.gameObject.AddComponent<Fader>();
             loader.gameObject.AddComponent<GUITexture>();
-            Window loading = Kit.Window<Window>("LoadingWindow", 0f, 8f);
-            loading.transform.SetParent(loader.transform, true);
-            typeof(SceneLoader).GetField("loadingWindows", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                .SetValue(loader, new Window[] { loading });
 
             Kit.Manager<GameStarter>();
             Kit.Manager<LocalPlayer>();

@@ -1,6 +1,6 @@
 // Stand-in for the game engine (UnityEngine): Input and the on-screen keyboard, whose state the host and the
-// tests set (mouse position and buttons with per-frame down/up edges, axes, keys, touches, joystick names,
-// typed text). There is no device here.
+// tests set (mouse position and buttons with per-frame down/up edges, axes, gamepad buttons, joystick names,
+// typed text). There is no device here: no key is pressed and no screen touched.
 using System;
 using System.Collections.Generic;
 
@@ -20,8 +20,6 @@ namespace UnityEngine
         private static readonly bool[] up = new bool[3];
         private static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         private static readonly HashSet<string> buttonsUp = new HashSet<string>();
-        private static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
-        private static readonly List<Touch> touchList = new List<Touch>();
         private static string[] joysticks = new string[0];
 
         public static Vector3 mousePosition;
@@ -29,7 +27,7 @@ namespace UnityEngine
         internal static void Reset()
         {
             for (int i = 0; i < 3; i++) held[i] = down[i] = up[i] = false;
-            axes.Clear(); buttonsUp.Clear(); keysDown.Clear(); touchList.Clear();
+            axes.Clear(); buttonsUp.Clear();
             joysticks = new string[0];
             mousePosition = Vector3.zero;
             TouchScreenKeyboard.current = null;
@@ -40,7 +38,6 @@ namespace UnityEngine
         {
             for (int i = 0; i < 3; i++) down[i] = up[i] = false;
             buttonsUp.Clear();
-            keysDown.Clear();
         }
 
         // Set by the host and the tests.
@@ -48,8 +45,6 @@ namespace UnityEngine
         public static void ReleaseMouse(int button) { if (held[button]) { held[button] = false; up[button] = true; } }
         public static void SetAxis(string axisName, float value) { axes[axisName] = value; }
         public static void ReleaseButton(string buttonName) { buttonsUp.Add(buttonName); }
-        public static void PressKey(KeyCode key) { keysDown.Add(key); }
-        public static void SetTouches(params Touch[] current) { touchList.Clear(); touchList.AddRange(current); }
         public static void SetJoystickNames(params string[] names) { joysticks = names; }
 
         public static bool GetMouseButton(int button) { return held[button]; }
@@ -57,11 +52,11 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int button) { return up[button]; }
         public static float GetAxis(string axisName) { float v; return axes.TryGetValue(axisName, out v) ? v : 0f; }
         public static bool GetButtonUp(string buttonName) { return buttonsUp.Contains(buttonName); }
-        public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
+        public static bool GetKeyDown(KeyCode key) { return false; }
         public static string[] GetJoystickNames() { return joysticks; }
-        public static int touchCount { get { return touchList.Count; } }
-        public static Touch[] touches { get { return touchList.ToArray(); } }
-        public static Touch GetTouch(int index) { return touchList[index]; }
+        public static int touchCount { get { return 0; } }
+        public static Touch[] touches { get { return new Touch[0]; } }
+        public static Touch GetTouch(int index) { return touches[index]; }
     }
 
     public enum TouchScreenKeyboardType { Default }
@@ -88,14 +83,6 @@ namespace UnityEngine
             if (current == null || current.done) return false;
             current.text = typed;
             current.done = true;
-            current.active = false;
-            return true;
-        }
-
-        public static bool Cancel()
-        {
-            if (current == null || current.done) return false;
-            current.wasCanceled = true;
             current.active = false;
             return true;
         }

@@ -147,13 +147,11 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         public float speed = 1f;
-        public string currentState;
-        private readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
 
         public void Play(string stateName) { Play(stateName, -1, 0f); }
-        public void Play(string stateName, int layer, float normalizedTime) { currentState = stateName; }
-        public void SetBool(string name, bool value) { parameters[name] = value; }
-        public void SetTrigger(string name) { parameters[name] = true; }
+        public void Play(string stateName, int layer, float normalizedTime) { }
+        public void SetBool(string name, bool value) { }
+        public void SetTrigger(string name) { }
     }
 
     public class AudioClip : Object { }
@@ -165,8 +163,6 @@ namespace UnityEngine
         public bool playOnAwake = true;
         private bool playing;
         private float position, playingSince;
-        /// <summary>What was played, newest last (played clips and one-shots).</summary>
-        public readonly List<AudioClip> played = new List<AudioClip>();
 
         public bool isPlaying { get { return playing; } }
         /// <summary>The playback position: it runs on in real time while playing.</summary>
@@ -174,11 +170,11 @@ namespace UnityEngine
         {
             get { return playing ? position + Time.realtimeSinceStartup - playingSince : position; }
         }
-        public void Play() { if (!playing) playingSince = Time.realtimeSinceStartup; playing = true; if (clip != null) played.Add(clip); }
+        public void Play() { if (!playing) playingSince = Time.realtimeSinceStartup; playing = true; }
         public void Pause() { position = time; playing = false; }
         public void Stop() { playing = false; position = 0f; }
         public void PlayOneShot(AudioClip c) { PlayOneShot(c, 1f); }
-        public void PlayOneShot(AudioClip c, float volumeScale) { played.Add(c); }
+        public void PlayOneShot(AudioClip c, float volumeScale) { }
 
         /// <summary>Every clip played at a point, newest last (since the last engine reset).</summary>
         public static readonly List<AudioClip> PlayedAtPoint = new List<AudioClip>();

@@ -160,13 +160,6 @@ namespace UnityEngine
             CultureInfo inv = CultureInfo.InvariantCulture;
             if (type.IsEnum) return Enum.Parse(type, text);
             if (type == typeof(string)) return text;
-            if (type == typeof(bool)) return bool.Parse(text);
-            if (type == typeof(Vector3) || type == typeof(Color))
-            {
-                float[] n = Array.ConvertAll(text.Split(','), s => float.Parse(s, inv));
-                if (type == typeof(Color)) return new Color(n[0], n[1], n[2], n.Length > 3 ? n[3] : 1f);
-                return new Vector3(n[0], n[1], n.Length > 2 ? n[2] : 0f);
-            }
             return Convert.ChangeType(text, type, inv);
         }
     }
