@@ -3,6 +3,7 @@
 //   Prefabs.Soldier(mirrored)  - the knight prefab (a GameObject asset with a Soldier), the same object until the
 //                                engine is reset; mirrored = the right side's look (its body turned around).
 //   Prefabs.Projectile()       - the preview shot that Soldier.SimulateShot launches while aiming.
+//   Prefabs.Blast()            - the bomb's blast: damage and a push to what is near, and a ring of particles.
 // Instantiate a prefab to place it (GameObjectManager, KnightRescuedWindow, the shop's displays do).
 using System.Collections.Generic;
 using UnityEngine;
@@ -89,6 +90,27 @@ namespace Host
             Engine.CreatingAssets = was;
             cache["SimulationProjectile"] = go;
             return go;
+        }
+
+        public static Effect Blast()
+        {
+            GameObject found;
+            if (cache.TryGetValue("BombBlast", out found)) return found.GetComponent<Effect>();
+            Effect blast = Kit.Effect("BombBlast");
+            AreaDamage damage = blast.gameObject.AddComponent<AreaDamage>();
+            damage.ExplosionRadius = 5f;
+            damage.Damage = 30f;
+            damage.ExplosionForce = 3000f;
+            blast.gameObject.AddComponent<ParticleSystem>();
+            Explosion ring = blast.gameObject.AddComponent<Explosion>();
+            ring.autoStart = true;
+            ring.resolution = 36;
+            ring.speed = 15f;
+            ring.maxRadius = 5f;
+            ring.particleSize = 0.5f;
+            ring.color = new Color(1f, 0.6f, 0.1f);
+            cache["BombBlast"] = blast.gameObject;
+            return blast;
         }
     }
 }

@@ -25,6 +25,9 @@ namespace Host
             Kit.GuiCamera(true);
             Kit.Text("IntroText", Kit.Gui, 0f, 0f, "Long ago, the knights of the realm...");
             Kit.Add<IntroLogic>("IntroLogic").timeInSeconds = 5f;
+            AnimationSound sound = Kit.Add<AnimationSound>("IntroSound");
+            sound.clips = new AudioClip[] { Kit.Clip("IntroHorn"), Kit.Clip("IntroSwords") };
+            sound.times = new float[] { 0.5f, 3f };
         }
 
         public static void BuildTutorial()

@@ -106,6 +106,13 @@ namespace Host
             Static<BoxCollider2D>("Ground", 0f, -1f).size = new Vector2(64f, 2f);
             Static<BoxCollider2D>("LeftWall", -33f, 15f).size = new Vector2(2f, 34f);
             Static<BoxCollider2D>("RightWall", 33f, 15f).size = new Vector2(2f, 34f);
+            // Lava behind each base: a knight that lands in it is gone.
+            foreach (float x in new[] { -30f, 30f })
+            {
+                BoxCollider2D lava = Static<BoxCollider2D>(x < 0f ? "LeftLava" : "RightLava", x, 0.1f);
+                lava.size = new Vector2(4f, 0.2f);
+                lava.gameObject.AddComponent<KillKnightsOnCollision>();
+            }
             // The enemy's base first: the tutorial's logic reads homeBases[0] as the base to destroy.
             m.enemyBase = Base("EnemyHomeBase", 1, 26f, enemyBaseHitpoints);
             m.playerBase = Base("PlayerHomeBase", 0, -26f, 100);
@@ -120,6 +127,8 @@ namespace Host
             m.manager = manager;
             manager.soldierPrefab = Prefabs.Soldier().GetComponent<Soldier>();
             manager.mirroredSoldierPrefab = Prefabs.Soldier(true).GetComponent<Soldier>();
+            // The bomb's blast, set on the bomb's prefab here, as its text prefab cannot point at an effect.
+            ((GameObject)Resources.Load("weapon/bomb")).GetComponent<SimpleWeapon>().attackEffect = Prefabs.Blast();
             manager.CollisionEffect = Kit.Effect("CollisionEffect");
             manager.ValueText = Kit.Text("ValueText", guiCam, 0f, 6f);
             manager.timer0 = MakeTimer("Timer0", -15f);
@@ -133,6 +142,8 @@ namespace Host
             TurnArrow arrow = Kit.Add<TurnArrow>("TurnArrow");
             arrow.cam = gui;
             arrow.switchSideSound = Kit.Effect("SwitchSideSound");
+            arrow.gameObject.AddComponent<MeshRenderer>();
+            arrow.gameObject.AddComponent<OscilatingTransparence>().oscilationRenderers = new Renderer[] { arrow.renderer };
 
             m.playerNames = new TextMesh[] { Kit.Text("PlayerNameText", guiCam, -14f, 7.5f) };
             m.enemyNames = new TextMesh[] { Kit.Text("EnemyNameText", guiCam, 14f, 7.5f) };
@@ -143,7 +154,10 @@ namespace Host
 
             // The in-match GUI: skip turn, surrender, replay, back to the title, mute, the gems collected.
             m.gameUI = Kit.Window<Window>("GameUIWindow");
-            Kit.Add<GemBarInGame>("GemBar", m.gameUI.transform, 0f, 8.5f);
+            // The gems collected count only where the logic pays them: the single-player levels, the tutorial, online.
+            Kit.Add<GemBarInGame>("GemBar", m.gameUI.transform, 0f, 8.5f).gameObject.AddComponent<DisableInScenes>().enabledInScenes = new SceneID[] {
+                SceneID.LocalSingleplayerScene1, SceneID.LocalSingleplayerScene2, SceneID.LocalSingleplayerScene3, SceneID.LocalSingleplayerScene4,
+                SceneID.LocalSingleplayerScene5, SceneID.LocalSingleplayerScene6, SceneID.Tutorial, SceneID.OnlineMultiplayerScene };
             OpenSkipTurnDialogButton openSkip = Kit.Button<OpenSkipTurnDialogButton>("OpenSkipTurnDialogButton", m.gameUI, -14f, -8.5f);
             OpenSurrenderDialogButton openSurrender = Kit.Button<OpenSurrenderDialogButton>("OpenSurrenderDialogButton", m.gameUI, -10f, -8.5f);
             ShowSurrenderDialogButton showSurrender = Kit.Button<ShowSurrenderDialogButton>("ShowSurrenderDialogButton", m.gameUI, -6f, -8.5f);
@@ -265,7 +279,14 @@ namespace Host
 
         private static Timer MakeTimer(string name, float x)
         {
-            Timer timer = Kit.Add<Timer>(name, Kit.Gui.transform, x, 6f);
+            // At the top corner of its side of the screen.
+            Timer timer = Kit.Add<Timer>(name, null, Kit.Gui.transform.position.x + x, 6f);
+            Aligner aligner = timer.gameObject.AddComponent<Aligner>();
+            aligner.cam = Kit.Gui;
+            aligner.XAlign = x < 0f ? Aligner.XA.Left : Aligner.XA.Right;
+            aligner.XOffset = x < 0f ? 80f : -80f;
+            aligner.YAlign = Aligner.YA.Top;
+            aligner.YOffset = -140f;
             timer.timerText = Kit.Text(name + "Text", timer, 0f, 1f);
             timer.timeBar = Kit.Obj(name + "Bar", timer.transform).transform;
             timer.timeBar.localScale = new Vector3(0.5f, 3f, 1f);

@@ -14,6 +14,11 @@ namespace Host
             Warning<ShowSinglePlayerWarningButton>("SinglePlayer", mainMenu, 3f, "LevelsButton", "Your knights and gems are kept on this device only.");
             Warning<ShowMultiPlayerWarningButton>("MultiPlayer", mainMenu, 1.5f, "TwoPlayersButton", "Two players take turns on this device.");
 
+            TextMesh titleText = Kit.Text("TitleText", title, 0f, 7f, "Knights");
+            TextShadow shadow = Kit.Text("TitleTextShadow", title, 0f, 7f).gameObject.AddComponent<TextShadow>();
+            shadow.textMesh = titleText;
+            shadow.offset = new Vector3(0.15f, -0.15f, 0.1f);
+
             Window options = Kit.Window<Window>("OptionsWindow");
             Kit.Switch("OptionsButton", mainMenu, -6f, 0f, title, options);
             Kit.Button<ReturnButton>("OptionsBackButton", options, 0f, -6f);
@@ -28,6 +33,8 @@ namespace Host
 
             Window credits = Kit.Window<Window>("CreditsWindow", 8f, 0f);
             Kit.Text("CreditsText", credits, 0f, 2f, "Made by the knights' friends - thanks for playing!").gameObject.AddComponent<Scrolltext2>();
+            // The names roll up the credits window.
+            Kit.Text("CreditsRoll", credits, 0f, -2f, "Knights, squires and the castle cook").gameObject.AddComponent<Scrolltext>().delta = new Vector3(0f, -0.5f, 0f);
             ShowHideWindowButton showCredits = Kit.Button<ShowHideWindowButton>("CreditsButton", options, -6f, 2f);
             showCredits.window = credits;
             ShowHideWindowButton hideCredits = Kit.Button<ShowHideWindowButton>("CreditsCloseButton", credits, 0f, -4f);

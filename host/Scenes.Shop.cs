@@ -63,6 +63,9 @@ namespace Host
             back.soldierDisplay = next.soldierDisplay = knights;
             back.otherButton = next;
             next.otherButton = back;
+            // A swipe across the screen pages too: to the left for the next knight, to the right for the one before.
+            next.gameObject.AddComponent<Swipe>().usedDirection = SwipeDirection.right;
+            back.gameObject.AddComponent<Swipe>().usedDirection = SwipeDirection.left;
             Kit.Switch("KnightsBackButton", knights, 0f, -8f, menu);
 
             items.effekt = Kit.Text("ItemEffectText", items, -6f, 6f);
@@ -70,6 +73,9 @@ namespace Host
             items.costs = Kit.Text("ItemCostText", items, 6f, 6f);
             ItemSlots[] slots = new ItemSlots[3];
             GameObject[] icons = new GameObject[3];
+            // The three category icons side by side in one texture, each cut out by its icon.
+            Texture2D atlas = new Texture2D(48, 16);
+            for (int i = 0; i < 48 * 16; i++) atlas.SetPixel(i % 48, i / 48, new Color(i % 48 / 16 / 2f, 0f, 1f));
             for (int c = 0; c < 3; c++)
             {
                 ItemCategory category = (ItemCategory)c;
@@ -85,6 +91,11 @@ namespace Host
                     slots[c].itemsInSlots[i] = item;
                 }
                 icons[c] = Kit.Obj(category + "Icon", items.transform, -12f, 6f);
+                icons[c].AddComponent<MeshRenderer>();
+                TextureAtlassUser cut = icons[c].AddComponent<TextureAtlassUser>();
+                cut.textureAtlas = atlas;
+                cut.x = 16 * c;
+                cut.width = 16;
                 ChangeItemButton prev = Kit.Button<ChangeItemButton>("Prev" + category + "Button", items, -12f, -1f - 2f * c);
                 ChangeItemButton forward = Kit.Button<ChangeItemButton>("Next" + category + "Button", items, 12f, -1f - 2f * c);
                 prev.direction = BrowseDirection.backward;

@@ -219,9 +219,9 @@ public class GameObjectManager : MonoBehaviour
 	{
 		foreach (Obstacle o in obstacles)
 		{
-			// Dead obstacles are ignored, so they never hold up the end of a turn. Every obstacle
-			// must have a Rigidbody2D.
-			if (!o.GetComponent<Rigidbody2D>().IsSleeping())
+			// Dead obstacles are ignored, so they never hold up the end of a turn, and so are destroyed
+			// ones (knights that KillKnightsOnCollision removed). Every obstacle must have a Rigidbody2D.
+			if (o != null && !o.GetComponent<Rigidbody2D>().IsSleeping())
 			{
 				if (o.IsAlive())
 				{

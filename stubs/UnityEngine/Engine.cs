@@ -47,6 +47,7 @@ namespace UnityEngine
             Application.Reset();
             PlayerPrefs.Reload();
             Physics2D.Reset();
+            AudioSource.PlayedAtPoint.Clear();
             Screen.width = 1280;
             Screen.height = 720;
             if (Resetting != null) Resetting();
