@@ -4,7 +4,7 @@
 // The match builder, for every scene that plays a match:
 //   Match m = Scenes.BuildMatch<TLogic>(enemyBaseHitpoints);   // TLogic : GameLogic
 // builds what a match scene holds - the GUI camera with GuiCamera, the scene's TLogic (m.logic), MatchCamera with
-// Camera, ClampOrthographicCamera, AimingRenderer and Circle, the level (ground, walls, the two HomeBases with
+// Camera, ClampOrthographicCamera, AimingRenderer and Circle, the level (ground, walls, lava behind the bases, the two HomeBases with
 // Bars, six SoldierSpawns a side, a few obstacles), GameObjectManager with its timers, Cover and CoverWindow,
 // ValueText, message windows and the knight prefabs, SleepTimer, TurnArrow, the in-match GUI window (m.gameUI)
 // with its buttons and dialogs, GameOverWindow, KnightRescuedWindow, TimeOverWindow - and returns the parts that
