@@ -67,6 +67,11 @@ namespace Host
             back.soldierDisplay = next.soldierDisplay = knights;
             back.otherButton = next;
             next.otherButton = back;
+            // A swipe across the screen pages too: to the left for the next knight, to the right for the one before. A swipe
+            // compares a release with the last press it saw, so the buttons that lead back to the knights stay within a
+            // swipe's length of the centred knight that was tapped.
+            next.gameObject.AddComponent<Swipe>().usedDirection = SwipeDirection.right;
+            back.gameObject.AddComponent<Swipe>().usedDirection = SwipeDirection.left;
             Kit.Switch("KnightsBackButton", knights, 0f, -8f, menu);
 
             items.effekt = Kit.Text("ItemEffectText", items, -6f, 6f);
@@ -74,6 +79,9 @@ namespace Host
             items.costs = Kit.Text("ItemCostText", items, 6f, 6f);
             ItemSlots[] slots = new ItemSlots[3];
             GameObject[] icons = new GameObject[3];
+            // The three category icons side by side in one texture, each cut out by its icon.
+            Texture2D atlas = new Texture2D(48, 16);
+            for (int i = 0; i < 48 * 16; i++) atlas.SetPixel(i % 48, i / 48, new Color(i % 48 / 16 / 2f, 0f, 1f));
             for (int c = 0; c < 3; c++)
             {
                 ItemCategory category = (ItemCategory)c;
@@ -89,6 +97,11 @@ namespace Host
                     slots[c].itemsInSlots[i] = item;
                 }
                 icons[c] = Kit.Obj(category + "Icon", items.transform, -12f, 6f);
+                icons[c].AddComponent<MeshRenderer>();
+                TextureAtlassUser cut = icons[c].AddComponent<TextureAtlassUser>();
+                cut.textureAtlas = atlas;
+                cut.x = 16 * c;
+                cut.width = 16;
                 ChangeItemButton prev = Kit.Button<ChangeItemButton>("Prev" + category + "Button", items, -12f, -1f - 2f * c);
                 ChangeItemButton forward = Kit.Button<ChangeItemButton>("Next" + category + "Button", items, 12f, -1f - 2f * c);
                 prev.direction = BrowseDirection.backward;
@@ -103,22 +116,22 @@ namespace Host
             items.shieldIcon = icons[0];
             items.weaponIcon = icons[1];
             items.bootsIcon = icons[2];
-            InitializeBuyButton buy = Kit.Button<InitializeBuyButton>("BuyItemButton", items, -6f, -8f);
+            InitializeBuyButton buy = Kit.Button<InitializeBuyButton>("BuyItemButton", items, -4f, -8f);
             buy.purchaseWindows = new Window[] { purchase };
             buy.soldierWindows = knightWindows;
             buy.gemShopWindows = gemShopWindows;
             buy.itemDisplay = items;
             buy.purchaseDisplay = purchase;
-            SwitchScreenButton itemsBack = Kit.Switch("ItemsBackButton", items, 6f, -8f, knightWindows);
+            SwitchScreenButton itemsBack = Kit.Switch("ItemsBackButton", items, 4f, -8f, knightWindows);
             items.windowButtons = new Button[] { buy, itemsBack };
 
             purchase.questionText = Kit.Text("PurchaseQuestionText", purchase, 0f, 2f);
             purchase.icon = Kit.Obj("PurchaseIcon", purchase.transform, 0f, 5f).transform;
-            BuyButton confirm = Kit.Button<BuyButton>("ConfirmBuyButton", purchase, -6f, -8f);
+            BuyButton confirm = Kit.Button<BuyButton>("ConfirmBuyButton", purchase, -4f, -8f);
             confirm.AfterPurchaseWindow = knightWindows;
             confirm.BuyCoinsWindow = gemShopWindows;
             confirm.buyEffect = Kit.Effect("BuyEffect").gameObject;
-            Kit.Switch("CancelBuyButton", purchase, 6f, -8f, itemWindows);
+            Kit.Switch("CancelBuyButton", purchase, 4f, -8f, itemWindows);
         }
 
         /// <summary>A window that wakes (and shows) when first switched to, not when the scene is built.</summary>

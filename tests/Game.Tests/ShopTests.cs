@@ -94,10 +94,11 @@ namespace Game.Tests
 
         private static Soldier Knight(int slot) { return Get<Soldier>("Knight" + slot); }
 
-        /// <summary>A player with that many gems in the shop, the items of the first knight open.</summary>
+        /// <summary>A player with that many gems in the shop, the items of the first knight (start item shield0) open.</summary>
         private void OpenItems(int gems)
         {
             CreatePlayer("Alice");
+            Soldier.SaveItem(0, ItemCategory.shield, ItemLabels.shield0);
             LocalPlayer.Coins = gems;
             Click("ShopButton");
             Run(6f);
@@ -148,7 +149,7 @@ namespace Game.Tests
             int bought = 0;
             BuyButton.OnBoughtItem += (category, label) => bought++;
             OpenItems(100);
-            // The shown item is his own: buying it goes back to the knights and costs nothing.
+            // The shown item (shield0) is his own: buying it goes back to the knights and costs nothing.
             Open("BuyItemButton");
             Assert.True(Shown("KnightsWindow"));
             Assert.Equal(100, LocalPlayer.Coins);
