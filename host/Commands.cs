@@ -1,5 +1,6 @@
 // The host's input commands, the stand-in for the touch screen and the keyboard.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine;
 
@@ -48,6 +49,9 @@ namespace Host
                     Input.ReleaseButton(rest);
                     Engine.Step(Program.FrameTime);
                     break;
+                case "screen":
+                    foreach (string shown in ScreenLines()) Debug.Log("screen: " + shown);
+                    break;
                 case "focus":
                     Engine.SetFocus(rest == "on");
                     Engine.Step(Program.FrameTime);
@@ -57,6 +61,67 @@ namespace Host
                     break;
             }
             return true;
+        }
+
+        /// <summary>What is on the screen now, one line each: the shown windows, the visible texts (text meshes, and
+        /// the texts that OnGUI code drew in the last frame), the shown buttons (ghosted where a click does nothing)
+        /// and the music.</summary>
+        public static List<string> ScreenLines()
+        {
+            List<string> lines = new List<string>();
+            foreach (Window w in UnityEngine.Object.FindObjectsOfType<Window>())
+            {
+                if (Shown(w.transform)) lines.Add("window " + w.name);
+            }
+            foreach (TextMesh t in UnityEngine.Object.FindObjectsOfType<TextMesh>())
+            {
+                Renderer r = t.GetComponent<Renderer>();
+                if (t.text.Trim().Length == 0 || !Shown(t.transform) || !InView(t.transform.position) || (r != null && !r.enabled)) continue;
+                Transform parent = t.transform.parent;
+                string owner = parent == null || parent.GetComponent<Window>() != null ? "" : parent.name + "/";
+                lines.Add("text " + owner + t.name + ": " + t.text.Replace("\n", "\\n"));
+            }
+            for (int i = 0; i < GUI.Shown.Count; i++)
+            {
+                if (GUI.Shown[i].Length > 0) lines.Add("text " + GUI.ShownBy[i] + " (OnGUI): " + GUI.Shown[i]);
+            }
+            foreach (Button b in UnityEngine.Object.FindObjectsOfType<Button>())
+            {
+                // Ghosted: there, but a click does nothing (not clickable, its face hidden or the script off).
+                if (Shown(b.transform) && InView(b.transform.position))
+                    lines.Add("button " + b.name + (b.Clickable && b.IsVisible() ? " clickable" : " ghosted"));
+            }
+            BackgroundMusic music = UnityEngine.Object.FindObjectOfType<BackgroundMusic>();
+            if (music != null)
+            {
+                AudioSource source = music.GetComponent<AudioSource>();
+                lines.Add("music " + (source.clip == null ? "none" : source.clip.name) + ", "
+                    + (source.isPlaying ? "playing" : source.time > 0f ? "paused" : "stopped") + ", "
+                    + (source.mute ? "muted" : "not muted") + ", master volume " + AudioListener.volume);
+            }
+            return lines;
+        }
+
+        /// <summary>Whether every window that the object lies in is shown or on its way in.</summary>
+        private static bool Shown(Transform t)
+        {
+            for (; t != null; t = t.parent)
+            {
+                Window w = t.GetComponent<Window>();
+                if (w != null && !w.IsVisible() && !w.IsBecomingVisible()) return false;
+            }
+            return true;
+        }
+
+        /// <summary>Whether a camera sees that point.</summary>
+        private static bool InView(Vector3 point)
+        {
+            foreach (Camera c in Camera.allCameras)
+            {
+                Vector3 s = c.WorldToScreenPoint(point);
+                if (s.x >= 0f && s.y >= 0f && s.x <= UnityEngine.Screen.width && s.y <= UnityEngine.Screen.height) return true;
+            }
+            return false;
         }
 
         /// <summary>The first active object of that name, else the knight of that name.</summary>

@@ -94,6 +94,7 @@ namespace UnityEngine
             RunCoroutines();
             Broadcast("LateUpdate");
             GUI.Shown.Clear();
+            GUI.ShownBy.Clear();
             Broadcast("OnGUI");
             EndOfFrame();
             Input.EndFrame();
@@ -205,7 +206,9 @@ namespace UnityEngine
         {
             foreach (MonoBehaviour mb in Behaviours(false))
             {
-                if (mb.started && mb.enabled && !mb.destroyed && mb.gameObject.activeInHierarchy) Send(mb, message, null);
+                if (!mb.started || !mb.enabled || mb.destroyed || !mb.gameObject.activeInHierarchy) continue;
+                GUI.drawing = mb.name;
+                Send(mb, message, null);
             }
         }
 

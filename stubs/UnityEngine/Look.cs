@@ -124,17 +124,21 @@ namespace UnityEngine
     }
 
     /// <summary>The immediate-mode GUI: a button is pressed when the mouse is released inside its rectangle
-    /// (GUI rectangles count from the top of the screen). Shown keeps the texts of the last frame's GUI.</summary>
+    /// (GUI rectangles count from the top of the screen). Shown keeps the texts of the last frame's GUI, ShownBy
+    /// the names of the objects whose OnGUI drew them.</summary>
     public static class GUI
     {
         public static readonly List<string> Shown = new List<string>();
+        public static readonly List<string> ShownBy = new List<string>();
+        internal static string drawing;
+        private static void Draw(string text) { Shown.Add(text); ShownBy.Add(drawing); }
         public static bool Button(Rect position, string text)
         {
-            Shown.Add(text);
+            Draw(text);
             Vector3 m = Input.mousePosition;
             return Input.GetMouseButtonUp(0) && position.Contains(new Vector2(m.x, Screen.height - m.y));
         }
-        public static string TextField(Rect position, string text) { Shown.Add(text); return text; }
+        public static string TextField(Rect position, string text) { Draw(text); return text; }
     }
 
     public static class Gizmos
