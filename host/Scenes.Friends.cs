@@ -16,7 +16,7 @@ namespace Host
         {
             Window friends = Kit.Window<Window>("FriendsWindow");
             Kit.Switch("FriendsButton", mainMenu, 14f, -8f, friends);
-            Kit.Switch("FriendsBackButton", friends, 0f, -7f, title, mainMenu);
+            Kit.Switch("FriendsBackButton", friends, 0f, -7f, title.titleWindows);
 
             TextMesh code = Kit.Text("InviteCodeText", friends, 0f, 7f);
             code.gameObject.AddComponent<InviteCodeText>().textMesh = code;
@@ -42,7 +42,7 @@ namespace Host
             TitleMatchMaker();
             InviteReader reader = Kit.Add<InviteReader>("InviteReader");
             reader.showFriendAddedWindowOnlyIfThisWindowIsStillVisible = mainMenu;
-            reader.notificationWindow = Kit.Notice("FriendAddedWindow", "", "OkButton", new Window[] { title, mainMenu }, 12f, 6f);
+            reader.notificationWindow = Kit.Notice("FriendAddedWindow", "", "OkButton", title.titleWindows, 12f, 6f);
             reader.text = "/name\nis now your friend";
         }
     }

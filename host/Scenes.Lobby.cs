@@ -9,7 +9,7 @@ namespace Host
         static partial void TitleLobby(TitleScreenWindow title, Window mainMenu)
         {
             MatchMaker matchMaker = TitleMatchMaker();
-            Window[] menu = { title, mainMenu };
+            Window[] menu = title.titleWindows;
             Window notReady = Kit.Notice("LobbyServerNotReadyWindow", "The server is not ready, try again later", "BackButton", menu);
 
             // Created inactive: it connects when it is shown, not when the scene loads.

@@ -327,7 +327,7 @@ namespace Host
         /// and the notice for locked levels.</summary>
         static partial void TitleLevels(TitleScreenWindow title, Window mainMenu)
         {
-            Window[] menu = { title, mainMenu };
+            Window[] menu = title.titleWindows;
             MatchMaker matchMaker = TitleMatchMaker();
             Window levels = Kit.Window<Window>("LevelsWindow");
             TeamSelectorWindow team = Kit.Window<TeamSelectorWindow>("TeamSelectorWindow");

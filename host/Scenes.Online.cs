@@ -10,7 +10,6 @@ namespace Host
         static partial void TitleOnline(TitleScreenWindow title, Window mainMenu)
         {
             MatchMaker matchMaker = TitleMatchMaker();
-            matchMaker.matchmakingFailedWindows = new Window[] { title, mainMenu };
             matchMaker.showDebugLog = true;
 
             EventLobbyWindow feed = Kit.Window<EventLobbyWindow>("EventLobbyWindow", 6f, 0f);
@@ -23,6 +22,7 @@ namespace Host
             chat.chatTextWindow = chatWindow;
             chat.textField = field;
             title.titleWindows = title.titleWindows.Append(feed).ToArray();
+            matchMaker.matchmakingFailedWindows = title.titleWindows;
         }
     }
 }

@@ -18,7 +18,7 @@ namespace Host
 
         static partial void TitleShop(TitleScreenWindow title, Window mainMenu)
         {
-            Window[] menu = { title, mainMenu };
+            Window[] menu = title.titleWindows;
             Kit.Add<ItemStore>("ItemStore").GotCoinsEffect = Kit.Effect("GotGemsEffect");
 
             Window gemShop = Kit.Notice("GemShopWindow", "Gem packs are bought in the store");

@@ -8,7 +8,7 @@ namespace Host
     {
         static partial void TitleSocial(TitleScreenWindow title, Window mainMenu)
         {
-            Window[] menu = { title, mainMenu };
+            Window[] menu = title.titleWindows;
             Window[] notSignedIn = { Kit.Notice("SocialNotAvailableWindow", "Not signed in to the social service", "BackButton", menu) };
 
             AchievementsWindow achievementsWindow = Kit.Window<AchievementsWindow>("AchievementsWindow");

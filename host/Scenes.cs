@@ -68,12 +68,13 @@ namespace Host
             TitleScreenWindow title = Kit.Window<TitleScreenWindow>("TitleScreenWindow");
             Window mainMenu = Kit.Window<Window>("MainMenuWindow", 0f, 0f);
             title.titleWindows = new Window[] { title, mainMenu };
-            title.rescuedKnightWindows = new Window[] { title, mainMenu };
-            title.highscoreWindows = new Window[] { title, mainMenu };
-            title.playerlistWindows = new Window[] { title, mainMenu };
+            // The event feed joins the title's windows first: every way back to the main menu (title.titleWindows) shows it.
+            TitleOnline(title, mainMenu);
+            title.rescuedKnightWindows = title.titleWindows;
+            title.highscoreWindows = title.titleWindows;
+            title.playerlistWindows = title.titleWindows;
             TitleLevels(title, mainMenu);
             TitleShop(title, mainMenu);
-            TitleOnline(title, mainMenu);
             TitleLobby(title, mainMenu);
             TitleFriends(title, mainMenu);
             TitleSocial(title, mainMenu);

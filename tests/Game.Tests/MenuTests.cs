@@ -94,6 +94,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void EveryWayBackToTheMainMenuShowsTheEventFeed()
+        {
+            CreatePlayer("Alice");
+            foreach (string way in new[] { "Friends", "TwoPlayers", "Profile" })
+            {
+                Open(way + "Button");
+                Assert.False(Shown("EventLobbyWindow"));
+                Open(way + "BackButton");
+                Assert.True(Shown("EventLobbyWindow"), way);
+            }
+        }
+
+        [Fact]
         public void MusicPlaysFromTheStartStaysOneSourceAndTheMusicButtonMutesIt()
         {
             CreatePlayer("Alice");
