@@ -60,6 +60,8 @@ namespace Host
             logic.bonusGems = 10 * level;
             logic.bonusGemsTextMesh = m.bonusGems;
             logic.gemSymbol = m.gemSymbol;
+            // Outside the windows, so that it is there after the match too; a loss hides it (only the levels do).
+            Kit.Button<LoadLastUnlockedLevelButton>("LoadLastUnlockedLevelButton", null, 14f, -4f);
             // The computer's knights get better items level by level.
             ItemLabels[] weapons = { ItemLabels.weaponFist, ItemLabels.weapon0, ItemLabels.weapon1, ItemLabels.weapon2, ItemLabels.weapon3, ItemLabels.weapon4 };
             ItemLabels[] shields = { ItemLabels.shieldFist, ItemLabels.shieldFist, ItemLabels.shield0, ItemLabels.shield1, ItemLabels.shield2, ItemLabels.shield3 };
@@ -163,8 +165,6 @@ namespace Host
             m.turnEndWindows = new Window[] { openSkip.skippingPossibleWindow, openSkip.skippingNotPossibleWindow,
                 openSurrender.surrenderPossibleWindow, openSurrender.surrenderNotPossibleWindow };
             m.timeOver = Dialog("TimeOverWindow", "Time is over!");
-            // Outside the windows, so that it is there after the match too; a loss hides it.
-            Kit.Button<LoadLastUnlockedLevelButton>("LoadLastUnlockedLevelButton", null, 14f, -4f);
 
             GameOverWindow gameOver = Kit.Window<GameOverWindow>("GameOverWindow");
             m.gameOver = gameOver;

@@ -64,6 +64,16 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheTutorialAndTheTwoPlayerMatchesHoldNoButtonForTheLastUnlockedLevel()
+        {
+            StartTutorial();
+            Assert.Null(Host.Commands.Find("LoadLastUnlockedLevelButton"));
+            Application.LoadLevel((int)SceneID.LocalMultiplayerScene1);
+            Engine.Step();
+            Assert.Null(Host.Commands.Find("LoadLastUnlockedLevelButton"));
+        }
+
+        [Fact]
         public void AnIntroWithoutItsTimeLogsAndStays()
         {
             Engine.RegisterScene((int)SceneID.Intro, () => Host.Kit.Add<IntroLogic>("IntroLogic"));
