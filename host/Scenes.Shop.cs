@@ -37,14 +37,15 @@ namespace Host
 
             knights.soldierSlots = Kit.Add<SoldierSlots>("KnightSlots", knights.transform);
             knights.soldierSlots.highestSlotIndex = 5;
-            knights.soldierSlots.slotSize = 8f;
+            // A screen's width apart: only the knight of the chosen (centred) slot is on screen to be tapped.
+            knights.soldierSlots.slotSize = 40f;
             knights.soldierSlots.soldiersInSlots = new Soldier[6];
             for (int i = 0; i < 6; i++)
             {
                 Soldier knight = ((GameObject)Object.Instantiate(Prefabs.Soldier())).GetComponent<Soldier>();
                 knight.name = "Knight" + i;
                 knight.transform.SetParent(knights.soldierSlots.transform, false);
-                knight.transform.localPosition = new Vector3(8f * i, 2f, 0f);
+                knight.transform.localPosition = new Vector3(40f * i, 2f, 0f);
                 knights.soldierSlots.soldiersInSlots[i] = knight;
                 // The shop's knight is its own button: it opens the knight's items.
                 Object.DestroyImmediate(knight.GetComponent<Button>());
@@ -52,8 +53,8 @@ namespace Host
                 SwitchScreenButton equip = knight.gameObject.AddComponent<SwitchScreenButton>();
                 equip.cam = Kit.Gui;
                 equip.windows = itemWindows;
-                Kit.Button<ResetSoldierButton>("ResetKnight" + i, knights.soldierSlots, 8f * i, -2f).soldier = knight;
-                UnlockSoldierButton unlock = Kit.Button<UnlockSoldierButton>("UnlockKnight" + i, knights.soldierSlots, 8f * i, -2f);
+                Kit.Button<ResetSoldierButton>("ResetKnight" + i, knights.soldierSlots, 40f * i, -2f).soldier = knight;
+                UnlockSoldierButton unlock = Kit.Button<UnlockSoldierButton>("UnlockKnight" + i, knights.soldierSlots, 40f * i, -2f);
                 unlock.soldier = knight;
                 unlock.windows = menu;
             }

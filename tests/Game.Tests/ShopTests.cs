@@ -143,6 +143,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void OnlyTheChosenKnightCanBeTapped()
+        {
+            CreatePlayer("Alice");
+            Click("ShopButton");
+            Run(6f);
+            Click("NextKnightButton");
+            Run(3f);
+            Open("Knight0");
+            Assert.False(Shown("ItemsWindow"));
+        }
+
+        [Fact]
         public void BuyingAnItemEquipsTheKnightSavesItAndTakesTheGems()
         {
             int bought = 0;
