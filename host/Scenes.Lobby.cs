@@ -24,7 +24,10 @@ namespace Host
             cancelMatch.matchmaker = matchMaker;
             cancelMatch.windows = lobbyWindows;
 
+            // Created inactive too: shown, it makes the player visible in the lobby and loads the match list (after the
+            // invite reader's scan, see TitleOnline).
             LobbyWindow lobby = Kit.Window<LobbyWindow>("LobbyWindow", -8f, 0f);
+            lobby.gameObject.SetActive(false);
             lobby.lobbyButtons = new LobbyButton[4];
             for (int i = 0; i < lobby.lobbyButtons.Length; i++)
             {
@@ -45,7 +48,7 @@ namespace Host
             }
             Kit.Button<ChangeLobbyNamesButton>("LobbyPreviousButton", lobby, -2f, -5f).direction = BrowseDirection.backward;
             Kit.Button<ChangeLobbyNamesButton>("LobbyNextButton", lobby, 2f, -5f).direction = BrowseDirection.forward;
-            foreach (ChangeLobbyNamesButton paging in lobby.GetComponentsInChildren<ChangeLobbyNamesButton>())
+            foreach (ChangeLobbyNamesButton paging in lobby.GetComponentsInChildren<ChangeLobbyNamesButton>(true))
             {
                 paging.lobbyWindow = lobby;
             }

@@ -14,6 +14,9 @@ namespace Host
 
             EventLobbyWindow feed = Kit.Window<EventLobbyWindow>("EventLobbyWindow", 6f, 0f);
             feed.matchMaker = matchMaker;
+            // Created inactive, as the lobby's windows: it loads the match list when the title first shows it, after the
+            // invite reader's scan (its Start) has found the friends that come from matches and announced them.
+            feed.gameObject.SetActive(false);
             feed.lines = Enumerable.Range(0, 10).Select(i => Kit.Text("EventLine" + i, feed, 0f, 4f - 0.8f * i)).ToArray();
             feed.numConnectedPlayers = Kit.Text("NumConnectedPlayers", feed, 0f, 5f);
             Window chatWindow = Kit.Window<Window>("EventLobbyChatWindow", 6f, -5f);

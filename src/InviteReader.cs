@@ -169,8 +169,8 @@ public class InviteReader : MonoBehaviour
             }
 
             // Shows at most one notification per component, and only while the watched window is
-            // still visible.
-            if (friendAdded && friendAddedWindowShown == false && showFriendAddedWindowOnlyIfThisWindowIsStillVisible.IsVisible())
+            // still visible, or while no window is up yet (the scan of the scene's start).
+            if (friendAdded && friendAddedWindowShown == false && (showFriendAddedWindowOnlyIfThisWindowIsStillVisible.IsVisible() || Window.ShownWindows.Length == 0))
             {
                 friendAddedWindowShown = true;
                 Window.SwitchWindows("InviteReader 1 " + gameObject.name, new Window[1] { notificationWindow }, false);

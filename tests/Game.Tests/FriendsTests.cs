@@ -119,6 +119,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void APlayerWhoTypedOurCodeIsAnnouncedAsFriendAtOurNextStart()
+        {
+            string alice = AliceThenBob();
+            OpenFriends();
+            Click("InsertFriendCodeButton");
+            Type(alice);
+            Run(2f);
+
+            UsePrefs("prefs.json");
+            Restart();
+            Run(10f);
+            Assert.True(Shown("FriendAddedWindow"));
+            Assert.Equal("Bob\nis now your friend", Text("FriendAddedWindowText"));
+        }
+
+        [Fact]
         public void SecondInviteToTheSamePlayerIsRefusedAndOtherLengthsOnlyLog()
         {
             string alice = AliceThenBob();
