@@ -1,7 +1,8 @@
 // Stand-in for the game engine (UnityEngine): the frame loop that the host and the tests drive. It sends the
 // scripts' messages by name at the engine's times (Awake, OnEnable, Start, FixedUpdate, Update, LateUpdate,
-// OnGUI, OnDisable, OnDestroy, OnApplicationFocus), runs Invoke and coroutines, destroys at the end of the
-// frame and loads levels through the scene builders that the host registers. Time, Debug, Application.
+// OnGUI, OnDisable, OnDestroy, OnApplicationFocus at start and on focus changes), runs Invoke and coroutines,
+// destroys at the end of the frame and loads levels through the scene builders that the host registers. Time,
+// Debug, Application.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -58,11 +59,13 @@ namespace UnityEngine
         /// <summary>Runs the action at the start of the next frame (service callbacks arrive this way).</summary>
         public static void Post(Action action) { lock (posted) posted.Add(action); }
 
-        /// <summary>Loads a level at once, as the engine does with the first scene at start.</summary>
+        /// <summary>Loads a level at once, as the engine does with the first scene at start, and gives the application
+        /// the focus (OnApplicationFocus(true)) as it starts.</summary>
         public static void LoadFirstLevel(int level)
         {
             pendingLevel = level;
             DoLoadLevel();
+            SetFocus(true);
         }
 
         public static void Run(float seconds, float dt = 1f / 60f)

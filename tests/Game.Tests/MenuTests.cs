@@ -243,6 +243,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void FireTvGetsTheFocusAtStartAndSoSurvivesTheFirstFocusLoss()
+        {
+            SystemInfo.deviceModel = "Amazon AFTB";
+            try
+            {
+                Restart();
+                Run(1f);
+                Pad("focus off");
+                Assert.False(Application.QuitRequested);
+            }
+            finally
+            {
+                SystemInfo.deviceModel = "PC";
+            }
+        }
+
+        [Fact]
         public void LosingFocusQuitsUnlessOneLossWasAllowed()
         {
             Run(1f);
