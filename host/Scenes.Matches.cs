@@ -300,6 +300,8 @@ namespace Host
             Kit.Button<ReplayButton>("GameOverReplayButton", window, -8f, -4f);
             Kit.Button<LoadSceneButton>("LoadSceneButton", window, -3f, -4f).sceneID = SceneID.TitleScene;
             Kit.Button<PlayNextLevelButton>("PlayNextLevelButton", window, 2f, -4f);
+            // To the knights in the title's shop, leaving a live online match's connection.
+            Kit.Button<OpenShopButton>("OpenShopButton", window, 7f, -4f).sceneID = SceneID.TitleScene;
         }
 
         /// <summary>The title scene's MatchMaker, made with the scenes it loads the first time an area asks for it.</summary>

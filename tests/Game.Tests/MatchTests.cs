@@ -170,6 +170,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheKnightRescuedWindowLeadsToTheKnightsInTheShop()
+        {
+            PlayLevel(1);
+            Knight(1).Die(null);
+            Shoot();
+            Assert.True(RunUntil(() => Host.Commands.Find("KnightRescuedWindow") != null, 20f));
+            Run(3f);
+            Click("OpenShopButton");
+            Assert.True(RunUntil(() => Application.loadedLevel == (int)SceneID.TitleScene));
+            Run(4f);
+            Assert.True(Shown("KnightsWindow"));
+        }
+
+        [Fact]
         public void LosingSaysYouLooseAndHidesTheLastLevelButton()
         {
             PlayLevel(1);
