@@ -1,14 +1,25 @@
-// The friends' part of the scenes: the launch URL's test screen (init), and on the title the friends window
-// (own friend code, typing a friend's code, sharing an invite per service), the invite reader and its windows.
+// The friends' part of the scenes: the launch URL's test screen (a scene of its own, UrlTestLevel), and on the title
+// the friends window (own friend code, typing a friend's code, sharing an invite per service), the invite reader and
+// its windows.
 using UnityEngine;
 
 namespace Host
 {
     public static partial class Scenes
     {
-        static partial void InitFriends()
+        /// <summary>The level number of the launch URL's test screen, after the mayhem match; nothing in the game loads it.</summary>
+        public const int UrlTestLevel = MayhemLevel + 1;
+
+        static partial void RegisterUrlTestScene()
         {
-            // It keeps itself across level loads, as the managers of the init scene.
+            Engine.RegisterScene(UrlTestLevel, BuildUrlTest);
+        }
+
+        /// <summary>The launch URL's test screen alone: its OnGUI buttons at the top left would catch the clicks meant
+        /// for the buttons there in any other scene, and it keeps itself across level loads.</summary>
+        public static void BuildUrlTest()
+        {
+            Kit.GuiCamera(true);
             Kit.Obj("CustomUrlSchemeAndroidTest").AddComponent<CustomUrlSchemeAndroidTest>();
         }
 

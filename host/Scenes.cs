@@ -12,12 +12,13 @@ namespace Host
             Engine.RegisterScene((int)SceneID.TitleScene, BuildTitle);
             RegisterMatchScenes();
             RegisterOnlineScene();
+            RegisterUrlTestScene();
         }
 
         // Each area of the game adds its part of the scenes in a file of its own.
         static partial void RegisterMatchScenes();
         static partial void RegisterOnlineScene();
-        static partial void InitFriends();
+        static partial void RegisterUrlTestScene();
         static partial void TitleLevels(TitleScreenWindow title, Window mainMenu);
         static partial void TitleShop(TitleScreenWindow title, Window mainMenu);
         static partial void TitleOnline(TitleScreenWindow title, Window mainMenu);
@@ -58,7 +59,6 @@ namespace Host
             TextField field = Kit.Field("TextField", nameWindow, "abcdefghijklmnopqrstuvwxyzABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789 ", y: 2f);
             Kit.Button<TextFieldToggle>("TextFieldToggle", nameWindow, 0f, 2f).textField = field;
             Kit.Button<SaveNameButton>("SaveNameButton", nameWindow, 0f, -2f).textField = field;
-            InitFriends();
         }
 
         /// <summary>The title scene: the title screen and the menus that it opens.</summary>

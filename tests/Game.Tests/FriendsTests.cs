@@ -248,6 +248,7 @@ namespace Game.Tests
             {
                 LaunchWith("knights:invite?abc");
                 Restart();
+                Application.LoadLevel(Scenes.UrlTestLevel);
                 Run(0.5f);
                 Assert.Contains("knights:invite?abc", GUI.Shown);
                 Commands.Tap(new Vector3(100f, Screen.height - 55f, 0f));
