@@ -1,5 +1,5 @@
 // The start: a console program that does the engine's part. It registers the scene builders, loads the
-// init scene (or the scene that its argument names: mayhem) and runs frames, printing every Debug line.
+// init scene (or the scene that its argument names: mayhem, urltest) and runs frames, printing every Debug line.
 // Standard input stands in for the touch screen and the keyboard: click NAME, tap X Y, drag NAME DX DY, type TEXT,
 // wait SECONDS, focus on|off, dpad left|right|up|down, button NAME, quit.
 using System;
@@ -48,12 +48,12 @@ namespace Host
         }
 
         /// <summary>A fresh engine with the game's scenes, and the init scene loaded, as the engine starts; or the
-        /// scene of that name (mayhem, which no SceneID names), as the engine opens one scene by itself.</summary>
+        /// scene of that name (mayhem or urltest, which no SceneID names), as the engine opens one scene by itself.</summary>
         public static void Start(string scene = null)
         {
             Engine.Reset();
             Scenes.RegisterAll();
-            Engine.LoadFirstLevel(scene == "mayhem" ? Scenes.MayhemLevel : (int)SceneID.InitScene);
+            Engine.LoadFirstLevel(scene == "mayhem" ? Scenes.MayhemLevel : scene == "urltest" ? Scenes.UrlTestLevel : (int)SceneID.InitScene);
         }
     }
 }

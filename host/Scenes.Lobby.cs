@@ -9,7 +9,7 @@ namespace Host
         static partial void TitleLobby(TitleScreenWindow title, Window mainMenu)
         {
             MatchMaker matchMaker = TitleMatchMaker();
-            Window[] menu = { title, mainMenu };
+            Window[] menu = title.titleWindows;
             Window notReady = Kit.Notice("LobbyServerNotReadyWindow", "The server is not ready, try again later", "BackButton", menu);
 
             // Created inactive: it connects when it is shown, not when the scene loads.
@@ -24,7 +24,10 @@ namespace Host
             cancelMatch.matchmaker = matchMaker;
             cancelMatch.windows = lobbyWindows;
 
+            // Created inactive too: shown, it makes the player visible in the lobby and loads the match list (after the
+            // invite reader's scan, see TitleOnline).
             LobbyWindow lobby = Kit.Window<LobbyWindow>("LobbyWindow", -8f, 0f);
+            lobby.gameObject.SetActive(false);
             lobby.lobbyButtons = new LobbyButton[4];
             for (int i = 0; i < lobby.lobbyButtons.Length; i++)
             {
@@ -45,7 +48,7 @@ namespace Host
             }
             Kit.Button<ChangeLobbyNamesButton>("LobbyPreviousButton", lobby, -2f, -5f).direction = BrowseDirection.backward;
             Kit.Button<ChangeLobbyNamesButton>("LobbyNextButton", lobby, 2f, -5f).direction = BrowseDirection.forward;
-            foreach (ChangeLobbyNamesButton paging in lobby.GetComponentsInChildren<ChangeLobbyNamesButton>())
+            foreach (ChangeLobbyNamesButton paging in lobby.GetComponentsInChildren<ChangeLobbyNamesButton>(true))
             {
                 paging.lobbyWindow = lobby;
             }

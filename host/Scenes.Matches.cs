@@ -60,6 +60,8 @@ namespace Host
             logic.bonusGems = 10 * level;
             logic.bonusGemsTextMesh = m.bonusGems;
             logic.gemSymbol = m.gemSymbol;
+            // Outside the windows, so that it is there after the match too; a loss hides it (only the levels do).
+            Kit.Button<LoadLastUnlockedLevelButton>("LoadLastUnlockedLevelButton", null, 14f, -4f);
             // The computer's knights get better items level by level.
             ItemLabels[] weapons = { ItemLabels.weaponFist, ItemLabels.weapon0, ItemLabels.weapon1, ItemLabels.weapon2, ItemLabels.weapon3, ItemLabels.weapon4 };
             ItemLabels[] shields = { ItemLabels.shieldFist, ItemLabels.shieldFist, ItemLabels.shield0, ItemLabels.shield1, ItemLabels.shield2, ItemLabels.shield3 };
@@ -177,8 +179,6 @@ namespace Host
             m.turnEndWindows = new Window[] { openSkip.skippingPossibleWindow, openSkip.skippingNotPossibleWindow,
                 openSurrender.surrenderPossibleWindow, openSurrender.surrenderNotPossibleWindow };
             m.timeOver = Dialog("TimeOverWindow", "Time is over!");
-            // Outside the windows, so that it is there after the match too; a loss hides it.
-            Kit.Button<LoadLastUnlockedLevelButton>("LoadLastUnlockedLevelButton", null, 14f, -4f);
 
             GameOverWindow gameOver = Kit.Window<GameOverWindow>("GameOverWindow");
             m.gameOver = gameOver;
@@ -321,6 +321,8 @@ namespace Host
             Kit.Button<ReplayButton>("GameOverReplayButton", window, -8f, -4f);
             Kit.Button<LoadSceneButton>("LoadSceneButton", window, -3f, -4f).sceneID = SceneID.TitleScene;
             Kit.Button<PlayNextLevelButton>("PlayNextLevelButton", window, 2f, -4f);
+            // To the knights in the title's shop, leaving a live online match's connection.
+            Kit.Button<OpenShopButton>("OpenShopButton", window, 7f, -4f).sceneID = SceneID.TitleScene;
         }
 
         /// <summary>The title scene's MatchMaker, made with the scenes it loads the first time an area asks for it.</summary>
@@ -348,7 +350,7 @@ namespace Host
         /// and the notice for locked levels.</summary>
         static partial void TitleLevels(TitleScreenWindow title, Window mainMenu)
         {
-            Window[] menu = { title, mainMenu };
+            Window[] menu = title.titleWindows;
             MatchMaker matchMaker = TitleMatchMaker();
             Window levels = Kit.Window<Window>("LevelsWindow");
             TeamSelectorWindow team = Kit.Window<TeamSelectorWindow>("TeamSelectorWindow");

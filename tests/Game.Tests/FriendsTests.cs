@@ -119,6 +119,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void APlayerWhoTypedOurCodeIsAnnouncedAsFriendAtOurNextStart()
+        {
+            string alice = AliceThenBob();
+            OpenFriends();
+            Click("InsertFriendCodeButton");
+            Type(alice);
+            Run(2f);
+
+            UsePrefs("prefs.json");
+            Restart();
+            Run(10f);
+            Assert.True(Shown("FriendAddedWindow"));
+            Assert.Equal("Bob\nis now your friend", Text("FriendAddedWindowText"));
+        }
+
+        [Fact]
         public void SecondInviteToTheSamePlayerIsRefusedAndOtherLengthsOnlyLog()
         {
             string alice = AliceThenBob();
@@ -231,7 +247,7 @@ namespace Game.Tests
             try
             {
                 LaunchWith("knights:invite?abc");
-                Restart();
+                Restart("urltest");
                 Run(0.5f);
                 Assert.Contains("knights:invite?abc", GUI.Shown);
                 Commands.Tap(new Vector3(100f, Screen.height - 55f, 0f));

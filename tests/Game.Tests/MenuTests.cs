@@ -94,6 +94,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void EveryWayBackToTheMainMenuShowsTheEventFeed()
+        {
+            CreatePlayer("Alice");
+            foreach (string way in new[] { "Friends", "TwoPlayers", "Profile" })
+            {
+                Open(way + "Button");
+                Assert.False(Shown("EventLobbyWindow"));
+                Open(way + "BackButton");
+                Assert.True(Shown("EventLobbyWindow"), way);
+            }
+        }
+
+        [Fact]
         public void MusicPlaysFromTheStartStaysOneSourceAndTheMusicButtonMutesIt()
         {
             CreatePlayer("Alice");
@@ -220,6 +233,23 @@ namespace Game.Tests
                 Assert.Equal(1, Get<Slots>("HelpSlots").highestSlotIndex);
                 Assert.Null(Commands.Find("HelpSlide2"));
                 Pad("focus off");
+                Pad("focus off");
+                Assert.False(Application.QuitRequested);
+            }
+            finally
+            {
+                SystemInfo.deviceModel = "PC";
+            }
+        }
+
+        [Fact]
+        public void FireTvGetsTheFocusAtStartAndSoSurvivesTheFirstFocusLoss()
+        {
+            SystemInfo.deviceModel = "Amazon AFTB";
+            try
+            {
+                Restart();
+                Run(1f);
                 Pad("focus off");
                 Assert.False(Application.QuitRequested);
             }
