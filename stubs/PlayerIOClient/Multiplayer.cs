@@ -1,12 +1,16 @@
-// Stand-in for the PlayerIO client SDK and its game server: there is no real network. Rooms live in an
-// in-process registry (cleared when the engine resets); every answer and every message reaches its
-// connection at the next frame through the engine's main loop.
+// Stand-in for the PlayerIO client SDK and its game server: there is no real network. Rooms live in the
+// folder named by GAME_SERVER_DIR, so that every process (two copies of the game) meets in them; every answer
+// and every message reaches its connection at a frame through the engine's main loop.
 // Room types: "Tournament" (two players; INDEX to the joiner, NUM_PLAYER_UPDATE to all on join and leave),
 // "EventLobby" (EVENT goes to everyone including its sender; NUM_PLAYERS to all on join and leave), any other
 // type (PLAYER_JOINED / PLAYER_LEFT with the ConnectUserId; a user is in such a room once: joining it again drops
 // the older connection, whose OnDisconnect then fires). Other messages go to the other connections.
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.Linq;
 
 namespace PlayerIOClient
 {
@@ -40,11 +44,13 @@ namespace PlayerIOClient
     /// <summary>One user's membership in one room.</summary>
     public class Connection
     {
-        internal ServerRoom room;
+        internal readonly string id = Guid.NewGuid().ToString("N");
+        internal string room;
         internal readonly string userId;
-        internal int slot;
+        // Whether the join's answer has reached the caller; the room's messages wait for it.
+        internal bool answered;
 
-        internal Connection(ServerRoom room, string userId)
+        internal Connection(string room, string userId)
         {
             this.room = room;
             this.userId = userId;
@@ -61,9 +67,8 @@ namespace PlayerIOClient
         {
             if (room != null)
             {
-                ServerRoom left = room;
                 room = null;
-                left.Leave(this);
+                ServerRoom.Leave(this);
             }
         }
 
@@ -75,36 +80,31 @@ namespace PlayerIOClient
             {
                 throw new ArgumentNullException("message");
             }
-            if (room == null)
+            if (room == null || !ServerRoom.Relay(this, message))
             {
                 UnityEngine.Debug.Log("PlayerIO: " + userId + " sent " + message.Type + " on a closed connection; dropped");
-                return;
             }
-            room.Relay(this, message);
         }
 
-        /// <summary>Hands the message to the handlers at the next frame, if still connected then.</summary>
+        /// <summary>Hands a message that arrived to the handlers, if still connected.</summary>
         internal void Deliver(Message message)
         {
-            ServerStore.Post(() =>
+            MessageReceivedEventHandler handlers = OnMessage;
+            if (room != null && handlers != null)
             {
-                MessageReceivedEventHandler handlers = OnMessage;
-                if (room != null && handlers != null)
-                {
-                    handlers(this, message);
-                }
-            });
+                handlers(this, message);
+            }
         }
 
+        /// <summary>The server dropped this connection: closed now, OnDisconnect at the next frame.</summary>
         internal void Drop(string reason)
         {
-            ServerRoom left = room;
             room = null;
-            left.Leave(this);
+            ServerRoom.Forget(this);
             ServerStore.Post(() => OnDisconnect?.Invoke(this, reason));
         }
 
-        public override string ToString() => "Connection(" + userId + (room != null ? " in " + room.id : ", closed") + ")";
+        public override string ToString() => "Connection(" + userId + (room != null ? " in " + room : ", closed") + ")";
     }
 
     /// <summary>A message: a type and typed values (string, bool, integers, floats, byte[]).</summary>
@@ -148,6 +148,30 @@ namespace PlayerIOClient
             return "Message " + Type + "(" + string.Join(", ", shown) + ")";
         }
 
+        /// <summary>The message as a row of the server folder: each value written with its type's name.</summary>
+        internal Dictionary<string, object> ToRow(string to)
+        {
+            Dictionary<string, object> row = new Dictionary<string, object> { { "to", to }, { "type", Type } };
+            for (int i = 0; i < values.Count; i++)
+            {
+                object v = values[i];
+                row[i.ToString()] = v == null ? null : v.GetType().Name + ":" + (v is byte[] bytes ? Convert.ToBase64String(bytes) : Convert.ToString(v, CultureInfo.InvariantCulture));
+            }
+            return row;
+        }
+
+        internal static Message FromRow(Dictionary<string, object> row)
+        {
+            Message message = new Message((string)row["type"]);
+            for (int i = 0; row.ContainsKey(i.ToString()); i++)
+            {
+                string v = (string)row[i.ToString()];
+                string name = v?.Substring(0, v.IndexOf(':')), text = v?.Substring(v.IndexOf(':') + 1);
+                message.values.Add(v == null ? null : name == "Byte[]" ? Convert.FromBase64String(text) : Convert.ChangeType(text, System.Type.GetType("System." + name), CultureInfo.InvariantCulture));
+            }
+            return message;
+        }
+
         internal static bool IsNumber(object v) => v is int || v is uint || v is long || v is ulong || v is float || v is double;
 
         private object At(int index, string typeName, Predicate<object> fits)
@@ -164,26 +188,27 @@ namespace PlayerIOClient
         }
     }
 
-    /// <summary>The server side of a room: its connections and what it tells them.</summary>
-    internal class ServerRoom
+    /// <summary>
+    /// The server side of the rooms, kept in the server folder so that every process meets in them: "rooms/members.json"
+    /// holds a row per connection (its room, the room's type, the user, the slot, the process), "rooms/PID.json" the
+    /// messages on their way to the connections of process PID, which it reads at each frame while it has any. A
+    /// member whose process is gone, or whose own process no longer has its connection, is dropped (it left) the next
+    /// time the rooms are read; a process that ends leaves its rooms.
+    /// </summary>
+    internal static class ServerRoom
     {
         private const string TOURNAMENT = "Tournament";
         private const string EVENT_LOBBY = "EventLobby";
-        private static readonly Dictionary<string, ServerRoom> rooms = new Dictionary<string, ServerRoom>();
-
-        internal readonly string id;
-        private readonly string type;
-        private readonly List<Connection> members = new List<Connection>();
+        private static readonly string MEMBERS = Path.Combine("rooms", "members.json");
+        private static readonly int process = Environment.ProcessId;
+        // This process's open connections by id.
+        private static readonly Dictionary<string, Connection> open = new Dictionary<string, Connection>();
+        private static bool polling;
 
         static ServerRoom()
         {
             UnityEngine.Engine.Resetting += Reset;
-        }
-
-        private ServerRoom(string id, string type)
-        {
-            this.id = id;
-            this.type = type;
+            AppDomain.CurrentDomain.ProcessExit += (sender, e) => LeaveAll();
         }
 
         internal static void Fail(Action<PlayerIOError> errorCallback, string text)
@@ -194,110 +219,270 @@ namespace PlayerIOClient
         /// <summary>Joins now; the answer and then the room's greetings arrive at the next frame, in that order.</summary>
         internal static void Join(string userId, string roomId, string createType, Action<Connection> successCallback, Action<PlayerIOError> errorCallback)
         {
-            ServerRoom room;
             if (string.IsNullOrEmpty(roomId))
             {
                 Fail(errorCallback, "A room id is required");
                 return;
             }
-            if (!rooms.TryGetValue(roomId, out room))
+            ServerStore.Run(() => Change(members =>
             {
-                if (createType == null)
+                List<string> room = In(members, roomId);
+                string type = room.Count > 0 ? (string)members[room[0]]["type"] : createType;
+                if (type == null)
                 {
-                    Fail(errorCallback, "Unknown room '" + roomId + "'");
-                    return;
+                    throw new PlayerIOError("Unknown room '" + roomId + "'");
                 }
-                room = new ServerRoom(roomId, createType);
-                rooms[roomId] = room;
-            }
-            if (room.type == TOURNAMENT && room.members.Count >= 2)
+                if (type == TOURNAMENT && room.Count >= 2)
+                {
+                    throw new PlayerIOError("The room '" + roomId + "' is full");
+                }
+                Connection connection = new Connection(roomId, userId);
+                open[connection.id] = connection;
+                UnityEngine.Debug.Log("PlayerIO: " + userId + " joined room '" + roomId + "' (" + type + "), " + (room.Count + 1) + " in it");
+                int slot = 0;
+                if (type == TOURNAMENT)
+                {
+                    // The joiner takes the lowest free index; the second one also learns player 0's id.
+                    string first = room.Find(m => (int)members[m]["slot"] == 0);
+                    slot = first == null ? 0 : 1;
+                    Put(connection.id, process, first == null ? Message.Create("INDEX", 0) : Message.Create("INDEX", 1, members[first]["user"]));
+                }
+                else if (CountType(type) == null)
+                {
+                    string older = room.Find(m => (string)members[m]["user"] == userId);
+                    if (older != null)
+                    {
+                        Remove(members, new List<string> { older }, "Joined again from another connection");
+                    }
+                    // Everyone already here hears of the joiner.
+                    foreach (string member in In(members, roomId))
+                    {
+                        Put(members, member, Message.Create("PLAYER_JOINED", userId));
+                    }
+                }
+                members[connection.id] = new Dictionary<string, object> { { "room", roomId }, { "type", type }, { "user", userId }, { "slot", slot }, { "process", process } };
+                if (CountType(type) != null)
+                {
+                    SendAll(members, roomId, Message.Create(CountType(type), room.Count + 1));
+                }
+                if (!polling)
+                {
+                    polling = true;
+                    ServerStore.Post(Poll);
+                }
+                return connection;
+            }), connection =>
             {
-                Fail(errorCallback, "The room '" + roomId + "' is full");
-                return;
-            }
-            Connection connection = new Connection(room, userId);
-            if (successCallback != null)
-            {
-                ServerStore.Post(() => successCallback(connection));
-            }
-            room.Add(connection);
+                connection.answered = true;
+                successCallback?.Invoke(connection);
+                Receive();
+            }, errorCallback);
         }
 
-        internal void Relay(Connection sender, Message message)
+        /// <summary>Sends to the sender's room; false if the server no longer has the sender in it.</summary>
+        internal static bool Relay(Connection sender, Message message)
         {
-            bool echo = type == EVENT_LOBBY && message.Type == "EVENT";
-            foreach (Connection member in members)
+            return Change(members =>
             {
-                if (echo || member != sender)
+                if (!members.ContainsKey(sender.id))
                 {
-                    member.Deliver(message);
+                    return false;
                 }
-            }
+                bool echo = (string)members[sender.id]["type"] == EVENT_LOBBY && message.Type == "EVENT";
+                foreach (string member in In(members, sender.room))
+                {
+                    if (echo || member != sender.id)
+                    {
+                        Put(members, member, message);
+                    }
+                }
+                return true;
+            });
         }
 
-        internal void Leave(Connection connection)
+        internal static void Leave(Connection connection)
         {
-            members.Remove(connection);
-            UnityEngine.Debug.Log("PlayerIO: " + connection.userId + " left room '" + id + "', " + members.Count + " in it");
-            ServerRoom current;
-            if (members.Count == 0 && rooms.TryGetValue(id, out current) && current == this)
-            {
-                rooms.Remove(id);
-            }
-            SendAll(CountType != null ? Message.Create(CountType, members.Count) : Message.Create("PLAYER_LEFT", connection.userId));
+            // No longer open here, it is dropped as gone when the members are read.
+            open.Remove(connection.id);
+            Change(members => true);
         }
+
+        internal static void Forget(Connection connection) => open.Remove(connection.id);
 
         /// <summary>The message that tells the members how many they are, or null for rooms that name who comes and goes.</summary>
-        private string CountType => type == TOURNAMENT ? "NUM_PLAYER_UPDATE" : type == EVENT_LOBBY ? "NUM_PLAYERS" : null;
+        private static string CountType(string type) => type == TOURNAMENT ? "NUM_PLAYER_UPDATE" : type == EVENT_LOBBY ? "NUM_PLAYERS" : null;
 
-        private void Add(Connection connection)
+        /// <summary>Reads the members under the folder's lock, drops those that are gone, changes and writes them.</summary>
+        private static T Change<T>(Func<Dictionary<string, Dictionary<string, object>>, T> change)
         {
-            UnityEngine.Debug.Log("PlayerIO: " + connection.userId + " joined room '" + id + "' (" + type + "), " + (members.Count + 1) + " in it");
-            if (type == TOURNAMENT)
+            return ServerStore.Locked(() =>
             {
-                // The joiner takes the lowest free index; the second one also learns player 0's id.
-                Connection first = members.Find(m => m.slot == 0);
-                connection.slot = first == null ? 0 : 1;
-                connection.Deliver(first == null ? Message.Create("INDEX", 0) : Message.Create("INDEX", 1, first.userId));
-            }
-            else if (CountType == null)
-            {
-                Connection older = members.Find(m => m.userId == connection.userId);
-                if (older != null)
+                Dictionary<string, Dictionary<string, object>> members = ServerStore.Read(MEMBERS);
+                List<string> gone = members.Keys.Where(m => (int)members[m]["process"] == process ? !open.ContainsKey(m) : !Alive((int)members[m]["process"])).ToList();
+                if (gone.Count > 0)
                 {
-                    older.Drop("Joined again from another connection");
+                    Remove(members, gone, null);
                 }
-                // Everyone already here hears of the joiner.
-                foreach (Connection member in members)
-                {
-                    member.Deliver(Message.Create("PLAYER_JOINED", connection.userId));
-                }
-            }
-            members.Add(connection);
-            if (CountType != null)
+                T result = change(members);
+                ServerStore.Write(MEMBERS, members);
+                return result;
+            });
+        }
+
+        /// <summary>These members leave; the rest of their rooms is told, and a dropped connection learns it.</summary>
+        private static void Remove(Dictionary<string, Dictionary<string, object>> members, List<string> leaving, string dropReason)
+        {
+            List<Dictionary<string, object>> rows = leaving.ConvertAll(m => members[m]);
+            leaving.ForEach(m => members.Remove(m));
+            for (int i = 0; i < leaving.Count; i++)
             {
-                SendAll(Message.Create(CountType, members.Count));
+                string roomId = (string)rows[i]["room"];
+                string count = CountType((string)rows[i]["type"]);
+                UnityEngine.Debug.Log("PlayerIO: " + rows[i]["user"] + " left room '" + roomId + "', " + In(members, roomId).Count + " in it");
+                SendAll(members, roomId, count != null ? Message.Create(count, In(members, roomId).Count) : Message.Create("PLAYER_LEFT", rows[i]["user"]));
+                Connection connection;
+                if (dropReason != null && open.TryGetValue(leaving[i], out connection))
+                {
+                    connection.Drop(dropReason);
+                }
+                else if (dropReason != null)
+                {
+                    Put(leaving[i], (int)rows[i]["process"], Message.Create("$drop", dropReason));
+                }
+                else if ((int)rows[i]["process"] != process && !Alive((int)rows[i]["process"]))
+                {
+                    File.Delete(Path.Combine(ServerStore.Folder, Inbox((int)rows[i]["process"])));
+                }
             }
         }
 
-        private void SendAll(Message message)
+        private static List<string> In(Dictionary<string, Dictionary<string, object>> members, string roomId) => members.Keys.Where(m => (string)members[m]["room"] == roomId).ToList();
+
+        private static void SendAll(Dictionary<string, Dictionary<string, object>> members, string roomId, Message message)
         {
-            foreach (Connection member in members)
+            foreach (string member in In(members, roomId))
             {
-                member.Deliver(message);
+                Put(members, member, message);
             }
         }
 
+        private static void Put(Dictionary<string, Dictionary<string, object>> members, string member, Message message) => Put(member, (int)members[member]["process"], message);
+
+        /// <summary>Adds the message to the inbox of that connection's process (under the lock).</summary>
+        private static void Put(string to, int toProcess, Message message)
+        {
+            string file = Inbox(toProcess);
+            Dictionary<string, Dictionary<string, object>> rows = ServerStore.Read(file);
+            rows[((rows.Count == 0 ? 0 : rows.Keys.Max(int.Parse)) + 1).ToString("D9")] = message.ToRow(to);
+            ServerStore.Write(file, rows);
+        }
+
+        private static string Inbox(int pid) => Path.Combine("rooms", pid + ".json");
+
+        private static bool Alive(int pid)
+        {
+            try
+            {
+                using (Process p = Process.GetProcessById(pid))
+                {
+                    return !p.HasExited;
+                }
+            }
+            catch (ArgumentException)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>Once a frame while this process has connections: what arrived for them.</summary>
+        private static void Poll()
+        {
+            if (open.Count == 0)
+            {
+                polling = false;
+                return;
+            }
+            ServerStore.Post(Poll);
+            Receive();
+        }
+
+        /// <summary>Hands what arrived to the connections that have their answer; the rest waits.</summary>
+        private static void Receive()
+        {
+            string file = Inbox(process);
+            if (!File.Exists(Path.Combine(ServerStore.Folder, file)))
+            {
+                return;
+            }
+            List<KeyValuePair<Connection, Message>> arrived = ServerStore.Locked(() =>
+            {
+                Dictionary<string, Dictionary<string, object>> rows = ServerStore.Read(file);
+                List<KeyValuePair<Connection, Message>> taken = new List<KeyValuePair<Connection, Message>>();
+                foreach (string key in rows.Keys.OrderBy(k => k, StringComparer.Ordinal).ToList())
+                {
+                    Connection connection;
+                    if (!open.TryGetValue((string)rows[key]["to"], out connection) || connection.answered)
+                    {
+                        if (connection != null)
+                        {
+                            taken.Add(new KeyValuePair<Connection, Message>(connection, Message.FromRow(rows[key])));
+                        }
+                        rows.Remove(key);
+                    }
+                }
+                if (rows.Count == 0)
+                {
+                    File.Delete(Path.Combine(ServerStore.Folder, file));
+                }
+                else
+                {
+                    ServerStore.Write(file, rows);
+                }
+                return taken;
+            });
+            foreach (KeyValuePair<Connection, Message> a in arrived)
+            {
+                try
+                {
+                    if (a.Value.Type != "$drop")
+                    {
+                        a.Key.Deliver(a.Value);
+                    }
+                    else if (a.Key.Connected)
+                    {
+                        a.Key.Drop(a.Value.GetString(0));
+                    }
+                }
+                catch (Exception e)
+                {
+                    UnityEngine.Debug.LogException(e);
+                }
+            }
+        }
+
+        /// <summary>A fresh engine: this process's connections are closed; the folder drops them when next read.</summary>
         private static void Reset()
         {
-            foreach (ServerRoom room in rooms.Values)
+            foreach (Connection connection in open.Values)
             {
-                foreach (Connection member in room.members)
-                {
-                    member.room = null;
-                }
+                connection.room = null;
             }
-            rooms.Clear();
+            open.Clear();
+            polling = false;
+        }
+
+        /// <summary>The process ends: its connections leave their rooms, and its inbox goes.</summary>
+        private static void LeaveAll()
+        {
+            if (open.Count == 0 || !Directory.Exists(ServerStore.Folder))
+            {
+                return;
+            }
+            foreach (Connection connection in open.Values.ToList())
+            {
+                connection.Disconnect();
+            }
+            ServerStore.Locked(() => { File.Delete(Path.Combine(ServerStore.Folder, Inbox(process))); return true; });
         }
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for the PlayerIO client SDK and its game server: there is no real network. Users, BigDB tables and
-// rooms live in an in-process server; users and tables are kept as JSON files in the folder named by the
-// environment variable GAME_SERVER_DIR (default "game-data/server" under the current directory).
+// rooms live in an in-process server that keeps them as JSON files in the folder named by the environment
+// variable GAME_SERVER_DIR (default "game-data/server" under the current directory).
 // This file: simple users (PlayerIO.QuickConnect), Client, PlayerIOError and the shared disk store.
 using System;
 using System.Collections.Generic;
