@@ -4,7 +4,7 @@
 // The match builder, for every scene that plays a match:
 //   Match m = Scenes.BuildMatch<TLogic>(enemyBaseHitpoints);   // TLogic : GameLogic
 // builds what a match scene holds - the GUI camera with GuiCamera, the scene's TLogic (m.logic), MatchCamera with
-// Camera, ClampOrthographicCamera, AimingRenderer and Circle, the level (ground, walls, lava behind the bases, the two HomeBases with
+// Camera, ClampOrthographicCamera, AimingRenderer and Circle, the level (ground, walls, the abyss below, the two HomeBases with
 // Bars, six SoldierSpawns a side, a few obstacles), GameObjectManager with its timers, Cover and CoverWindow,
 // ValueText, message windows and the knight prefabs, SleepTimer, TurnArrow, the in-match GUI window (m.gameUI)
 // with its buttons and dialogs, GameOverWindow, KnightRescuedWindow, TimeOverWindow - and returns the parts that
@@ -108,13 +108,10 @@ namespace Host
             Static<BoxCollider2D>("Ground", 0f, -1f).size = new Vector2(64f, 2f);
             Static<BoxCollider2D>("LeftWall", -33f, 15f).size = new Vector2(2f, 34f);
             Static<BoxCollider2D>("RightWall", 33f, 15f).size = new Vector2(2f, 34f);
-            // Lava behind each base: a knight that lands in it is gone (not in mayhem, whose knights respawn only when they die).
-            foreach (float x in typeof(TLogic) == typeof(LocalMayhemGameLogic) ? new float[0] : new[] { -30f, 30f })
-            {
-                BoxCollider2D lava = Static<BoxCollider2D>(x < 0f ? "LeftLava" : "RightLava", x, 0.1f);
-                lava.size = new Vector2(4f, 0.2f);
-                lava.gameObject.AddComponent<KillKnightsOnCollision>();
-            }
+            // Below the level: a knight that flies over a wall and falls out of the world is gone.
+            BoxCollider2D abyss = Static<BoxCollider2D>("Abyss", 0f, -30f);
+            abyss.size = new Vector2(400f, 2f);
+            abyss.gameObject.AddComponent<KillKnightsOnCollision>();
             // The enemy's base first: the tutorial's logic reads homeBases[0] as the base to destroy.
             m.enemyBase = Base("EnemyHomeBase", 1, 26f, enemyBaseHitpoints);
             m.playerBase = Base("PlayerHomeBase", 0, -26f, 100);

@@ -73,6 +73,7 @@ namespace Game.Tests
             Assert.True(Commands.Drag("KnightsWindow", 400f, 0f));
             Assert.Equal(0, ItemStore.chosenSoldierSlot);
             Assert.Same(Get<Soldier>("Knight0"), ItemStore.chosenSoldier);
+            Run(3f);
 
             Open("Knight0");
             Click("NextweaponButton");
@@ -168,7 +169,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ABombsBlastDamagesAndPushesWhatIsNearAndLavaKillsKnights()
+        public void ABombsBlastDamagesAndPushesWhatIsNearAndTheAbyssKillsKnights()
         {
             PlayLevel(1);
             Soldier knight = Knight(0), enemy = Knight(1);
@@ -186,7 +187,7 @@ namespace Game.Tests
             Run(0.5f);
             Assert.Null(Commands.Find("BombBlast(Clone)"));
 
-            enemy.transform.position = Get<Transform>("RightLava").position + new Vector3(0f, 1f, 0f);
+            enemy.transform.position = Get<Transform>("Abyss").position + new Vector3(0f, 2f, 0f);
             enemy.rigidbody2D.WakeUp();
             Run(1f);
             Assert.True(enemy == null);
