@@ -222,6 +222,10 @@ namespace Game.Tests
             try
             {
                 Restart();
+                // The focus that the application gets at start counts, so the first loss is survived too.
+                Run(1f);
+                Pad("focus off");
+                Assert.False(Application.QuitRequested);
                 CreatePlayer("Alice");
                 Assert.NotNull(Object.FindObjectOfType<ButtonRotation>());
                 Click("OptionsButton");
@@ -233,23 +237,6 @@ namespace Game.Tests
                 Assert.Equal(1, Get<Slots>("HelpSlots").highestSlotIndex);
                 Assert.Null(Commands.Find("HelpSlide2"));
                 Pad("focus off");
-                Pad("focus off");
-                Assert.False(Application.QuitRequested);
-            }
-            finally
-            {
-                SystemInfo.deviceModel = "PC";
-            }
-        }
-
-        [Fact]
-        public void FireTvGetsTheFocusAtStartAndSoSurvivesTheFirstFocusLoss()
-        {
-            SystemInfo.deviceModel = "Amazon AFTB";
-            try
-            {
-                Restart();
-                Run(1f);
                 Pad("focus off");
                 Assert.False(Application.QuitRequested);
             }
