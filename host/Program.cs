@@ -19,9 +19,7 @@ namespace Host
             CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
             CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
             SystemInfo.deviceModel = Environment.GetEnvironmentVariable("GAME_DEVICE_MODEL") ?? SystemInfo.deviceModel;
-            string pads = Environment.GetEnvironmentVariable("GAME_JOYSTICKS");
             Start(args.Length > 0 ? args[0] : null);
-            if (!string.IsNullOrEmpty(pads)) Input.SetJoystickNames(pads.Split(','));
             BlockingCollection<string> lines = new BlockingCollection<string>();
             Thread reader = new Thread(() =>
             {
@@ -51,8 +49,22 @@ namespace Host
         /// scene of that name (mayhem or urltest, which no SceneID names), as the engine opens one scene by itself.</summary>
         public static void Start(string scene = null)
         {
+            Boot();
+            LoadFirstScene(scene);
+        }
+
+        /// <summary>A fresh engine with the game's scenes registered and the gamepads that GAME_JOYSTICKS names
+        /// plugged in, as on a device: before any script reads them.</summary>
+        public static void Boot()
+        {
             Engine.Reset();
+            string pads = Environment.GetEnvironmentVariable("GAME_JOYSTICKS");
+            if (!string.IsNullOrEmpty(pads)) Input.SetJoystickNames(pads.Split(','));
             Scenes.RegisterAll();
+        }
+
+        public static void LoadFirstScene(string scene = null)
+        {
             Engine.LoadFirstLevel(scene == "mayhem" ? Scenes.MayhemLevel : scene == "urltest" ? Scenes.UrlTestLevel : (int)SceneID.InitScene);
         }
     }

@@ -24,6 +24,7 @@ namespace Game.Tests
             Directory.CreateDirectory(Dir);
             UsePrefs("prefs.json");
             Environment.SetEnvironmentVariable("GAME_SERVER_DIR", Path.Combine(Dir, "server"));
+            Environment.SetEnvironmentVariable("GAME_JOYSTICKS", null);
             Debug.Echo = Environment.GetEnvironmentVariable("GAME_TEST_ECHO") == "1";
             Restart();
         }
@@ -41,10 +42,12 @@ namespace Game.Tests
 
         protected string PrefsFile { get { return PlayerPrefs.FilePath; } }
 
-        /// <summary>A new run of the program: the scripts' static state as at start, a fresh engine, the init scene
-        /// (or the scene of that name, as the host is started with it).</summary>
+        /// <summary>A new run of the program: a fresh engine as the host boots it, the scripts' static state as at
+        /// start (their static initializers run once the device is up, as on first use), the init scene (or the
+        /// scene of that name, as the host is started with it).</summary>
         protected void Restart(string scene = null)
         {
+            Host.Program.Boot();
             ResetStatics(typeof(LocalPlayer).Assembly);
             foreach (Type t in typeof(Engine).Assembly.GetTypes().Where(t => t.Namespace == null))
             {
@@ -53,7 +56,7 @@ namespace Game.Tests
                     if (typeof(Delegate).IsAssignableFrom(f.FieldType)) f.SetValue(null, null);
                 }
             }
-            Host.Program.Start(scene);
+            Host.Program.LoadFirstScene(scene);
         }
 
         private static void ResetStatics(Assembly assembly)

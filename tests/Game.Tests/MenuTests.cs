@@ -145,7 +145,7 @@ namespace Game.Tests
         [Fact]
         public void GamepadMovesTheCursorOverTheMenuAndClicksWithA()
         {
-            Input.SetJoystickNames("Pad");
+            System.Environment.SetEnvironmentVariable("GAME_JOYSTICKS", "Pad");
             Restart();
             CreatePlayer("Alice");
             Shows("MainMenuWindow");
@@ -167,7 +167,7 @@ namespace Game.Tests
         [Fact]
         public void CursorTakesTheFirstVisibleNeighbourStaysWithoutOneFollowsItsWindowWrapsOverKnightsAndYields()
         {
-            Input.SetJoystickNames("Pad");
+            System.Environment.SetEnvironmentVariable("GAME_JOYSTICKS", "Pad");
             Restart();
             Window w = Kit.Window<Window>("PadWindow", 0f, -6f);
             OpenURLButton[] b = new OpenURLButton[3];
@@ -272,7 +272,7 @@ namespace Game.Tests
         [Fact]
         public void GamepadChoosesAKnightAboveTheButtonsAndTheMatchCameraGoesThere()
         {
-            Input.SetJoystickNames("Pad");
+            System.Environment.SetEnvironmentVariable("GAME_JOYSTICKS", "Pad");
             PlayLevel(2);
             ButtonRotationIngame pad = Object.FindObjectOfType<ButtonRotationIngame>();
             Assert.Contains(Knight(0, 0).GetComponent<Button>(), pad.buttons);
