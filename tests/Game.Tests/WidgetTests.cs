@@ -144,8 +144,7 @@ namespace Game.Tests
         {
             PlayLevel(1);
             Soldier knight = Knight(0);
-            GameObject ground = Commands.Find("Ground");
-            ground.AddComponent<CollisionReporter>();
+            knight.gameObject.AddComponent<CollisionReporter>();
 
             Vector3 screen = Commands.ScreenPoint(knight.gameObject);
             Input.mousePosition = screen;
@@ -161,11 +160,19 @@ namespace Game.Tests
             Assert.True(notice == null);
             Assert.True(preview == null);
 
-            // The shot lands and comes to rest on the ground.
+            // The shot lands and comes to rest where the draw takes it. The knight lists just what it touches now:
+            // what it entered and stays on since it last left it; what it left is gone.
             Assert.True(RunUntil(() => Logic.PlayersTurn == 1, 15f));
-            Assert.Contains(ground, knight.GetComponent<CollisionList2D>().GetCollidingObjects());
-            Assert.True(Logged("CollisionEnter between Ground and Knight(Clone)"));
-            Assert.True(Logged("CollisionStay between Ground and Knight(Clone)"));
+            string[] touching = knight.GetComponent<CollisionList2D>().GetCollidingObjects().Select(o => o.name).ToArray();
+            Assert.NotEmpty(touching);
+            ILookup<string, string> contacts = Debug.Lines.Where(l => l.StartsWith("Collision") && l.Contains(" between Knight(Clone) and "))
+                .ToLookup(l => l.Substring(l.IndexOf(" and ") + 5), l => l.Substring(0, l.IndexOf(' ')));
+            foreach (string other in contacts.Select(c => c.Key).Union(touching))
+            {
+                string[] since = contacts[other].Reverse().TakeWhile(kind => kind != "CollisionExit").ToArray();
+                Assert.Equal(touching.Contains(other), since.Length > 0);
+                if (since.Length > 0) Assert.Equal(new[] { "CollisionEnter", "CollisionStay" }, since.Distinct().OrderBy(kind => kind));
+            }
         }
 
         [Fact]
