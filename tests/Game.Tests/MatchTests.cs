@@ -121,10 +121,11 @@ namespace Game.Tests
             Assert.True(knight.rigidbody2D.velocity.x > 5f);
             Assert.Equal(0, Logic.PlayersTurn);
             Assert.False(GameObjectManager.Instance.AreAllAsleep());
-            // It flies over the ground, runs into the spikes and the fire and comes to rest: the turn goes to the computer.
+            // It flies over the ground, is hurt by what it hits (the draw decides what) and comes to rest: the turn goes
+            // to the computer.
             Assert.True(RunUntil(() => Logic.PlayersTurn == 1, 15f));
             Assert.True(knight.transform.position.x > start.x + 10f);
-            Assert.True(knight.lifeBar.Current < 90);
+            Assert.InRange(knight.lifeBar.Current, 1, 99);
             Assert.Equal(knight.GetSyncData()[1], knight.lifeBar.Current.ToString());
 
             Vector3 enemyStart = enemy.transform.position;
