@@ -19,7 +19,8 @@ namespace Host
             CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
             CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
             SystemInfo.deviceModel = Environment.GetEnvironmentVariable("GAME_DEVICE_MODEL") ?? SystemInfo.deviceModel;
-            Start(args.Length > 0 ? args[0] : null);
+            Boot();
+            LoadFirstScene(args.Length > 0 ? args[0] : null);
             BlockingCollection<string> lines = new BlockingCollection<string>();
             Thread reader = new Thread(() =>
             {
@@ -45,14 +46,6 @@ namespace Host
             return 0;
         }
 
-        /// <summary>A fresh engine with the game's scenes, and the init scene loaded, as the engine starts; or the
-        /// scene of that name (mayhem or urltest, which no SceneID names), as the engine opens one scene by itself.</summary>
-        public static void Start(string scene = null)
-        {
-            Boot();
-            LoadFirstScene(scene);
-        }
-
         /// <summary>A fresh engine with the game's scenes registered and the gamepads that GAME_JOYSTICKS names
         /// plugged in, as on a device: before any script reads them.</summary>
         public static void Boot()
@@ -63,6 +56,8 @@ namespace Host
             Scenes.RegisterAll();
         }
 
+        /// <summary>The init scene loaded, as the engine starts; or the scene of that name (mayhem or urltest, which no
+        /// SceneID names), as the engine opens one scene by itself.</summary>
         public static void LoadFirstScene(string scene = null)
         {
             Engine.LoadFirstLevel(scene == "mayhem" ? Scenes.MayhemLevel : scene == "urltest" ? Scenes.UrlTestLevel : (int)SceneID.InitScene);
