@@ -54,7 +54,7 @@ public class AI : MonoBehaviour {
                         && hit.collider.GetComponent<Obstacle>() 
                         && hit.collider.GetComponent<Obstacle>().BlockAI()
                     )
-                    || !hit.collider.GetComponent<Obstacle>()
+                    || (hit.collider && !hit.collider.GetComponent<Obstacle>())
                 ) {
                     continue;
                 }

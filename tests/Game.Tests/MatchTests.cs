@@ -336,6 +336,12 @@ namespace Game.Tests
             SkipTurn();
             Assert.True(RunUntil(() => Ready(0), 20f));
             Assert.Equal(before, enemy.transform.position);
+
+            // With nothing on the AI's layer its rays hit nothing: no target is blocked, and the computer shoots.
+            foreach (GameObject go in UnityEngine.Object.FindObjectsOfType<GameObject>()) go.layer = 0;
+            SkipTurn();
+            Assert.True(RunUntil(() => enemy.rigidbody2D.velocity != Vector2.zero, 10f));
+            AssertNoExceptions();
         }
 
         [Fact]
