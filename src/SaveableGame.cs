@@ -640,7 +640,7 @@ public class SaveableGame
         client.BigDB.Load(
             MATCH_TABLE, 
             key,
-            delegate(DatabaseObject result) { HandleLoadedGames(new DatabaseObject[] {result}, callback, client); },
+            delegate(DatabaseObject result) { HandleLoadedGames(result == null ? new DatabaseObject[0] : new DatabaseObject[] {result}, callback, client); },
             delegate(PlayerIOError result) { HandleLoadingGamesError(result, callback); }
         );
     }

@@ -99,6 +99,7 @@ namespace Game.Tests
             MatchMaker.Instance.RefreshMatchList();
             Run(0.2f);
             Assert.Empty(MatchMaker.Instance.GetOpenMatches(ONLINE));
+            Assert.Empty(Answer<List<SaveableGame>>(cb => SaveableGame.LoadGameWithKey(PlayerIOManager.client, key, cb)));
             AssertNoExceptions();
         }
 
