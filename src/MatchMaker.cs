@@ -88,6 +88,7 @@ public class MatchMaker : MonoBehaviour {
 		if (Instance == this) {
 			Instance = null;
 		}
+		PlayerIOManager.OnClientConnected -= CreateDicts;
 		RemoveDelegates();
 	}
 
@@ -437,9 +438,10 @@ public class MatchMaker : MonoBehaviour {
 				if (showDebugLog) {
 					Debug.Log ("Got list of games from the server with " + result.Count + " results");
 				}
-				// The error is only logged; an empty result still fails on result[0].
+				// Without the game there is nothing to start: the error is logged and the matchmaking times out.
 				if (result.Count != 1) {
 					Debug.LogError ("Invalid number of result2 for matches in room " + gameKey + " (" + result.Count + "), should be 1");
+					return;
 				}
 				currentGame = result[0];
 				if (currentGame.Initialize) {
@@ -487,6 +489,7 @@ public class MatchMaker : MonoBehaviour {
 				}
 				if (result.Count != 1) {
 					Debug.LogError ("Invalid number of result2 for matches in room " + gameKey + " (" + result.Count + "), should be 1");
+					return;
 				}
 				currentGame = result[0];
 				StartGame();
