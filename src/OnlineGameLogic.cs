@@ -767,8 +767,9 @@ public class OnlineGameLogic : GameLogic {
 		}
 		actionPossible = false;
 		GameObjectManager.Instance.SetAllSleep();
-		// When time has run out, whoever held the turn loses, no matter what the board shows.
-		if(game.GetRemainingTimeForTurn().TotalSeconds <= 0) {
+		// When time has run out, whoever held the turn loses, no matter what the board shows, unless the
+		// match ended in a surrender before.
+		if(game.GetRemainingTimeForTurn().TotalSeconds <= 0 && game.LastAction != Action.surrender) {
 			if(game.PlayersTurn == playerID) {
 				ProcessGameOver(GameResult.loss);
 			} else if(game.PlayersTurn == enemyID) {

@@ -315,7 +315,9 @@ namespace Game.Tests
             Assert.Equal(new[] { played + 1, won, coins, score + GameLogic.PlayerPoints },
                 new[] { LocalPlayer.PlayedMatches, LocalPlayer.WonMatches, LocalPlayer.Coins, LocalPlayer.TotalScore });
 
-            // A turn older than 72 hours ends the match against the one whose turn it was.
+            // A turn older than 72 hours ends the match against the one whose turn it was, unless the other surrendered.
+            ContinueSaved(alice, Action.surrender, 73, true);
+            Assert.Equal(GameResult.win, End());
             ContinueSaved(alice, Action.shot, 73, true);
             Assert.Equal(GameResult.loss, End());
             Assert.Equal(BOB, GamesBetween(alice, BOB).Single().Winner);
