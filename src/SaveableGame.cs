@@ -82,7 +82,7 @@ public class SaveableGame
     private bool friends = false;
     private SceneID scene = SceneID.OnlineMultiplayerScene;
     private Action lastAction = Action.none;
-    private DateTime lastSave = DateTime.Now;
+    private DateTime lastSave = DateTime.UtcNow;
     private int numSoldiersPerTeam = 6;
 
     //key is used to identify the match on the server, not visible

@@ -124,7 +124,14 @@ namespace Game.Tests
         public void TurnTimeRunsSeventyTwoHoursFromTheLastSave()
         {
             NewPlayer("Alice", "alice.json");
+            // An invite made on a device five hours ahead of UTC has the whole 72 hours.
+            string zone = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "Etc/GMT-5");
+            TimeZoneInfo.ClearCachedData();
             SaveableGame game = SaveableGame.CreateInvite(PlayerIOManager.client, "A", "QZBC", "B", "RAXY", "k", ONLINE);
+            Environment.SetEnvironmentVariable("TZ", zone);
+            TimeZoneInfo.ClearCachedData();
+            Assert.InRange(game.GetRemainingTimeForTurn().TotalMinutes, 72 * 60 - 1, 72 * 60);
             game.LastSave = DateTime.UtcNow.AddHours(-71);
             Assert.InRange(game.GetRemainingTimeForTurn().TotalMinutes, 59, 60);
             Assert.True(Answer<bool>(cb => game.Update("simpleQZBC", 0, 0, 0, 0, "s", "invalid", "s", Action.none, "", cb)));
