@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 /// <summary>
 /// Networked obstacle with hit points, look by health, red flash on hit, effects, and state that
@@ -245,16 +246,16 @@ public class Obstacle : MonoBehaviour {
 	
 	/// <summary>
 	/// Order is visibility, hit points, x, y, z rotation, sync id; ReadSyncData reads the same six
-	/// fields in this order.
+	/// fields in this order. Numbers are written and read in the invariant culture, the same on every device.
 	/// </summary>
 	public virtual List<string> GetSyncData() {
         List<string> ret = new List<string>();
 
         ret.Add(Enum.GetName(typeof(Visability), (Visability)visability));
         ret.Add(hitpoints.ToString());
-        ret.Add(transform.position.x.ToString());
-        ret.Add(transform.position.y.ToString());
-        ret.Add(transform.rotation.eulerAngles.z.ToString());
+        ret.Add(transform.position.x.ToString(CultureInfo.InvariantCulture));
+        ret.Add(transform.position.y.ToString(CultureInfo.InvariantCulture));
+        ret.Add(transform.rotation.eulerAngles.z.ToString(CultureInfo.InvariantCulture));
 		ret.Add(syncID);
 		
 		return ret;
@@ -270,8 +271,8 @@ public class Obstacle : MonoBehaviour {
 
         Visability vis = (Visability)Enum.Parse(typeof(Visability), data[index]);
         hitpoints = int.Parse(data[index + 1]);
-        transform.position = new Vector3(float.Parse(data[index + 2]), float.Parse(data[index + 3]), transform.position.z);
-        transform.rotation = Quaternion.Euler(0, 0, float.Parse(data[index + 4]));
+        transform.position = new Vector3(float.Parse(data[index + 2], CultureInfo.InvariantCulture), float.Parse(data[index + 3], CultureInfo.InvariantCulture), transform.position.z);
+        transform.rotation = Quaternion.Euler(0, 0, float.Parse(data[index + 4], CultureInfo.InvariantCulture));
 
         UpdateMaterial();
 

@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using Dictionary = PlayerIOClient.DatabaseObject;
 using PlayerIOClient;
 
@@ -91,11 +92,10 @@ public class OnlineGameLogic : GameLogic {
 			string[] strings = s.Split(new char[]{SEP_CHAR});
 			this.isValid = true;
 			this.soldierID = int.Parse(strings[0]);
-			// float.Parse and int.Parse use the current culture, and float.ToString writes with it
-			// too, so both peers need the same decimal separator for a shot string to survive the
-			// round trip.
-			this.x = float.Parse(strings[1]);
-			this.y = float.Parse(strings[2]);
+			// The floats are written and read in the invariant culture, so the shot string survives the
+			// round trip between peers with different decimal separators.
+			this.x = float.Parse(strings[1], CultureInfo.InvariantCulture);
+			this.y = float.Parse(strings[2], CultureInfo.InvariantCulture);
 		}
 
 		public static Shot InvalidShot() {
@@ -106,7 +106,7 @@ public class OnlineGameLogic : GameLogic {
 
 		public override string ToString() {
 			if(this.isValid) {
-				return this.soldierID.ToString() + SEP_CHAR + this.x.ToString() + SEP_CHAR + this.y.ToString();
+				return this.soldierID.ToString() + SEP_CHAR + this.x.ToString(CultureInfo.InvariantCulture) + SEP_CHAR + this.y.ToString(CultureInfo.InvariantCulture);
 			}
 			return INVALID;
 		}

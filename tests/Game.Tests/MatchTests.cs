@@ -1,6 +1,7 @@
 // The single-player campaign: starting a level, a turn against the computer, the end of a match, the in-match
 // buttons, and the rules they rest on.
 using System;
+using System.Globalization;
 using UnityEngine;
 using Xunit;
 
@@ -394,6 +395,17 @@ namespace Game.Tests
             Assert.Equal(100, Knight(1).lifeBar.Current);
             Assert.True(manager.GetHomeBaseOfPlayer(1).IsAlive());
             Assert.Equal(sync, manager.GetSyncronizationString());
+
+            // A board written on a device with a decimal comma reads the same on one with a decimal point.
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            Knight(0).transform.position = new Vector3(5.5f, 7.25f, 0f);
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            string german = manager.GetSyncronizationString();
+            CultureInfo.CurrentCulture = new CultureInfo("en-US");
+            manager.ReadSynchronizationString(sync);
+            manager.ReadSynchronizationString(german);
+            CultureInfo.CurrentCulture = culture;
+            Assert.Equal(new Vector3(5.5f, 7.25f, 0f), Knight(0).transform.position);
             AssertNoExceptions();
         }
     }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using PlayerIOClient;
 using UnityEngine;
@@ -342,6 +343,13 @@ namespace Game.Tests
                 Assert.Equal(shot.StartsWith("6"), Logged("ShowEnemysShot()"));
             }
             Assert.True(Logged("ExecuteShot((-9000.0, 3000.0), 6)"));
+            // A shot saved on a device with a decimal point replays the same on one with a decimal comma.
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            ContinueSaved(alice, Action.shot, 0, true, "6_-9000.5_3000", board);
+            Assert.True(RunUntil(() => Knight(0).IsReady()));
+            CultureInfo.CurrentCulture = culture;
+            Assert.True(Logged("ExecuteShot((-9000.5, 3000.0), 6)"));
             AssertNoExceptions();
         }
     }
