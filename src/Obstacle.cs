@@ -262,9 +262,8 @@ public class Obstacle : MonoBehaviour {
 	}
 	
 	public virtual int ReadSyncData(List<string> data, int index) {
-        // This checks data[0] rather than data[index], and in that case all six fields are
-        // skipped.
-        if (data[0].Equals("invalid")) {
+        // An obstacle sent as "invalid" keeps its state, and its six fields are skipped.
+        if (data[index].Equals("invalid")) {
             Debug.LogError("Object " + name + " received \"invalid\" instead of visability");
             return index+6;
         }

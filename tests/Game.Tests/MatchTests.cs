@@ -1,6 +1,7 @@
 // The single-player campaign: starting a level, a turn against the computer, the end of a match, the in-match
 // buttons, and the rules they rest on.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine;
 using Xunit;
@@ -395,6 +396,16 @@ namespace Game.Tests
             Assert.Equal(100, Knight(1).lifeBar.Current);
             Assert.True(manager.GetHomeBaseOfPlayer(1).IsAlive());
             Assert.Equal(sync, manager.GetSyncronizationString());
+
+            // An obstacle sent as "invalid" keeps its state; the ones after it are read.
+            List<string> fields = new List<string>(sync.Split('~'));
+            HomeBase home = manager.GetHomeBaseOfPlayer(0);
+            fields[fields.IndexOf(home.syncID) - 5] = "invalid";
+            home.Die(null);
+            Knight(1).Damage(30, null);
+            manager.ReadSynchronizationString(string.Join("~", fields));
+            Assert.False(home.IsAlive());
+            Assert.Equal(100, Knight(1).lifeBar.Current);
 
             // A board written on a device with a decimal comma reads the same on one with a decimal point.
             CultureInfo culture = CultureInfo.CurrentCulture;
