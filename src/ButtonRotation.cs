@@ -342,7 +342,7 @@ public class ButtonRotation : MonoBehaviour {
 	}
 
 
-	protected Button GetActiveButton() {
+	public Button GetActiveButton() {
 		return clickableButtons[ActiveButton];
 	}
 

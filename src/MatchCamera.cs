@@ -537,21 +537,20 @@ public class MatchCamera : MonoBehaviour
                     selectedSoldier = null;
                 }
 
-                if (state == UsingState.WAITING)
+                if (ButtonRotation.EnableGamepad && state == UsingState.WAITING)
                 {
-                    // Gamepad aiming needs the rotation cursor over a ready soldier;
-                    // currentSelectedSoldier indexes GetAliveSoldiers and is set only in
-                    // MoveToPosition.
+                    // Gamepad aiming needs the rotation cursor over a ready soldier, and aims with
+                    // the soldier that the cursor is over.
                     if (Mathf.Abs(Input.GetAxis(horizontalAxisShoot)) > AIM_THRESHOLD ||
                         Mathf.Abs(Input.GetAxis(verticalAxisShoot)) > AIM_THRESHOLD ||
                         Input.GetButtonUp(shootButton))
                     {
                         if (br.IsOverSoldier() && br.IsEnabled()
-                            && GameLogic.Instance.GetAliveSoldiers()[currentSelectedSoldier].IsReady())
+                            && br.GetActiveButton().GetComponent<Soldier>().IsReady())
                         {
                             if (debug)
                                 Debug.Log("Start aiming with gamepad");
-                            selectedSoldier = GameLogic.Instance.GetAliveSoldiers()[currentSelectedSoldier];
+                            selectedSoldier = br.GetActiveButton().GetComponent<Soldier>();
                             state = UsingState.AIMING;
                             Time.timeScale = 1;
 

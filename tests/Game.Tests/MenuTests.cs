@@ -295,6 +295,13 @@ namespace Game.Tests
             Commands.Run("dpad right");
             Run(2f);
             Assert.True(Vector3.Distance(Over(Knight(0, 1), pad), pad.cursor.transform.position) < 0.1f);
+            // The knight before it dies: A aims with the knight that the cursor stays over.
+            Knight(0, 0).Die(null);
+            Run(0.5f);
+            Commands.Run("button A");
+            Run(0.2f);
+            Assert.Equal(UsingState.AIMING, MatchCamera.Instance.state);
+            Assert.True(Vector3.Distance(Over(Knight(0, 1), pad), pad.cursor.transform.position) < 0.1f);
             AssertNoExceptions();
         }
     }
