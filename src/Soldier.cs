@@ -1229,9 +1229,11 @@ public class Soldier : Obstacle
     //Repeat the shot from time to time, when simulationg is true
     private IEnumerator SimShot(float time)
     {
+        GameObject projectile = lastProjectile;
         yield return new WaitForSeconds(time);
-        // StopSimulation clears this flag, which ends the chain after at most one pending wait.
-        if (simulating)
+        // StopSimulation clears this flag, which ends the chain after at most one pending wait; a
+        // simulation started again in the meantime has its own chain and newer projectile.
+        if (simulating && projectile == lastProjectile)
         {
             StartNewSimulationProjectile(oldForce);
         }

@@ -145,6 +145,18 @@ namespace Game.Tests
             PlayLevel(1);
             Soldier knight = Knight(0);
             knight.gameObject.AddComponent<CollisionReporter>();
+            // A preview stopped and started again within its interval goes on as one chain: about two previews at once.
+            knight.SimulateShot(new Vector2(5f, 5f));
+            Run(0.2f);
+            knight.StopSimulation();
+            knight.SimulateShot(new Vector2(5f, 5f));
+            for (int i = 0; i < 12; i++)
+            {
+                Run(0.25f);
+                Assert.True(UnityEngine.Object.FindObjectsOfType<DestroyOnTriggerEnter>().Length <= 3);
+            }
+            knight.StopSimulation();
+            Run(1.1f);
 
             Vector3 screen = Commands.ScreenPoint(knight.gameObject);
             Input.mousePosition = screen;
