@@ -59,14 +59,14 @@ public class HomeBase : Obstacle
 
     void HomeBase_OnShow(Obstacle obj)
     {
-        lifeBar.Current = hitpoints;
+        if (lifeBar) lifeBar.Current = hitpoints;
     }
 
 
     void DamageHandler(Obstacle damaged, Obstacle damaging, int damage)
     {
         // Reads hitpoints instead of subtracting damage, so the bar shows whatever the base
-        // actually applied.
-        lifeBar.Current = hitpoints;
+        // actually applied. A base without a life bar has nothing to show.
+        if (lifeBar) lifeBar.Current = hitpoints;
     }
 }

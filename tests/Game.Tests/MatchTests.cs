@@ -288,6 +288,14 @@ namespace Game.Tests
             foreach (Coin g in vase.gems) if (g.transform.position.y > gem.transform.position.y) gem = g;
             dropOn(gem.transform.position.x, gem.transform.position.y + 1f);
             Assert.True(GameLogic.PlayerGems >= 8);
+
+            // A base without a life bar takes damage and is shown again.
+            HomeBase home = GameObjectManager.Instance.GetHomeBaseOfPlayer(1);
+            home.lifeBar = null;
+            home.Damage(10, knight);
+            home.Hide();
+            home.Show();
+            Assert.Equal((home.initialhitpoints - 10).ToString(), home.GetSyncData()[1]);
             AssertNoExceptions();
         }
 
