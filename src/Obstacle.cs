@@ -362,6 +362,8 @@ public class Obstacle : MonoBehaviour {
                 foreach (Renderer meshRend in GetComponentsInChildren<Renderer>()) {
                     meshRend.material = newMat;
                 }
+                // The new material has no tint yet; a flash still running is put on it below.
+                isColored = false;
             }
         }
 		
