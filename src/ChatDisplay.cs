@@ -10,6 +10,7 @@ public class ChatDisplay : Button {
     public ChatButton chatText;
     public MessageWindow mWindow;
     public bool leftPlayersChatbutton;
+    private bool disabled;
 
     public override void Click()
     {
@@ -33,8 +34,8 @@ public class ChatDisplay : Button {
     public override void Update()
     {
         base.Update();
-        // Re-evaluated every frame, so Disable's effect lasts at most until the next Update.
-        if (GameLogic.Instance.IsChatPossible())
+        // Re-evaluated every frame; Disable holds until Enable.
+        if (GameLogic.Instance.IsChatPossible() && !disabled)
             Clickable = true;
         else
             Clickable = false;      
@@ -42,11 +43,13 @@ public class ChatDisplay : Button {
 
     void Disable()
     {
+        disabled = true;
         Clickable = false;
     }
 
     void Enable()
     {
+        disabled = false;
         if (GameLogic.Instance.IsChatPossible())
             Clickable = true;
         else
