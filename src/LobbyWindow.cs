@@ -136,7 +136,7 @@ public class LobbyWindow : Window
             // Wait until second players data was transferred (check is needed when we are the lobby host and load the game)
             if (!g.IsSecondPlayerDataValid())
             {
-                break;
+                continue;
             }
 
             bool friend = Friendlist.IsFriend(enemy.playerID);
