@@ -185,12 +185,12 @@ public class LocalMayhemGameLogic : GameLogic {
     }
 
     /// <summary>
-    /// Always reports a loss for whichever player surrenders; the result is not stored in
-    /// lastResult.
+    /// Side 0 giving up is a loss and side 1 a win, from the left player's view; the result is not
+    /// stored in lastResult.
     /// </summary>
     protected override void Surrender(int player)
     {
-        ProcessGameOver(GameResult.loss);
+        ProcessGameOver(player == 0 ? GameResult.loss : GameResult.win);
     }
 
     public override bool IsTurnSkipable()
