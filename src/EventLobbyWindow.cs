@@ -28,10 +28,8 @@ public class EventLobbyWindow : Window
 				Debug.Log("EventLobbyWindow: Connect EventLobby");
 			// Shows at least the local player until the server sends a count.
 			UpdateNumPlayers(1);
-			// Anonymous handler, never removed; every later connect also posts a join message.
-			EventLobby.OnConnected += delegate() {
-				EventLobby.PostEvent(LocalPlayer.Name + " has joined");
-			};
+			// Removed when the window goes, so each connect posts one join message.
+			EventLobby.OnConnected += PostJoin;
 			EventLobby.Connect(PlayerIOManager.client, showDebugLog, connectionTries);
 		}
 	}
@@ -41,6 +39,12 @@ public class EventLobbyWindow : Window
 		// Static events would otherwise keep calling into a destroyed window.
 		EventLobby.OnReceiveEvent -= UpdateLines;
 		EventLobby.OnNumPlayersUpdate -= UpdateNumPlayers;
+		EventLobby.OnConnected -= PostJoin;
+	}
+
+	void PostJoin()
+	{
+		EventLobby.PostEvent(LocalPlayer.Name + " has joined");
 	}
 
 	public override void Show()
