@@ -56,7 +56,7 @@ public class SimpleLeaderboard : MonoBehaviour
 	{
 		if (leaderboard != null	&& leaderboard.scores != null)
 		{
-			return Mathf.CeilToInt(leaderboard.scores.Length / (float)nameTextMeshes.Length) - 1;
+			return Mathf.Max(0, Mathf.CeilToInt(leaderboard.scores.Length / (float)nameTextMeshes.Length) - 1);
 		}
 		else
 		{
