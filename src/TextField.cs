@@ -92,7 +92,7 @@ public class TextField : MonoBehaviour
 
 	public void DeleteText()
 	{
-		builder.Remove(builder.Length - 1, 1);
+		builder.Remove(0, builder.Length);
 		textMesh.text = string.Empty;
 
 		if(keyboard != null)

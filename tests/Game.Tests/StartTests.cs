@@ -42,6 +42,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void DeleteTextEmptiesTheNameFieldEmptyOrNot()
+        {
+            Run(1f);
+            TextField field = Get<TextField>("TextField");
+            field.DeleteText();
+            Click("TextFieldToggle");
+            Type("Alice");
+            Run(0.5f);
+            field.DeleteText();
+            Run(0.5f);
+            Assert.Equal("", field.GetValue());
+            Assert.Equal("", Text("TextField"));
+            Assert.False(Clickable("SaveNameButton"));
+            AssertNoExceptions();
+        }
+
+        [Fact]
         public void ExistingPlayerGoesToTheTitleConnectedAndSignedIn()
         {
             CreatePlayer("Alice");
