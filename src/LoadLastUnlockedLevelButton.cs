@@ -15,10 +15,10 @@ public class LoadLastUnlockedLevelButton : Button
         };
 
         // Starts at index 1 because level 1 is always open; the first locked level i means levels
-        // up to i are playable.
-        for (int i = 1; i < sceneIDs.Length; i++)
+        // up to i are playable. With all unlocked, i runs one past the last level.
+        for (int i = 1; i <= sceneIDs.Length; i++)
         {
-            if (!LocalPlayer.IsLevelUnlocked(sceneIDs[i]))
+            if (i == sceneIDs.Length || !LocalPlayer.IsLevelUnlocked(sceneIDs[i]))
             {
                 // setup game with only the unlocked soldiers
                 List<int> chosenSoldiers = new List<int>();
@@ -31,8 +31,8 @@ public class LoadLastUnlockedLevelButton : Button
                 GameLogic.SetChosenSoldiers(chosenSoldiers);
                 GameLogic.SetupGame("Player", 0, "Computer", 1, 0, i);
 
-                // Loads the last unlocked level, one before the first locked one. If all are
-                // unlocked nothing loads.
+                // Loads the last unlocked level, one before the first locked one, or the last
+                // level when all are unlocked.
                 SceneLoader.Instance.LoadScene(sceneIDs[i - 1]);
                 break;
             }

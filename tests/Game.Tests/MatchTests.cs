@@ -220,6 +220,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void WithAllLevelsUnlockedTheLastUnlockedLevelButtonLoadsTheLastLevel()
+        {
+            PlayerAtLevel(6);
+            Click("Level1Button");
+            Run(2.5f);
+            Click("StartSingeplayerButton");
+            Assert.True(RunUntil(() => Ready(0)));
+            Knight(1).Die(null);
+            Shoot();
+            GameOver(20f);
+            Click("LoadLastUnlockedLevelButton");
+            Assert.True(RunUntil(() => Application.loadedLevel == (int)SceneID.LocalSingleplayerScene6 && Logic.GameStarted()));
+            Assert.Equal(6, GameObjectManager.Instance.GetPlayerSoldiers(0).Count);
+        }
+
+        [Fact]
         public void InMatchButtonsSkipSurrenderMuteReplayAndGoBack()
         {
             PlayLevel(1);
