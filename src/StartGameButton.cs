@@ -132,9 +132,9 @@ public class StartGameButton : Button
                     // show the team select windows and fight for your king
                     if (!loadLastLevel)
                     {
-                        // Only null is checked here, unlike the multiplayer branch, which also
-                        // checks for an empty array.
-                        if (soldierSelectorWindows != null)
+                        // As in the multiplayer branch, no selector windows (null or an empty
+                        // array) start the match at once.
+                        if (soldierSelectorWindows != null && soldierSelectorWindows.Length > 0)
                         {
                             Window.SwitchWindows("StartGameButton 1 " + gameObject.name, soldierSelectorWindows, true);
                         }

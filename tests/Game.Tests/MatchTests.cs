@@ -98,6 +98,15 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ALevelButtonWithoutSelectorWindowsStartsTheMatch()
+        {
+            PlayerAtLevel(3);
+            Get<StartGameButton>("Level1Button").soldierSelectorWindows = new Window[0];
+            Click("Level1Button");
+            Assert.True(RunUntil(() => Application.loadedLevel == (int)SceneID.LocalSingleplayerScene1 && Logic.GameStarted()));
+        }
+
+        [Fact]
         public void AShotFliesHitsSettlesAndTheComputerShootsBack()
         {
             PlayLevel(1);
