@@ -66,11 +66,11 @@ public class CustomUrlSchemeAndroid : MonoBehaviour {
 
 	}
 
-	void OnApplicationFocus(bool paused)
+	void OnApplicationFocus(bool focused)
 	{
 		// Setup runs again each time focus returns, so a stored URL raises OnSchemeUpdated again.
 		// Subscribers may see the same URL more than once.
-		if(!paused)
+		if(focused)
 		{
 			AndroidJavaClass   unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 			AndroidJavaObject activity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");

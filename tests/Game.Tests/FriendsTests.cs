@@ -217,6 +217,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnInviteDeliveredWhileAwayIsReadWhenTheFocusReturns()
+        {
+            CreatePlayer("Alice");
+            string alice = LocalPlayer.ID;
+            string link = ShareByMail().Split(": ")[1].Split('\n')[0];
+            UsePrefs("bob.json");
+            Restart();
+            CreatePlayer("Bob");
+            Commands.Run("focus off");
+            LaunchWith(link);
+            Commands.Run("focus on");
+            Run(2f);
+            Assert.Equal(new[] { "Alice|simple" + alice }, Friends());
+            AssertNoExceptions();
+        }
+
+        [Fact]
         public void OwnForeignOrIncompleteInviteQueriesAddNobody()
         {
             CreatePlayer("Alice");
