@@ -166,7 +166,9 @@ public class TextField : MonoBehaviour
 				}
 				else if (c == "\n"[0] || c == "\r"[0]) // submit
 				{
-					// A newline submits right away; later characters are dropped.
+					// A newline submits right away and closes the keyboard; later characters are dropped.
+					keyboard.active = false;
+					keyboard = null;
 					Inserting = false;
 					if (confirmSound)
 					{

@@ -164,6 +164,10 @@ namespace Game.Tests
             Run(0.1f);
             Assert.Equal("Alice says \"hello there\"", feed.lines[0].text);
             Assert.Equal("event 10", feed.lines[1].text);
+            Click("EventLobbyChatButton");
+            Type("once\n");
+            Run(0.1f);
+            Assert.Equal(new[] { "Alice says \"once\"", "Alice says \"hello there\"" }, feed.lines.Take(2).Select(l => l.text));
 
             other.Disconnect();
             Run(0.1f);
