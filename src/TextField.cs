@@ -238,7 +238,9 @@ public class TextField : MonoBehaviour
 			}
 			else
 			{
-				textMesh.text = builder.ToString();
+				// While inserting, the text and its cursor were written above.
+				if (!inserting)
+					textMesh.text = builder.ToString();
 				// Writes the filtered text back so the keyboard shows only accepted characters.
 				keyboard.text = builder.ToString();
 			}

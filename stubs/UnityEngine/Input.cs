@@ -86,5 +86,13 @@ namespace UnityEngine
             current.active = false;
             return true;
         }
+
+        /// <summary>Sets the open keyboard's text as the user edits it, not yet done; false when none is open.</summary>
+        public static bool Edit(string typed)
+        {
+            if (current == null || current.done) return false;
+            current.text = typed;
+            return true;
+        }
     }
 }

@@ -59,6 +59,16 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheNameFieldShowsItsCursorWhileTyping()
+        {
+            Run(1f);
+            Click("TextFieldToggle");
+            Assert.True(TouchScreenKeyboard.Edit("Alice"));
+            Run(0.1f);
+            Assert.Equal("Alice_", Text("TextField"));
+        }
+
+        [Fact]
         public void ExistingPlayerGoesToTheTitleConnectedAndSignedIn()
         {
             CreatePlayer("Alice");
