@@ -125,9 +125,9 @@ public class TextField : MonoBehaviour
 		{
 			// The keyboard text is re-filtered in full every frame instead of appending deltas.
 			string txt = keyboard.text;
-			// Unchanged text only checks for done or cancel; cancel writes the field directly so
-			// completion is not raised.
-			if(txt.Equals(startString))
+			// Unchanged text (the start string, nothing kept yet) only checks for done or cancel;
+			// cancel writes the field directly so completion is not raised.
+			if(txt.Equals(startString) && builder.Length == 0)
 			{
 				if (keyboard.done) {
 					keyboard = null;

@@ -59,13 +59,19 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheNameFieldShowsItsCursorWhileTyping()
+        public void TheNameFieldShowsItsCursorWhileTypingAndDropsDeletedText()
         {
             Run(1f);
             Click("TextFieldToggle");
             Assert.True(TouchScreenKeyboard.Edit("Alice"));
             Run(0.1f);
             Assert.Equal("Alice_", Text("TextField"));
+            TouchScreenKeyboard.Edit("");
+            Run(0.1f);
+            Type("");
+            Run(0.5f);
+            Assert.Equal("", Get<TextField>("TextField").GetValue());
+            Assert.Equal("", Text("TextField"));
         }
 
         [Fact]
