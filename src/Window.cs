@@ -72,9 +72,8 @@ public class Window : MonoBehaviour {
 	}
 	
 	public static void HideAll(){
-		// Hide does not remove entries from the list. The list is replaced only after the loop so
-		// it is not changed while being iterated.
-		foreach(Window w in shownWindows){
+		// Hide removes each window from the list, so the loop runs over a copy of it.
+		foreach(Window w in ShownWindows){
 			w.Hide();
 		}
 		shownWindows = new List<Window>();
@@ -100,6 +99,7 @@ public class Window : MonoBehaviour {
 		}
 	}
 	public virtual void Hide(){
+		shownWindows.Remove(this);
 		if(toggleSound){
 			audio.PlayOneShot(toggleSound);
 		}

@@ -57,7 +57,7 @@ namespace Game.Tests
             Run(0.2f);
         }
 
-        /// <summary>Whether the window is in the list of shown windows (those hiding stay there until hidden).</summary>
+        /// <summary>Whether the window is in the list of shown windows (one leaves it as it starts hiding).</summary>
         private static bool Listed(string window) { return Window.ShownWindows.Any(w => w.name == window); }
 
 

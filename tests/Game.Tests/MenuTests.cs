@@ -107,6 +107,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AClosedWindowStaysClosedWhenTheMenuGoesBack()
+        {
+            CreatePlayer("Alice");
+            Run(1f);
+            Click("EventLobbyChatButton");
+            Type("hi");
+            Run(1f);
+            Open("OptionsButton");
+            Open("OptionsBackButton");
+            Assert.True(Shown("MainMenuWindow"));
+            Assert.False(Shown("EventLobbyChatWindow"));
+        }
+
+        [Fact]
         public void MusicPlaysFromTheStartStaysOneSourceAndTheMusicButtonMutesIt()
         {
             CreatePlayer("Alice");
