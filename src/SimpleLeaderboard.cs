@@ -264,7 +264,7 @@ public class SimpleLeaderboard : MonoBehaviour
 	{
 		if(showDebugLog)
 			Debug.Log("SimpleLeaderboard.UpdateEntries(Page=" + Page + "/" + MaxPage() + ")");
-		// Cleared only in the LoadUsers callback; the empty branch leaves it set.
+		// Cleared in the LoadUsers callback, or at once when there are no scores.
 		updating = true;
 		if (leaderboard == null || leaderboard.scores == null)
 		{
@@ -273,6 +273,7 @@ public class SimpleLeaderboard : MonoBehaviour
 				nameTextMeshes[i].text = string.Empty;
 				scoreTextMeshes[i].text = string.Empty;
 			}
+			updating = false;
 		}
 		else
 		{
