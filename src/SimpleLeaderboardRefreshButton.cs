@@ -17,7 +17,7 @@ public class SimpleLeaderboardRefreshButton : Button
 	public override void Update()
 	{
 		base.Update();
-		// Enabled only while past the first page and not updating.
-		Clickable = leaderboard.PreviousEntriesAvailable() && !leaderboard.IsLeaderboardUpdating();
+		// Enabled while the leaderboard is not updating.
+		Clickable = !leaderboard.IsLeaderboardUpdating();
 	}
 }

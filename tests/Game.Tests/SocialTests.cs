@@ -209,6 +209,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void RefreshLoadsANewScoreIntoTheEmptyLeaderboard()
+        {
+            CreatePlayer("Alice");
+            Open("LeaderboardButton");
+            Assert.Equal("", Text("LeaderboardName0"));
+            LumosManager.SubmitScore(350, "default");
+            Run(0.1f);
+            Click("LeaderboardRefreshButton");
+            Run(0.1f);
+            Assert.Equal("1. Alice", Text("LeaderboardName0"));
+            AssertNoExceptions();
+        }
+
+        [Fact]
         public void LeaderboardPagingStopsAtBothEnds()
         {
             Scores(5);
