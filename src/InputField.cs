@@ -66,6 +66,7 @@ public class InputField : MonoBehaviour {
 					InputCompleted(this, text);
 				}
 				// Update display string with TouchScreenKeyboard result.
+				stringBuilder.Remove(0, stringBuilder.Length);
 				stringBuilder.Append(text);
 				textMesh.text = text;
 				done                  = true;

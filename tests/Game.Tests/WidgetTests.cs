@@ -40,6 +40,23 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnInputFieldHoldsOnlyItsLastKeyboardInput()
+        {
+            InputField field = Kit.Obj("Input").AddComponent<InputField>();
+            field.textMesh = field.gameObject.AddComponent<TextMesh>();
+            field.maxLineLength = 5;
+            foreach (string typed in new[] { "abc", "xy" })
+            {
+                field.StartCoroutine(field.ProcessTouchKeyboardInput());
+                Run(0.5f);
+                Type(typed);
+                Run(0.1f);
+            }
+            Assert.Equal("xy", field.GetValue());
+            Assert.Equal("xy", field.textMesh.text);
+        }
+
+        [Fact]
         public void TheTitleCastsAShadowAndTheCreditsRollAndTick()
         {
             CreatePlayer("Alice");
