@@ -49,11 +49,11 @@ public class InputField : MonoBehaviour {
 			{
 				// Trimming every frame keeps the completed text at or below maxLineLength.
 				_touchKeyboard.text = _touchKeyboard.text.Substring(0, maxLineLength);
-			}
 
-			if (denySound)
-			{
-				AudioSource.PlayClipAtPoint (denySound, Vector3.zero);
+				if (denySound)
+				{
+					AudioSource.PlayClipAtPoint (denySound, Vector3.zero);
+				}
 			}
 
 

@@ -40,12 +40,13 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AnInputFieldHoldsOnlyItsLastKeyboardInput()
+        public void AnInputFieldHoldsOnlyItsLastKeyboardInputAndDeniesOnlyWhatItCuts()
         {
             InputField field = Kit.Obj("Input").AddComponent<InputField>();
             field.textMesh = field.gameObject.AddComponent<TextMesh>();
             field.maxLineLength = 5;
-            foreach (string typed in new[] { "abc", "xy" })
+            field.denySound = Kit.Clip("Deny");
+            foreach (string typed in new[] { "abcdefg", "xy" })
             {
                 field.StartCoroutine(field.ProcessTouchKeyboardInput());
                 Run(0.5f);
@@ -54,6 +55,7 @@ namespace Game.Tests
             }
             Assert.Equal("xy", field.GetValue());
             Assert.Equal("xy", field.textMesh.text);
+            Assert.Single(AudioSource.PlayedAtPoint, field.denySound);
         }
 
         [Fact]
