@@ -20,8 +20,8 @@ public class Gauge : MonoBehaviour {
 	/// </summary>
 	/// <param name="percentage">Percentage.</param>
 	public void SetGauge(float percentage){
-		if(percentage > 100f){
-			percentage = 100f;		
+		if(percentage > 1f){
+			percentage = 1f;		
 		}
 		if(percentage < 0f){
 			percentage = 0f;		

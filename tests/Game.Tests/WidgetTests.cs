@@ -37,6 +37,9 @@ namespace Game.Tests
             Assert.Equal(0.5f, gauge.GetGauge());
             gauge.SetGauge(-1f);
             Assert.Equal(0f, gauge.GetGauge());
+            gauge.SetGauge(50f);
+            Assert.Equal(1f, gauge.GetGauge());
+            Assert.Equal(4f, gauge.transform.localPosition.x);
         }
 
         [Fact]
