@@ -92,6 +92,8 @@ public abstract class Button : MonoBehaviour {
 	
 	public virtual void Update()
 	{
+		// Set only for the frame in which an axis hotkey fires, so key codes are skipped just then.
+		pressed = false;
 		// if any of the hotkeys fires
 		for(int i=0; i<hotkeysAxis.Length; i++)
 		{
