@@ -23,7 +23,9 @@ public class Scrolltext2 : MonoBehaviour
 			scrollingEnabled = value;
 			if (value)
 			{
-				// Repeats every scrolltime seconds after an initial scrolltime delay.
+				// Repeats every scrolltime seconds after an initial scrolltime delay; a repeat already
+				// running is cancelled first, so there is only ever one.
+				CancelInvoke("CycleText");
 				InvokeRepeating("CycleText", scrolltime, scrolltime);
 			}
 			else
