@@ -88,8 +88,8 @@ public class LumosManager : MonoBehaviour {
 		{
 			if(success)
 			{
-				// Instance must be set, or this callback throws when reporting success.
-				if(Instance.showDebugLog) Debug.Log("MatchManager.SubmitLastScore(): success");
+				// Without an instance (e.g. after a scene change) success is not logged.
+				if(Instance != null && Instance.showDebugLog) Debug.Log("MatchManager.SubmitLastScore(): success");
 			}
 			else
 			{
