@@ -178,8 +178,9 @@ public class ButtonRotation : MonoBehaviour {
         }
 			
         RefreshLists();
-        Button startButton = buttons[0];
-        // Snaps straight to the first listed button. Later frames glide from here.
+        Button startButton = buttons[this.startButton];
+        SetActiveButton(startButton);
+        // Snaps straight to the start button. Later frames glide from here.
         cursor.transform.position = startButton.transform.position + cursorOffset;
         waitingFor = null;
     }
