@@ -36,7 +36,7 @@ public abstract class Button : MonoBehaviour {
 	private bool pressed = false;
 	
 	/// <summary>
-	/// Every button adds itself in Awake. Nothing in this class removes entries.
+	/// Every button adds itself in Awake; destroyed buttons are dropped there and in AllButtons.
 	/// </summary>
 	private static List<Button> allButtons = new List<Button>();
 
@@ -62,6 +62,7 @@ public abstract class Button : MonoBehaviour {
 			Debug.LogWarning("Button collider should not be a trigger");
 		}
 
+		allButtons.RemoveAll(b => b == null);
 		allButtons.Add(this);
 		
 		// init lastHotkeyAxes to zero
@@ -244,6 +245,7 @@ public abstract class Button : MonoBehaviour {
 	
 	public Button[] AllButtons()
 	{
+		allButtons.RemoveAll(b => b == null);
 		return allButtons.ToArray();
 	}
 	
