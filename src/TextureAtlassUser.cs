@@ -43,6 +43,11 @@ public class TextureAtlassUser : MonoBehaviour {
 
 		newText.Apply();
 
+		// The texture of the last cut is freed, as this one replaces it.
+		if (destText)
+			Destroy(destText);
+		destText = newText;
+
 		renderer.material.mainTexture = newText;
 	}
 
