@@ -49,11 +49,11 @@ public class InputField : MonoBehaviour {
 			{
 				// Trimming every frame keeps the completed text at or below maxLineLength.
 				_touchKeyboard.text = _touchKeyboard.text.Substring(0, maxLineLength);
-			}
 
-			if (denySound)
-			{
-				AudioSource.PlayClipAtPoint (denySound, Vector3.zero);
+				if (denySound)
+				{
+					AudioSource.PlayClipAtPoint (denySound, Vector3.zero);
+				}
 			}
 
 
@@ -66,6 +66,7 @@ public class InputField : MonoBehaviour {
 					InputCompleted(this, text);
 				}
 				// Update display string with TouchScreenKeyboard result.
+				stringBuilder.Remove(0, stringBuilder.Length);
 				stringBuilder.Append(text);
 				textMesh.text = text;
 				done                  = true;

@@ -92,7 +92,7 @@ public class TextField : MonoBehaviour
 
 	public void DeleteText()
 	{
-		builder.Remove(builder.Length - 1, 1);
+		builder.Remove(0, builder.Length);
 		textMesh.text = string.Empty;
 
 		if(keyboard != null)
@@ -125,9 +125,9 @@ public class TextField : MonoBehaviour
 		{
 			// The keyboard text is re-filtered in full every frame instead of appending deltas.
 			string txt = keyboard.text;
-			// Unchanged text only checks for done or cancel; cancel writes the field directly so
-			// completion is not raised.
-			if(txt.Equals(startString))
+			// Unchanged text (the start string, nothing kept yet) only checks for done or cancel;
+			// cancel writes the field directly so completion is not raised.
+			if(txt.Equals(startString) && builder.Length == 0)
 			{
 				if (keyboard.done) {
 					keyboard = null;
@@ -166,7 +166,9 @@ public class TextField : MonoBehaviour
 				}
 				else if (c == "\n"[0] || c == "\r"[0]) // submit
 				{
-					// A newline submits right away; later characters are dropped.
+					// A newline submits right away and closes the keyboard; later characters are dropped.
+					keyboard.active = false;
+					keyboard = null;
 					Inserting = false;
 					if (confirmSound)
 					{
@@ -236,7 +238,9 @@ public class TextField : MonoBehaviour
 			}
 			else
 			{
-				textMesh.text = builder.ToString();
+				// While inserting, the text and its cursor were written above.
+				if (!inserting)
+					textMesh.text = builder.ToString();
 				// Writes the filtered text back so the keyboard shows only accepted characters.
 				keyboard.text = builder.ToString();
 			}

@@ -100,6 +100,15 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ALevelButtonWithoutSelectorWindowsStartsTheMatch()
+        {
+            PlayerAtLevel(3);
+            Get<StartGameButton>("Level1Button").soldierSelectorWindows = new Window[0];
+            Click("Level1Button");
+            Assert.True(RunUntil(() => Application.loadedLevel == (int)SceneID.LocalSingleplayerScene1 && Logic.GameStarted()));
+        }
+
+        [Fact]
         public void AShotFliesHitsSettlesAndTheComputerShootsBack()
         {
             PlayLevel(1);
@@ -219,6 +228,22 @@ namespace Game.Tests
             Click("LoadLastUnlockedLevelButton");
             Assert.True(RunUntil(() => Application.loadedLevel == (int)SceneID.LocalSingleplayerScene3 && Logic.GameStarted()));
             Assert.Equal(3, GameObjectManager.Instance.GetPlayerSoldiers(0).Count);
+        }
+
+        [Fact]
+        public void WithAllLevelsUnlockedTheLastUnlockedLevelButtonLoadsTheLastLevel()
+        {
+            PlayerAtLevel(6);
+            Click("Level1Button");
+            Run(2.5f);
+            Click("StartSingeplayerButton");
+            Assert.True(RunUntil(() => Ready(0)));
+            Knight(1).Die(null);
+            Shoot();
+            GameOver(20f);
+            Click("LoadLastUnlockedLevelButton");
+            Assert.True(RunUntil(() => Application.loadedLevel == (int)SceneID.LocalSingleplayerScene6 && Logic.GameStarted()));
+            Assert.Equal(6, GameObjectManager.Instance.GetPlayerSoldiers(0).Count);
         }
 
         [Fact]

@@ -42,6 +42,39 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void DeleteTextEmptiesTheNameFieldEmptyOrNot()
+        {
+            Run(1f);
+            TextField field = Get<TextField>("TextField");
+            field.DeleteText();
+            Click("TextFieldToggle");
+            Type("Alice");
+            Run(0.5f);
+            field.DeleteText();
+            Run(0.5f);
+            Assert.Equal("", field.GetValue());
+            Assert.Equal("", Text("TextField"));
+            Assert.False(Clickable("SaveNameButton"));
+            AssertNoExceptions();
+        }
+
+        [Fact]
+        public void TheNameFieldShowsItsCursorWhileTypingAndDropsDeletedText()
+        {
+            Run(1f);
+            Click("TextFieldToggle");
+            Assert.True(TouchScreenKeyboard.Edit("Alice"));
+            Run(0.1f);
+            Assert.Equal("Alice_", Text("TextField"));
+            TouchScreenKeyboard.Edit("");
+            Run(0.1f);
+            Type("");
+            Run(0.5f);
+            Assert.Equal("", Get<TextField>("TextField").GetValue());
+            Assert.Equal("", Text("TextField"));
+        }
+
+        [Fact]
         public void ExistingPlayerGoesToTheTitleConnectedAndSignedIn()
         {
             CreatePlayer("Alice");

@@ -37,6 +37,28 @@ namespace Game.Tests
             Assert.Equal(0.5f, gauge.GetGauge());
             gauge.SetGauge(-1f);
             Assert.Equal(0f, gauge.GetGauge());
+            gauge.SetGauge(50f);
+            Assert.Equal(1f, gauge.GetGauge());
+            Assert.Equal(4f, gauge.transform.localPosition.x);
+        }
+
+        [Fact]
+        public void AnInputFieldHoldsOnlyItsLastKeyboardInputAndDeniesOnlyWhatItCuts()
+        {
+            InputField field = Kit.Obj("Input").AddComponent<InputField>();
+            field.textMesh = field.gameObject.AddComponent<TextMesh>();
+            field.maxLineLength = 5;
+            field.denySound = Kit.Clip("Deny");
+            foreach (string typed in new[] { "abcdefg", "xy" })
+            {
+                field.StartCoroutine(field.ProcessTouchKeyboardInput());
+                Run(0.5f);
+                Type(typed);
+                Run(0.1f);
+            }
+            Assert.Equal("xy", field.GetValue());
+            Assert.Equal("xy", field.textMesh.text);
+            Assert.Single(AudioSource.PlayedAtPoint, field.denySound);
         }
 
         [Fact]
