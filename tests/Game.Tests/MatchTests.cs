@@ -215,35 +215,25 @@ namespace Game.Tests
         [Fact]
         public void AWonLevelShowsTheGameOverWindowWhoseButtonLoadsTheLastUnlockedLevel()
         {
-            PlayerAtLevel(3);
-            Click("Level1Button");
-            Run(2.5f);
-            Click("StartSingeplayerButton");
-            Assert.True(RunUntil(() => Ready(0)));
-            Knight(1).Die(null);
-            Shoot();
-            GameOver(20f);
-            Assert.Equal("You win!", Text("GameOverText"));
+            // The last unlocked level is the one before the first locked level, or the last level when all are unlocked.
+            foreach (int level in new[] { 3, 6 })
+            {
+                UsePrefs("level" + level + ".json");
+                Restart();
+                PlayerAtLevel(level);
+                Click("Level1Button");
+                Run(2.5f);
+                Click("StartSingeplayerButton");
+                Assert.True(RunUntil(() => Ready(0)));
+                Knight(1).Die(null);
+                Shoot();
+                GameOver(20f);
+                Assert.Equal("You win!", Text("GameOverText"));
 
-            Click("LoadLastUnlockedLevelButton");
-            Assert.True(RunUntil(() => Application.loadedLevel == (int)SceneID.LocalSingleplayerScene3 && Logic.GameStarted()));
-            Assert.Equal(3, GameObjectManager.Instance.GetPlayerSoldiers(0).Count);
-        }
-
-        [Fact]
-        public void WithAllLevelsUnlockedTheLastUnlockedLevelButtonLoadsTheLastLevel()
-        {
-            PlayerAtLevel(6);
-            Click("Level1Button");
-            Run(2.5f);
-            Click("StartSingeplayerButton");
-            Assert.True(RunUntil(() => Ready(0)));
-            Knight(1).Die(null);
-            Shoot();
-            GameOver(20f);
-            Click("LoadLastUnlockedLevelButton");
-            Assert.True(RunUntil(() => Application.loadedLevel == (int)SceneID.LocalSingleplayerScene6 && Logic.GameStarted()));
-            Assert.Equal(6, GameObjectManager.Instance.GetPlayerSoldiers(0).Count);
+                Click("LoadLastUnlockedLevelButton");
+                Assert.True(RunUntil(() => Application.loadedLevel == (int)SceneID.LocalSingleplayerScene1 + level - 1 && Logic.GameStarted()));
+                Assert.Equal(level, GameObjectManager.Instance.GetPlayerSoldiers(0).Count);
+            }
         }
 
         [Fact]
