@@ -86,7 +86,6 @@ public class MatchCamera : MonoBehaviour
     private float tailY;
     public Circle circle;
     private ClampOrthographicCamera clamp;
-    private int currentSelectedSoldier;
     private ButtonRotationIngame br;
 
     public float Height
@@ -717,12 +716,9 @@ public class MatchCamera : MonoBehaviour
         afterReachTargetPositionAction = callbackWhenReachedPosition;
         state = UsingState.MOVING;
 
-        // Also points the gamepad selection at shownSoldier; a soldier not among the living leaves
-        // the index unchanged.
+        // Also points the gamepad selection (the rotation cursor) at shownSoldier.
         if (shownSoldier != null)
         {
-            if (GameLogic.Instance.GetAliveSoldiers().Contains(shownSoldier))
-                currentSelectedSoldier = GameLogic.Instance.GetAliveSoldiers().IndexOf(shownSoldier);
             ButtonRotationIngame a = FindObjectOfType<ButtonRotationIngame>();
 
             if (a)
