@@ -166,32 +166,27 @@ public class CustomUrlSchemeAndroid : MonoBehaviour {
 
 	public static string GetLaunchedUrl()
 	{
-		string str = GetPlayerPrefString("UrlStr");
-		return str;
+		return GetPlayerPrefString("UrlStr");
 	}
 
 	public static string GetLaunchedUrlScheme()
 	{
-		string str = GetPlayerPrefString("UrlScheme");
-		return str;
+		return GetPlayerPrefString("UrlScheme");
 	}
 
 	public static string GetLaunchedUrlHost()
 	{
-		string str = GetPlayerPrefString("UrlHost");
-		return str;
+		return GetPlayerPrefString("UrlHost");
 	}
 
 	public static string GetLaunchedUrlPath()
 	{
-		string str = GetPlayerPrefString("UrlPath");
-		return str;
+		return GetPlayerPrefString("UrlPath");
 	}
 
 	public static string GetLaunchedUrlQuery()
 	{
-		string str = GetPlayerPrefString("UrlQuery");
-		return str;
+		return GetPlayerPrefString("UrlQuery");
 	}
 
 }
