@@ -251,7 +251,7 @@ public class Obstacle : MonoBehaviour {
 	public virtual List<string> GetSyncData() {
         List<string> ret = new List<string>();
 
-        ret.Add(Enum.GetName(typeof(Visability), (Visability)visability));
+        ret.Add(Enum.GetName(typeof(Visability), visability));
         ret.Add(hitpoints.ToString());
         ret.Add(transform.position.x.ToString(CultureInfo.InvariantCulture));
         ret.Add(transform.position.y.ToString(CultureInfo.InvariantCulture));
