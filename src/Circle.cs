@@ -69,7 +69,7 @@ public class Circle : MonoBehaviour
         float z = 0f;
 
         //Distances the array by the amount of segments.
-        _line.SetVertexCount((int) (Segments + 1));
+        _line.SetVertexCount(Segments + 1);
 
         float angle = 0f;
 
