@@ -21,7 +21,7 @@ public class GameOverWindow : Window {
             case GameResult.win:
                 textMesh.text = "You win!";
                 // In local two-player games a win is reported from player 1's point of view.
-                if ((object)GameLogic.Instance is LocalMultiplayerGameLogic)
+                if (GameLogic.Instance is LocalMultiplayerGameLogic)
                 {
                     textMesh.text = "Player 1 wins!";
                 }
@@ -43,7 +43,7 @@ public class GameOverWindow : Window {
             case GameResult.loss:
                 // In local multiplayer a loss means player 2 won, so it is shown as a victory with
                 // the win effect rather than a defeat.
-                if ((object)GameLogic.Instance is LocalMultiplayerGameLogic)
+                if (GameLogic.Instance is LocalMultiplayerGameLogic)
                 {
                     textMesh.text = "Player 2 wins!";
                     if (star && star.renderer)
