@@ -22,8 +22,8 @@ public class AreaDamage : MonoBehaviour
                 {
                     // Example: Damage 100, radius 10, distance 4 gives 60. The value is truncated
                     // to a whole number.
-                    double effectiveDamage = (int) (Damage - distance*Damage/ExplosionRadius);
-                    obstacle.Damage((int)effectiveDamage, null);
+                    int effectiveDamage = (int) (Damage - distance*Damage/ExplosionRadius);
+                    obstacle.Damage(effectiveDamage, null);
                     Vector2 direction = obstacle.transform.position - this.transform.position;
                     direction.Normalize();
                     // The force is truncated to an int as well, so small forces can round to zero.
