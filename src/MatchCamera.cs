@@ -719,14 +719,14 @@ public class MatchCamera : MonoBehaviour
         // Also points the gamepad selection (the rotation cursor) at shownSoldier.
         if (shownSoldier != null)
         {
-            ButtonRotationIngame a = FindObjectOfType<ButtonRotationIngame>();
+            ButtonRotationIngame buttonRotationIngame = FindObjectOfType<ButtonRotationIngame>();
 
-            if (a)
+            if (buttonRotationIngame)
             {
                 if (shownSoldier.GetComponent<EmptyButton>())
                 {
 
-                    a.SetActiveButton(shownSoldier.GetComponent<EmptyButton>());
+                    buttonRotationIngame.SetActiveButton(shownSoldier.GetComponent<EmptyButton>());
                 }
                 else
                 {
