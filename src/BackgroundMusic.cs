@@ -16,7 +16,7 @@ public class BackgroundMusic : MonoBehaviour
         if (audioSource == null)
         {
             // assign the current AudioSource component to a private static var in the singleton
-            audioSource = (AudioSource)GetComponent<AudioSource>();
+            audioSource = GetComponent<AudioSource>();
         }
         else
         {
