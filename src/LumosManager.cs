@@ -29,7 +29,7 @@ public class LumosManager : MonoBehaviour {
 
 		if(showDebugLog) Debug.Log("LumosManager.Start() Set Social platform");
 		// Must come before Init, since authentication and achievement calls go through Social.
-		Social.Active=(ISocialPlatform)new LumosSocial();
+		Social.Active=new LumosSocial();
 
 		if(LocalPlayer.ExistsPlayerData)
 		{
@@ -108,7 +108,7 @@ public class LumosManager : MonoBehaviour {
         {
             if(success) 
 			{
-				if(showDebugLog) Debug.Log("Registered and authenticated, assigned as Social.localUser="+((IUserProfile)Social.localUser).userName+" with syncID "+((IUserProfile)Social.localUser).id);
+				if(showDebugLog) Debug.Log("Registered and authenticated, assigned as Social.localUser="+Social.localUser.userName+" with syncID "+Social.localUser.id);
                 LocalPlayer.LumosRegistered = true;
                 newUser.UpdateInfo(LocalPlayer.Name, null, null, null, null, null);
 					// Reports zero progress for every achievement so each exists on the platform
@@ -141,7 +141,7 @@ public class LumosManager : MonoBehaviour {
 	        {
 	            if (success) 
 				{
-					if(showDebugLog) Debug.Log("Lumos: Authenticated, assigned as Social.localUser="+((IUserProfile)Social.localUser).userName+" with syncID "+((IUserProfile)Social.localUser).id);
+					if(showDebugLog) Debug.Log("Lumos: Authenticated, assigned as Social.localUser="+Social.localUser.userName+" with syncID "+Social.localUser.id);
 				}
 				else if(showDebugLog) Debug.LogError("Lumos: Failed to authenticate user '" + LocalPlayer.ID + "'");
 	        });
