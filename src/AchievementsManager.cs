@@ -122,12 +122,12 @@ public class AchievementsManager : MonoBehaviour
 				if (a.id == id)
 				{
 					found=true;
-					if(showDebug) Debug.Log("Report new progress for Achievement "+id+" : "+100.0/((double)maximum));
+					if(showDebug) Debug.Log("Report new progress for Achievement "+id+" : "+100.0/maximum);
 					// Already completed achievements are left alone, so coins are granted only
 					// once.
 					if(a.percentCompleted<100)
 					{
-						double newScore=Mathf.Min(100,(float)(a.percentCompleted)+(float)added*100.0f  / maximum);
+						double newScore=Mathf.Min(100,(float)(a.percentCompleted)+added*100.0f  / maximum);
 						// Coins are granted when this call crosses 100, before the report result
 						// is known, so a failed report still pays.
 						if(newScore >= 100 && a.percentCompleted<100) LocalPlayer.Coins+=gemsPerUnlock;
