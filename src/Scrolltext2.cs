@@ -68,10 +68,10 @@ public class Scrolltext2 : MonoBehaviour
 				string s = string.Empty;
 				// Wrap case: e.g. length 12, start 8, shown 10 gives 4 tail characters plus the
 				// first 6.
-				int until = (text.Length - StartIndex);
-				s = text.Substring(StartIndex, until);
-				int from2 = shownCharacters - until;
-				s += text.Substring(0, from2);
+				int tailLength = (text.Length - StartIndex);
+				s = text.Substring(StartIndex, tailLength);
+				int headLength = shownCharacters - tailLength;
+				s += text.Substring(0, headLength);
 				textMesh.text = s;
 			}
 		}
